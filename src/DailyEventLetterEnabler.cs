@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class DailyEventLetterEnabler : MonoBehaviour, IPoolable
+{
+	// Use this for initialization
+	void Start () 
+	{
+		// RequestChildEnable is checked last so the chance clock is reset only when every other
+		// condition already allows a letter.
+		bool should = Singleton<DailyEventsManager>.Instance.CurrentEvent != null
+			&& Singleton<DailyEventsManager>.Instance.CurrentEvent.Type == DailyEventsManager.EventType.CollectWord
+			&& Singleton<DailyEventsManager>.Instance.CollectedLetters < 5
+			&& !Singleton<DailyEventsManager>.Instance.IsLettersPrizeGiven()
+			&& Singleton<CurveChanceController>.Instance.RequestChildEnable();
+
+		SetChildrenActive(should);
+	}
+
+	void SetChildrenActive(bool active)
+	{
+		foreach (Transform child in transform)
+		{
+			child.gameObject.SetActive(active);
+		}
+	}
+
+    #region IPoolable implementation
+
+    public GameObjectPool Pool
+    {
+        set
+        {
+        }
+    }
+
+    public void PoolReset(GameObject original)
+    {
+		// Pooled instances come back hidden; visibility is decided only in Start.
+		SetChildrenActive(false);
+    }
+
+    #endregion
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Store item held in a countable amount per profile.
+/// </summary>
+public interface IQuantityStoreItem
+{
+    int GetQuantity(PlayerProfile profile);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Store item with a per-profile upgrade level.
+/// </summary>
+public interface IUpgradableStoreItem
+{
+    int GetUpgradeLevel(PlayerProfile profile);
+}

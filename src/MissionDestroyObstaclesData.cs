@@ -1,0 +1,38 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Asset for a destroy-obstacles mission. An ObstacleKind of None means any kind counts.
+/// </summary>
+public class MissionDestroyObstaclesData : MissionData 
+{
+	[SerializeField]
+	int _total = 0;
+
+	[SerializeField]
+	Destructable.Kind _obstacleKind = Destructable.Kind.None;
+
+
+	public int Total
+	{
+		get { return _total; }
+	}
+
+	public override IMission CreateMission()
+	{
+		return new MissionDestroyObstacles(this);
+	}
+
+	public override string Text
+	{
+		get { return string.Format(TextFormat, _total); }
+	}
+
+	public Destructable.Kind ObstacleKind
+	{
+		get 
+		{
+			return _obstacleKind;
+		}
+	}
+}
