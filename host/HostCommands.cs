@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+// The host's commands (input, UI button messages, waiting, reading the screen); tests use them too.
+public static class HostCommands
+{
+    private static readonly Vector2 Centre = new Vector2(240, 400);
+
+    public static string Execute(string line)
+    {
+        string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        string arg = words.Length > 1 ? words[1] : "";
+        switch (words.Length > 0 ? words[0] : "")
+        {
+            case "tap":
+                Engine.Touch(TouchPhase.Began, Centre); Engine.Step();
+                Engine.Touch(TouchPhase.Ended, Centre); Engine.Step();
+                Engine.Step();
+                return "";
+            case "swipe":
+                return Swipe(arg);
+            case "key":
+                KeyCode key;
+                if (!Enum.TryParse(arg, true, out key)) return "unknown key " + arg;
+                Engine.Key(key); Engine.Step(); Engine.Step();
+                return "";
+            case "click":
+                return Click(arg);
+            case "wait":
+                float seconds;
+                if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "unknown command";
+                Engine.Run(seconds);
+                return "";
+            case "screen":
+                return Screen();
+            case "quit":
+                return "";
+            default:
+                return "unknown command";
+        }
+    }
+
+    private static string Swipe(string direction)
+    {
+        Vector2 step;
+        switch (direction)
+        {
+            case "left": step = new Vector2(-70, 0); break;
+            case "right": step = new Vector2(70, 0); break;
+            case "up": step = new Vector2(0, 70); break;
+            case "down": step = new Vector2(0, -70); break;
+            default: return "unknown command";
+        }
+        Vector2 position = Centre;
+        Engine.Touch(TouchPhase.Began, position); Engine.Step();
+        for (int i = 0; i < 3; i++)
+        {
+            position += step;
+            Engine.Touch(TouchPhase.Moved, position); Engine.Step();
+        }
+        Engine.Touch(TouchPhase.Ended, position); Engine.Step();
+        Engine.Step();
+        return "";
+    }
+
+    // What NGUI's UIButtonMessage does: the message goes to the object holding the component.
+    private static string Click(string target)
+    {
+        int dot = target.LastIndexOf('.');
+        if (dot <= 0) return "unknown command";
+        string component = target.Substring(0, dot), method = target.Substring(dot + 1);
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            if (!go.activeInHierarchy || Find(go, t => t.Name == component) == null) continue;
+            go.SendMessage(method);
+            Engine.Step(); Engine.Step();
+            return "";
+        }
+        return "no " + component;
+    }
+
+    private static string Screen()
+    {
+        // NGUI is part of the stand-ins (global namespace of the Stubs assembly).
+        Type labelType = typeof(GameObject).Assembly.GetType("UILabel"), panelType = typeof(GameObject).Assembly.GetType("UIPanel");
+        var lines = new List<string>();
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            Behaviour label = labelType == null ? null : Find(go, labelType.IsAssignableFrom) as Behaviour;
+            if (go.activeInHierarchy && label != null && label.enabled)
+                lines.Add(Path(go) + ": " + Text(label));
+        }
+        foreach (GameObject go in Engine.AllObjects)
+            if (go.activeInHierarchy && panelType != null && Find(go, panelType.IsAssignableFrom) != null) lines.Add("[panel] " + Path(go));
+        return string.Join("\n", lines);
+    }
+
+    private static object Text(object label)
+    {
+        Type t = label.GetType();
+        return t.GetProperty("text") != null ? t.GetProperty("text").GetValue(label) : t.GetField("text")?.GetValue(label);
+    }
+
+    // The first component of the object itself whose class matches.
+    private static Component Find(GameObject go, Predicate<Type> match)
+    {
+        foreach (Component c in go.GetComponentsInChildren<Component>(true)) if (c.gameObject == go && match(c.GetType())) return c;
+        return null;
+    }
+
+    private static string Path(GameObject go)
+    {
+        var sb = new StringBuilder(go.name);
+        for (Transform t = go.transform.parent; t != null; t = t.parent) sb.Insert(0, t.name + "/");
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,4 @@
+// Stands in for NGUI's UISlicedSprite.
+public class UISlicedSprite : UISprite
+{
+}

@@ -1,0 +1,152 @@
+// Stand-in for the Unity engine: the base Object (destroyed objects compare equal to null), Instantiate and Destroy.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+
+    public class Object
+    {
+        private static int _nextId;
+        internal int m_InstanceId = ++_nextId;
+        internal bool m_Destroyed;
+        private string _name = "";
+
+        public virtual string name { get { return _name; } set { _name = value; } }
+        public HideFlags hideFlags { get; set; }
+
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            return an || bn ? an && bn : ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        private static bool IsNull(Object o) { return o is null || o.m_Destroyed; }
+
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+        public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go is not null) go.transform.root.gameObject._dontDestroy = true;
+        }
+        public static Object FindObjectOfType(Type type) { return Engine.FindObjectOfType(type); }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
+        public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
+
+        private static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
+        {
+            if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            if (original is GameObject go) return Cloner.CloneTree(go, map, place, position, rotation);
+            if (original is Component c) { Cloner.CloneTree(c.gameObject, map, place, position, rotation); return (Object)map[c]; }
+            Object copy = (Object)original.MemberwiseClone();
+            copy.m_Destroyed = false;
+            copy.m_InstanceId = ++_nextId;
+            Cloner.CopyFields(original, copy, map, 0);
+            copy.name = original.name + "(Clone)";
+            return copy;
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+    }
+
+    // Copies object trees and serialized fields the way Unity's Instantiate does.
+    internal static class Cloner
+    {
+        private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
+
+        internal static GameObject CloneTree(GameObject src, Dictionary<object, object> map, bool place, Vector3 position, Quaternion rotation)
+        {
+            // A prefab (inactive root kept across loads) gives an active copy, as Unity's prefab assets do.
+            bool active = src.activeSelf || (src.transform.parent is null && Engine.IsKept(src));
+            GameObject root = Mirror(src, null, map);
+            foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
+                if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map, 0);
+            Transform t = root.transform, s = src.transform;
+            t._localPosition = place ? position : s.position;
+            t._localRotation = place ? rotation : s.rotation;
+            t._localScale = s.lossyScale;
+            root.name = src.name + "(Clone)";
+            root.SetActive(active);
+            return root;
+        }
+
+        private static GameObject Mirror(GameObject src, Transform parent, Dictionary<object, object> map)
+        {
+            var go = new GameObject(src.name, parent is not null && src.activeSelf);
+            go.tag = src.tag; go.layer = src.layer; go.hideFlags = src.hideFlags;
+            map[src] = go; map[src.transform] = go.transform;
+            if (parent is not null) { go.transform._parent = parent; parent._children.Add(go.transform); }
+            foreach (Component c in src._components.ToArray())
+                if (c is not Transform) map[c] = go.AddRaw((Component)Activator.CreateInstance(c.GetType(), true));
+            foreach (Transform child in src.transform._children.ToArray()) Mirror(child.gameObject, go.transform, map);
+            return go;
+        }
+
+        internal static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
+        {
+            foreach (FieldInfo f in Fields(src.GetType())) f.SetValue(dst, Copy(f.GetValue(src), map, depth));
+        }
+
+        private static object Copy(object v, Dictionary<object, object> map, int depth)
+        {
+            if (v == null || v is string) return v;
+            if (v is Object o) return map.TryGetValue(o, out object r) ? r : o;
+            Type t = v.GetType();
+            if (t.IsPrimitive || t.IsEnum) return v;
+            if (depth > 10) return null;
+            if (v is Array a)
+            {
+                Array n = Array.CreateInstance(t.GetElementType(), a.Length);
+                for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), map, depth + 1), i);
+                return n;
+            }
+            if (v is IList list)
+            {
+                IList n = (IList)Activator.CreateInstance(t);
+                foreach (object e in list) n.Add(Copy(e, map, depth + 1));
+                return n;
+            }
+            if (t.IsValueType && t.Namespace == "UnityEngine") return v;
+            object copy = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+            CopyFields(v, copy, map, depth + 1);
+            return copy;
+        }
+
+        // Unity's serialized fields: public or [SerializeField], not readonly or [NonSerialized], of a serializable type.
+        private static FieldInfo[] Fields(Type type)
+        {
+            if (_fields.TryGetValue(type, out FieldInfo[] cached)) return cached;
+            var list = new List<FieldInfo>();
+            for (Type c = type; c != null && c != typeof(Object) && c != typeof(object) && c != typeof(ValueType); c = c.BaseType)
+                foreach (FieldInfo f in c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType))
+                        list.Add(f);
+            return _fields[type] = list.ToArray();
+        }
+
+        private static bool Serializable(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
+            if (t.IsValueType && t.Namespace == "UnityEngine") return true;
+            return !t.IsAbstract && !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false)
+                && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+        }
+    }
+}
