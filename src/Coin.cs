@@ -95,7 +95,7 @@ public class Coin : MonoBehaviour, IInteractable, IPoolable {
             }
         }
 
-        if (GfxQualitySettings.Quality > GfxQuality.Medium) {
+        if (GfxQualitySettings.Quality > GfxQualitySettings.GfxQuality.Medium) {
             _visualTransform.Rotate(0f, _rotationSpeed * GameTime.DeltaTime, 0f);
         }
 

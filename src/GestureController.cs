@@ -171,6 +171,7 @@ public class GestureController : MonoBehaviour {
 	public void Update() 
 	{
 		HandleMultiTouch();
+		HandleKeyboard();
 	}
 
 	void HandleKeyboard()

@@ -83,9 +83,9 @@ public class MissionDestroyObstacles : IMission
 			return;
 		}
 
-		// A kind of None accepts every obstacle. Any other kind must match the obstacle's
+		// A kind of Any accepts every obstacle. Any other kind must match the obstacle's
 		// DestructableKind exactly.
-		if (_missionData.ObstacleKind != Destructable.Kind.None && obstacle.DestructableKind != _missionData.ObstacleKind)
+		if (_missionData.ObstacleKind != Destructable.Kind.Any && obstacle.DestructableKind != _missionData.ObstacleKind)
 		{
 			return;
 		}

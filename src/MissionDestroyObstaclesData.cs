@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 /// <summary>
-/// Asset for a destroy-obstacles mission. An ObstacleKind of None means any kind counts.
+/// Asset for a destroy-obstacles mission. An ObstacleKind of Any means any kind counts.
 /// </summary>
 public class MissionDestroyObstaclesData : MissionData 
 {
@@ -10,7 +10,7 @@ public class MissionDestroyObstaclesData : MissionData
 	int _total = 0;
 
 	[SerializeField]
-	Destructable.Kind _obstacleKind = Destructable.Kind.None;
+	Destructable.Kind _obstacleKind = Destructable.Kind.Any;
 
 
 	public int Total

@@ -60,7 +60,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
-            Component c = AddRaw((Component)Activator.CreateInstance(type, true));
+            Component c = AddRaw((Component)Cloner.FillDefaults(Activator.CreateInstance(type, true), 0));
             if (c is MonoBehaviour mb) Engine.Refresh(mb);
             return c;
         }

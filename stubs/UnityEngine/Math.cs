@@ -271,7 +271,7 @@ namespace UnityEngine
         public Vector3 max { get { return _center + _extents; } }
         public void Encapsulate(Vector3 p) { SetMinMax(Min(min, p), Max(max, p)); }
         public void Encapsulate(Bounds b) { SetMinMax(Min(min, b.min), Max(max, b.max)); }
-        internal bool Intersects(Bounds b)
+        public bool Intersects(Bounds b)
         {
             Vector3 a0 = min, a1 = max, b0 = b.min, b1 = b.max;
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;

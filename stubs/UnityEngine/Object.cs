@@ -60,7 +60,7 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Cloner.FillDefaults(Activator.CreateInstance(type, true), 0); }
     }
 
     // Copies object trees and serialized fields the way Unity's Instantiate does.
@@ -94,6 +94,21 @@ namespace UnityEngine
                 if (c is not Transform) map[c] = go.AddRaw((Component)Activator.CreateInstance(c.GetType(), true));
             foreach (Transform child in src.transform._children.ToArray()) Mirror(child.gameObject, go.transform, map);
             return go;
+        }
+
+        // Unity's serializer never leaves a serialized array, list or [Serializable] class null.
+        internal static object FillDefaults(object o, int depth)
+        {
+            foreach (FieldInfo f in Fields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(o) != null || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType) f.SetValue(o, Activator.CreateInstance(t));
+                else if (depth < 5 && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    f.SetValue(o, FillDefaults(Activator.CreateInstance(t, true), depth + 1));
+            }
+            return o;
         }
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)

@@ -1,0 +1,16 @@
+/// <summary>
+/// The graphics quality level the visuals adapt to, from lowest to highest.
+/// </summary>
+public static class GfxQualitySettings
+{
+    public enum GfxQuality
+    {
+        Low,
+        Medium,
+        Good,
+        Beautiful,
+        Fantastic
+    }
+
+    public static GfxQuality Quality { get; set; } = GfxQuality.Fantastic;
+}

@@ -1,0 +1,365 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Builds the Game scene: RunnerController with the controllers it drives, the hero on its level,
+// the chaser, camera and light, and the UI screens (inactive until shown). Assets come from
+// GameContent. Start messages run in the order the scripts are added, so RunnerController (which
+// spawns the character model) comes before the hero's AnimationController.
+public static class GameScene
+{
+    public static void Build()
+    {
+        GameContent.Load();
+
+        GameObject game = SceneBuilder.Create("Game");
+        RunnerController runner = game.AddComponent<RunnerController>();
+        UIKeyButtonMessage exitKey = game.AddComponent<UIKeyButtonMessage>();
+        exitKey.functionName = "ExitGame";
+        exitKey.trigger = UIKeyButtonMessage.Trigger.OnKeyEscape;
+
+        GameObject input = SceneBuilder.Create("Input");
+        InputController inputController = input.AddComponent<InputController>();
+        input.AddComponent<GestureController>();
+
+        LevelController level = Add<LevelController>(null, "Level", true,
+            "_firstSequence", GameContent.FirstSequence, "_sequences", GameContent.Sequences, "_emptyChunk", GameContent.EmptyChunk,
+            "_landZoneChunk", GameContent.LandZoneChunk, "_playAgainChunk", GameContent.PlayAgainChunk);
+
+        // The hero: a trigger box with a body, so the engine sends it the trigger messages.
+        GameObject hero = SceneBuilder.Create("Hero");
+        Collider heroCollider = hero.AddComponent<Collider>();
+        heroCollider.isTrigger = true;
+        heroCollider.center = new Vector3(0f, 1f, 0f);
+        heroCollider.size = new Vector3(0.8f, 2f, 0.8f);
+        hero.AddComponent<Rigidbody>().isKinematic = true;
+        MovementController movement = hero.AddComponent<MovementController>();
+        SceneBuilder.Set(movement, "_petAnchorRight", Child(hero.transform, "PetAnchorRight", new Vector3(1.5f, 1f, 0f)));
+        SceneBuilder.Set(movement, "_petAnchorRightUp", Child(hero.transform, "PetAnchorRightUp", new Vector3(1.5f, 2.5f, 0f)));
+        hero.AddComponent<AnimationController>();
+        hero.AddComponent<CharacterSoundListener>();
+        hero.AddComponent<CoinCollectorController>().enabled = false;
+        ProjectileThrower thrower = hero.AddComponent<ProjectileThrower>();
+        SceneBuilder.Set(thrower, "_projectileController", GameContent.Projectile);
+        SceneBuilder.Set(thrower, "_origin", Child(hero.transform, "ProjectileOrigin", new Vector3(0f, 1f, 0f)));
+        PowerUpController powerUps = hero.AddComponent<PowerUpController>();
+        MagicBoxTimer boxTimer = hero.AddComponent<MagicBoxTimer>();
+        SceneBuilder.Set(boxTimer, "_minTimeToSpawn", 0.3f);
+        SceneBuilder.Set(boxTimer, "_maxTimeToSpawn", 4.5f);
+        Fill(hero);
+        // The magnet pulls coins to the hero while the magnet power-up has it enabled.
+        Add<MagnetController>(hero.transform, "Magnet", true).enabled = false;
+        BlobShadow shadow = Add<BlobShadow>(hero.transform, "Shadow", true, "_target", hero.transform);
+
+        GameObject follower = SceneBuilder.Create("Follower");
+        follower.AddComponent<Animator>();
+        FollowerAnimationController followerAnimation = follower.AddComponent<FollowerAnimationController>();
+        CharacterFollower characterFollower = follower.AddComponent<CharacterFollower>();
+        SceneBuilder.Set(characterFollower, "_target", hero.transform);
+        SceneBuilder.Set(characterFollower, "_approachAnimCurveForwardTime", 1f);
+        SceneBuilder.Set(characterFollower, "_approachAnimCurveReverseTime", 1f);
+        SceneBuilder.Set(characterFollower, "_approachDeathAnimCurveForwardTime", 1f);
+        SceneBuilder.Set(characterFollower, "_approachAnimCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+        SceneBuilder.Create("Body", follower.transform).AddComponent<MeshRenderer>();
+        Fill(follower);
+
+        GameObject cameraObject = SceneBuilder.Create("Main Camera");
+        cameraObject.tag = "MainCamera";
+        cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<CharacterCamera>();
+
+        Add<CharacterLight>(null, "Light", true,
+            "_interpolationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+
+        // Game-wide helpers beside RunnerController.
+        CurveChanceController curveChance = Add<CurveChanceController>(game.transform, "CurveChance", true,
+            "_chanceCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(30f, 1f)));
+        ServerFileLoader serverFileLoader = Add<ServerFileLoader>(game.transform, "ServerFileLoader", true);
+        AdController ads = Add<AdController>(game.transform, "Ads", true);
+
+        Transform ui = SceneBuilder.Create("UI").transform;
+        PopupController popup = Add<PopupController>(ui, "Popup", false,
+            "_popupYesTextId", "popupYes", "_popupNoTextId", "popupNo", "_popupOkTextId", "popupOk");
+        Under(popup, "_leftButtonLabel", "_leftButton");
+        Under(popup, "_rightButtonLabel", "_rightButton");
+        Under(popup, "_middleButtonLabel", "_middleButton");
+        WaitMessagePopupController wait = Add<WaitMessagePopupController>(ui, "WaitMessage", false);
+        Label(wait.transform, "Text", "waitMessage");
+
+        GameObject missionItem = GameContent.MissionListItem;
+        GameObject friendItem = GameContent.FriendListItem;
+
+        GameHudUIController hud = Hud(ui);
+
+        GameObject highScoreGroup = SceneBuilder.Create("HighScore");
+        Label(highScoreGroup.transform, "Title", "highScore");
+        UILabel highScoreLabel = SceneBuilder.Create("Score", highScoreGroup.transform).AddComponent<UILabel>();
+        GameObject loginPrizeGroup = SceneBuilder.Create("LoginPrize");
+        UILabelLocalize loginPrize = SceneBuilder.Create("Prize", loginPrizeGroup.transform).AddComponent<UILabelLocalize>();
+        SceneBuilder.Set(loginPrize, "_key", "loginPrize");
+        GameStartUIController start = Add<GameStartUIController>(ui, "Start", false, "_highScoreGroup", highScoreGroup,
+            "_highScoreLabel", highScoreLabel, "_loginPrizeGroup", loginPrizeGroup, "_loginPrize", loginPrize);
+        Adopt(start, "_highScoreGroup", "_loginPrizeGroup");
+        Label(start.transform, "TapToStart", "tapToStart");
+        Under(start, "_specialPackTimeLabel", "_specialPackGroup");
+
+        MissionsPopupController endMissions = Add<MissionsPopupController>(null, "Missions", false, "_missionListItem", missionItem);
+        GameEndUIController end = Add<GameEndUIController>(ui, "End", false, "_missionsPopupController", endMissions, "_friendListItem", friendItem);
+        Adopt(end, "_missionsPopupController");
+        SceneBuilder.Get<UILabel>(end, "_notConnecteLabel").text = Localization.Localize("socialNotConnected");
+        Under(end, "_listAnchor", "_dragPanel");
+        Under(end, "_specialPackTimeLabel", "_specialPackGroup");
+        Group(end, "_runAgainGroup", "_tryAgain", "tryAgain");
+        Group(end, "_continueGroup", "_continue", "continue");
+
+        GamePauseUIController pause = Add<GamePauseUIController>(ui, "Pause", false, "_missionListItem", missionItem);
+        Label(pause.transform, "Title", "paused");
+        HighScoreUIController highScore = Add<HighScoreUIController>(ui, "NewHighScore", false);
+        Label(highScore.transform, "Title", "newHighScore");
+
+        SettingsUIController settings = Add<SettingsUIController>(ui, "Settings", false);
+        Checkbox(settings, "_musicCheckBox", "OnActivateMusic");
+        Checkbox(settings, "_sfxCheckBox", "OnActivateSFX");
+
+        GameObject tryAgainMessage = SceneBuilder.Create("TryAgain", ui);
+        Label(tryAgainMessage.transform, "Text", "tutorialTryAgain");
+        TutorialController tutorial = Add<TutorialController>(game.transform, "Tutorial", true, "_tryAgainMessage", tryAgainMessage);
+
+        MisteryBoxUIController misteryBox = Add<MisteryBoxUIController>(ui, "MisteryBox", false,
+            "_prizes", GameContent.MisteryBoxPrizes, "_eggPrize", GameContent.EggPrize, "_itemPopAnchor", Animated(null, "ItemPopAnchor"),
+            "_boxAnimation", Animated(null, "BoxAnimation").GetComponent<Animation>(),
+            "_tapToOpenTextId", "misteryBoxTapToOpen", "_tapToContinueTextId", "misteryBoxTapToContinue");
+        Adopt(misteryBox, "_itemPopAnchor", "_boxAnimation");
+
+        EggUIController egg = Egg(ui);
+
+        List<StoreItemRevive> revivePacks = new List<StoreItemRevive>(GameContent.RevivePacks);
+        ReviveUIController reviveDefault = Revive(ui, "Revive", popup, wait, revivePacks);
+        Drop(reviveDefault, "_timeSprite");
+        ReviveUIController reviveTimed = Revive(ui, "ReviveTimed", popup, wait, revivePacks);
+        SceneBuilder.Set(reviveTimed, "_timeoutTime", 5f);
+
+        // Only the special pack window has a time label; without it the offer counts as an ordinary one.
+        OfferItemUIController offer = Offer(ui, "Offer", popup, wait, egg);
+        Drop(offer, "_timeLabel");
+        OfferItemUIController specialOffer = Offer(ui, "SpecialOffer", popup, wait, egg);
+
+        LeaderboardUIController leaderboard = Add<LeaderboardUIController>(ui, "Leaderboard", false, "_friendListItem", friendItem);
+        SceneBuilder.Get<UILabel>(leaderboard, "_notConnecteLabel").text = Localization.Localize("socialNotConnected");
+        Under(leaderboard, "_listAnchor", "_dragPanel");
+
+        DailyBonusUIController dailyBonus = Add<DailyBonusUIController>(ui, "DailyBonus", false, "_prizePerDay", GameContent.DailyBonusPrizes);
+        Label(dailyBonus.transform, "Title", "dailyBonusTitle");
+        DailyEventsUIController dailyEvents = Add<DailyEventsUIController>(ui, "DailyEvents", false, "_letters", Textures(null, "Letters", 8));
+        Adopt(dailyEvents, "_letters");
+        MissionsPopupController missions = Add<MissionsPopupController>(ui, "Missions", false, "_missionListItem", missionItem);
+
+        object[] runnerFields =
+        {
+            "_inputController", inputController, "_movementController", movement, "_characterShadow", shadow, "_levelController", level,
+            "_hudUIController", hud, "_pauseUIController", pause, "_endGameUIController", end, "_highScoreUIController", highScore,
+            "_settingsUIController", settings, "_tutorialController", tutorial, "_gameStartUIController", start,
+            "_powerUpController", powerUps, "_popupController", popup, "_characterFollower", characterFollower,
+            "_followerAnimationController", followerAnimation, "_waiMessageController", wait, "_misteryBoxUIController", misteryBox,
+            "_eggUIController", egg, "_reviveDefaultUIController", reviveDefault, "_reviveTimedUIController", reviveTimed,
+            "_curveChanceController", curveChance, "_serverFileLoader", serverFileLoader, "_offerItemUIController", offer,
+            "_specialOfferItemUIController", specialOffer, "_AdController", ads, "_leaderboardUIController", leaderboard,
+            "_dailyBonusUIController", dailyBonus, "_dailyEventsUIController", dailyEvents, "_missionsPopupController", missions,
+            "_exitGameTitleTextId", "exitGameTitle", "_exitGameMessageTextId", "exitGameMessage",
+            "_storeRestorePurchaseSucessTitleTextId", "storeRestorePurchaseSucessTitle", "_storeRestorePurchaseSucessMessageTextId", "storeRestorePurchaseSucessMessage",
+            "_storeRestorePurchaseFailTitleTextId", "storeRestorePurchaseFailTitle", "_storeRestorePurchaseFailMessageTextId", "storeRestorePurchaseFailMessage",
+            "_powerUpHeadStart", GameContent.HeadStart, "_powerUpScoreMultiplier", GameContent.ScoreMultiplier, "_powerUpInvencible", GameContent.Invencible,
+            "_defaultCharacterData", GameContent.Characters[0], "_singleTimeHomeOfferItem", GameContent.SingleTimeHomeOffer,
+            "_specialPackHomeOfferItem", GameContent.SpecialPackOffer, "_offerItens", GameContent.Offers, "_offerFrequencyTable", new[] { 3, 5 }
+        };
+        SetFields(runner, runnerFields);
+
+        // Each screen is a panel; tweens wait until the game plays them; every script gets blank sounds.
+        foreach (Transform screen in ui)
+        {
+            screen.gameObject.AddComponent<UIPanel>();
+        }
+        foreach (GameObject root in new[] { game, hero, follower, ui.gameObject })
+        {
+            foreach (UITweener tween in root.GetComponentsInChildren<UITweener>(true))
+            {
+                tween.enabled = false;
+            }
+            foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                GameContent.FillSounds(script);
+            }
+        }
+    }
+
+    // A new object under parent holding T: fields set from name/value pairs, the rest filled.
+    private static T Add<T>(Transform parent, string name, bool active, params object[] fields) where T : Component
+    {
+        T component = SceneBuilder.Create(name, parent).AddComponent<T>();
+        SetFields(component, fields);
+        SceneBuilder.FillReferences(component);
+        component.gameObject.SetActive(active);
+        return component;
+    }
+
+    private static void SetFields(object target, object[] fields)
+    {
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            SceneBuilder.Set(target, (string)fields[i], fields[i + 1]);
+        }
+    }
+
+    private static void Fill(GameObject go)
+    {
+        foreach (MonoBehaviour script in go.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            if (script.gameObject == go)
+            {
+                SceneBuilder.FillReferences(script);
+            }
+        }
+    }
+
+    private static Transform Child(Transform parent, string name, Vector3 position)
+    {
+        Transform child = SceneBuilder.Create(name, parent).transform;
+        child.localPosition = position;
+        return child;
+    }
+
+    private static UILabel Label(Transform parent, string name, string key)
+    {
+        UILabel label = SceneBuilder.Create(name, parent).AddComponent<UILabel>();
+        label.text = Localization.Localize(key);
+        return label;
+    }
+
+    private static GameObject Animated(Transform parent, string name)
+    {
+        GameObject go = SceneBuilder.Create(name, parent);
+        go.AddComponent<Animation>();
+        return go;
+    }
+
+    private static UITexture[] Textures(Transform parent, string name, int count)
+    {
+        Transform group = SceneBuilder.Create(name, parent).transform;
+        UITexture[] textures = new UITexture[count];
+        for (int i = 0; i < count; i++)
+        {
+            textures[i] = SceneBuilder.Create(name + i, group).AddComponent<UITexture>();
+        }
+        return textures;
+    }
+
+    // A reference the scene leaves empty: the object filled in for it goes.
+    private static void Drop(Component owner, string field)
+    {
+        Object.Destroy(SceneBuilder.Get<Component>(owner, field).gameObject);
+        SceneBuilder.Set(owner, field, null);
+    }
+
+    // Objects made before their owner are moved under it.
+    private static void Adopt(Component owner, params string[] fields)
+    {
+        foreach (string field in fields)
+        {
+            object value = SceneBuilder.Get<object>(owner, field);
+            // An array's elements share one group object.
+            TransformOf(value is Component[] ? ((Component[])value)[0].transform.parent : value).parent = owner.transform;
+        }
+    }
+
+    // Moves what one field holds under what another holds (a list under its scroll panel, a label in its group).
+    private static void Under(Component owner, string field, string parentField)
+    {
+        TransformOf(SceneBuilder.Get<object>(owner, field)).parent = TransformOf(SceneBuilder.Get<object>(owner, parentField));
+    }
+
+    private static Transform TransformOf(object value)
+    {
+        return value is GameObject ? ((GameObject)value).transform : ((Component)value).transform;
+    }
+
+    // A button shown later, inside its group.
+    private static void Group(Component owner, string groupField, string buttonField, string key)
+    {
+        Under(owner, buttonField, groupField);
+        Transform button = SceneBuilder.Get<UIImageButton>(owner, buttonField).transform;
+        button.gameObject.SetActive(false);
+        Label(button, "Text", key);
+    }
+
+    private static void Checkbox(SettingsUIController settings, string field, string function)
+    {
+        UICheckbox checkbox = SceneBuilder.Get<UICheckbox>(settings, field);
+        checkbox.eventReceiver = settings.gameObject;
+        checkbox.functionName = function;
+    }
+
+    private static GameHudUIController Hud(Transform ui)
+    {
+        GameObject digits = SceneBuilder.Create("Distance");
+        UILabel[] digitLabels = new UILabel[6];
+        for (int i = 0; i < digitLabels.Length; i++)
+        {
+            digitLabels[i] = SceneBuilder.Create("Digit" + i, digits.transform).AddComponent<UILabel>();
+        }
+        SplitDigitUILabel split = digits.AddComponent<SplitDigitUILabel>();
+        SceneBuilder.Set(split, "_digits", digitLabels);
+
+        CollectWordAlert wordAlert = Add<CollectWordAlert>(null, "CollectWordAlert", false, "_letters", Textures(null, "Letters", 8));
+        Adopt(wordAlert, "_letters");
+
+        GameHudUIController hud = Add<GameHudUIController>(ui, "Hud", false,
+            "_splitDigitLabel", split, "_collectWordAlert", wordAlert, "_infoTextDisplayTime", 2f,
+            "_highScoreLabelAnimation", Animated(null, "NewHighScoreLabel").GetComponent<Animation>(),
+            "_powerUpHudButtonOne", HudButton("PowerUpButtonOne"), "_powerUpHudButtonTwo", HudButton("PowerUpButtonTwo"),
+            "_powerUpHudButtonFixed", HudButton("PowerUpButtonFixed"));
+        Adopt(hud, "_splitDigitLabel", "_collectWordAlert", "_highScoreLabelAnimation", "_powerUpHudButtonOne", "_powerUpHudButtonTwo", "_powerUpHudButtonFixed");
+        SceneBuilder.Set(SceneBuilder.Get<MissionAlertBox>(hud, "_missionAlertBox"), "_missionSetCompleteTextId", Localization.Localize("missionSetComplete"));
+        // Templates the HUD copies: the timer box stays hidden, the life icon shows through its copies.
+        SceneBuilder.Get<PowerUpTimerBox>(hud, "_powerUpTimerBox").gameObject.SetActive(false);
+        SceneBuilder.Get<GameObjectToggle>(hud, "_screenFlash").gameObject.SetActive(false);
+        return hud;
+    }
+
+    private static PowerUpHudButton HudButton(string name)
+    {
+        GameObject go = SceneBuilder.Create(name);
+        go.AddComponent<UIImageButton>();
+        go.AddComponent<UIButtonSound>();
+        PowerUpHudButton button = go.AddComponent<PowerUpHudButton>();
+        SceneBuilder.FillReferences(button);
+        go.SetActive(false);
+        return button;
+    }
+
+    private static EggUIController Egg(Transform ui)
+    {
+        GameObject eggVisual = SceneBuilder.Create("EggVisual");
+        GameObject model = SceneBuilder.Create("Egg", eggVisual.transform);
+        Animator animator = model.AddComponent<Animator>();
+        model.AddComponent<MeshRenderer>();
+        EggUIController egg = Add<EggUIController>(ui, "Egg", false, "_eggVisual", eggVisual, "_eggAnimator", animator,
+            "_eggMaterial", new Material(), "_rareEggMaterial", new Material(), "_tapToOpenTextId", "eggTapToOpen", "_tapToContinueTextId", "eggTapToContinue");
+        Adopt(egg, "_eggVisual");
+        return egg;
+    }
+
+    private static ReviveUIController Revive(Transform ui, string name, PopupController popup, WaitMessagePopupController wait, List<StoreItemRevive> packs)
+    {
+        ReviveUIController revive = Add<ReviveUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait,
+            "_revivesOfferPacks", packs, "_storeNoEnoughRevivesTitleTextId", "storeNoEnoughRevivesTitle",
+            "_storeNoEnoughRevivesMessageTextId", "storeNoEnoughRevivesMessage", "_storePurchaseFailTitleTextId", "storePurchaseFailTitle",
+            "_storePurchaseFailMessageTextId", "storePurchaseFailMessage");
+        Label(revive.transform, "Title", "reviveTitle");
+        return revive;
+    }
+
+    private static OfferItemUIController Offer(Transform ui, string name, PopupController popup, WaitMessagePopupController wait, EggUIController egg)
+    {
+        return Add<OfferItemUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg,
+            "_storePurchaseFailTitleTextId", "storePurchaseFailTitle", "_storePurchaseFailMessageTextId", "storePurchaseFailMessage");
+    }
+}
