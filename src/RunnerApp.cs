@@ -94,7 +94,7 @@ public class RunnerApp : AppBase<RunnerApp>
         PlayerPrefs.SetInt(SessionCountSaveKey, _sessionCount);
         PlayerPrefs.Save();
 
-        // Stored server values until the config is fetched again.
+        // The stored server value until the config is fetched again; RunnerController sets the pets flag.
         PetsServerEnabled = true;
         FreeCoinsServerEnabled = PlayerPrefs.GetInt(RunnerController.FreeCoinsSaveKey, 0) == 1;
         MysteryBoxChance = 0.15f;

@@ -340,6 +340,7 @@ public static class GameScene
         GameObject eggVisual = SceneBuilder.Create("EggVisual");
         GameObject model = SceneBuilder.Create("Egg", eggVisual.transform);
         Animator animator = model.AddComponent<Animator>();
+        animator.AddTransition("Open", "Base Layer.WaitOpened");
         model.AddComponent<MeshRenderer>();
         EggUIController egg = Add<EggUIController>(ui, "Egg", false, "_eggVisual", eggVisual, "_eggAnimator", animator,
             "_eggMaterial", new Material(), "_rareEggMaterial", new Material(), "_tapToOpenTextId", "eggTapToOpen", "_tapToContinueTextId", "eggTapToContinue");

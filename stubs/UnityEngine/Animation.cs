@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animation, AnimationState, AnimationClip, AnimationCurve and Animator (state only).
+// Stand-in for the Unity engine: Animation, AnimationState, AnimationClip, AnimationCurve and Animator (animations advance in game time; the animator keeps its parameters and the state its transitions reach).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,14 +11,22 @@ namespace UnityEngine
         public float length { get { return _length; } set { _length = value; } }
     }
 
+    // A playing state advances its time by speed in game time, held at its length at the end.
     public class AnimationState
     {
+        private float _time, _stamp, _speed = 1f;
+        internal bool playing;
         public string name { get; internal set; }
         public bool enabled { get; set; }
-        public float speed { get; set; } = 1f;
-        public float normalizedSpeed { get; set; } = 1f;
-        public float time { get; set; }
         public float length { get; set; } = 1f;
+        public float speed { get { return _speed; } set { Rebase(); _speed = value; } }
+        public float normalizedSpeed { get { return _speed / length; } set { speed = value * length; } }
+        public float time
+        {
+            get { return playing && enabled ? Mathf.Min(_time + (Time.time - _stamp) * _speed, length) : _time; }
+            set { _time = value; _stamp = Time.time; }
+        }
+        internal void Rebase() { time = time; }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -35,17 +43,24 @@ namespace UnityEngine
                 return s;
             }
         }
-        public bool Play() { return true; }
+        // Plays the enabled states, or the first one.
+        public bool Play()
+        {
+            if (_states.Count > 0 && !_states.Exists(x => x.enabled)) _states[0].enabled = true;
+            foreach (AnimationState s in _states) if (s.enabled) { s.Rebase(); s.playing = true; }
+            return true;
+        }
         public bool Play(string animation)
         {
-            foreach (AnimationState s in _states) s.enabled = false;
+            foreach (AnimationState s in _states) { s.enabled = false; s.playing = false; }
             AnimationState st = this[animation];
             st.enabled = true;
             st.time = 0f;
+            st.playing = true;
             return true;
         }
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void Stop() { foreach (AnimationState s in _states) { s.enabled = false; s.time = 0f; } }
+        public void Stop() { foreach (AnimationState s in _states) { s.playing = false; s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (AnimationState s in _states) s.time = 0f; }
         public IEnumerator GetEnumerator() { return _states.ToArray().GetEnumerator(); }
     }
@@ -89,6 +104,8 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
         private readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
+        private readonly Dictionary<int, int> _transitions = new Dictionary<int, int>();
+        private int _state;
 
         // FNV-1a: the same name always gives the same number.
         public static int StringToHash(string name)
@@ -97,13 +114,19 @@ namespace UnityEngine
             foreach (char c in name) { h ^= c; h *= 16777619; }
             return (int)h;
         }
-        public void SetBool(int id, bool value) { _parameters[id] = value; }
+        // What the controller asset would hold: setting the bool parameter moves to the state.
+        public void AddTransition(string boolParameter, string stateName) { _transitions[StringToHash(boolParameter)] = StringToHash(stateName); }
+        public void SetBool(int id, bool value)
+        {
+            _parameters[id] = value;
+            if (value && _transitions.TryGetValue(id, out int state)) _state = state;
+        }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public bool GetBool(int id) { return _parameters.TryGetValue(id, out object v) && v is bool b && b; }
         public void SetFloat(int id, float value) { _parameters[id] = value; }
         public void SetInteger(int id, int value) { _parameters[id] = value; }
         public void SetLayerWeight(int layerIndex, float weight) { _layerWeights[layerIndex] = weight; }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { nameHash = layerIndex == 0 ? _state : 0 }; }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return GetCurrentAnimatorStateInfo(layerIndex); }
     }
 }
