@@ -28,7 +28,7 @@ public static class HostCommands
                 Engine.Key(key); Engine.Step(); Engine.Step();
                 return "";
             case "click":
-                return Click(arg);
+                return Click(arg, string.Join(" ", words, 2, Math.Max(0, words.Length - 2)));
             case "wait":
                 float seconds;
                 if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "unknown command";
@@ -67,7 +67,8 @@ public static class HostCommands
     }
 
     // What NGUI's UIButtonMessage does: the message goes to the object holding the component.
-    private static string Click(string target)
+    // With a text, the holder is the first one whose path or active labels contain it (a row of a list).
+    private static string Click(string target, string text)
     {
         int dot = target.LastIndexOf('.');
         if (dot <= 0) return "unknown command";
@@ -75,6 +76,7 @@ public static class HostCommands
         foreach (GameObject go in Engine.AllObjects)
         {
             if (!go.activeInHierarchy || Find(go, t => t.Name == component) == null) continue;
+            if (text.Length > 0 && !Path(go).Contains(text) && !Labels(go).Contains(text)) continue;
             go.SendMessage(method);
             Engine.Step(); Engine.Step();
             return "";
@@ -96,6 +98,14 @@ public static class HostCommands
         foreach (GameObject go in Engine.AllObjects)
             if (go.activeInHierarchy && panelType != null && Find(go, panelType.IsAssignableFrom) != null) lines.Add("[panel] " + Path(go));
         return string.Join("\n", lines);
+    }
+
+    private static string Labels(GameObject go)
+    {
+        var sb = new StringBuilder();
+        foreach (Behaviour c in go.GetComponentsInChildren<Behaviour>())
+            if (c.GetType().Name == "UILabel" && c.enabled) sb.Append(Text(c)).Append('\n');
+        return sb.ToString();
     }
 
     private static object Text(object label)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Builds the Main scene: RunnerApp on the root and the managers that live beside it, kept across scene loads.
-// Catalogues (pets, characters, missions, store, events, music) are left empty here.
+// Their content comes from MainContent.
 public static class MainScene
 {
     public static void Build()
@@ -33,6 +33,7 @@ public static class MainScene
         defaultProfileImage.name = "DefaultProfileImage";
         SceneBuilder.Set(Add<RunnerSocialManager>(root), "_defaultProfileImage", defaultProfileImage);
 
+        MainContent.Fill(root);
         root.SetActive(true);
     }
 

@@ -1,5 +1,5 @@
 // Stands in for the in-app billing plugin. There is no store here, so nothing is paid: product data lists the ids asked
-// for, each purchase stays pending until the next frame and is then cancelled, and restore finds nothing. Answers
+// for, each purchase stays pending for a second (the store's dialog) and then fails, and restore finds nothing. Other answers
 // come in the next frame, as the store's do. Only a test's own CompletePurchaseForTest makes a purchase succeed.
 using System;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ public static class IAP
         _queue.Clear();
     }
 
-    // Payments are allowed, so the game goes through the purchase flow; the purchase is then cancelled.
+    // Payments are allowed, so the game goes through the purchase flow; the purchase then fails.
     public static bool canMakePayments()
     {
         return true;
@@ -98,17 +98,17 @@ public static class IAP
         {
             if (_pending.Remove(purchase))
             {
-                Debug.Log("IAP: purchase of " + productId + " cancelled (no store here)");
+                Debug.Log("IAP: purchase of " + productId + " failed (no store here)");
                 if (Alive(handler))
                 {
-                    handler(false, true, productId, quantity);
+                    handler(false, false, productId, quantity);
                 }
             }
-        });
+        }, 1f);
         _pending.Add(purchase);
     }
 
-    private static void Later(Action action)
+    private static void Later(Action action, float delay = 0f)
     {
         if (_dispatcher == null)
         {
@@ -119,7 +119,7 @@ public static class IAP
             UnityEngine.Object.DontDestroyOnLoad(go);
             _dispatcher = go.AddComponent<Dispatcher>();
         }
-        _queue.Add(new KeyValuePair<float, Action>(Time.time, action));
+        _queue.Add(new KeyValuePair<float, Action>(Time.time + delay, action));
     }
 
     private static void Raise<T>(T handlers, Action<T> call) where T : Delegate

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Builds the BonusRound scene: the wheel with its ten regions, five of them prizes whose light shows
+// the discount won. Escape (the back key) goes home.
+public static class BonusRoundScene
+{
+    public static void Build()
+    {
+        GameContent.Load();
+        Transform ui = SceneBuilder.Create("UI").transform;
+        GameObject wheel = SceneBuilder.Create("Wheel", ui);
+        List<WheelSpinController.WheelRegion> regions = new List<WheelSpinController.WheelRegion>();
+        // Odd regions, so the last region (9) is valid too and every stop lands on a prize.
+        for (int region = 1; region < WheelSpinController.AngDivisions; region += 2)
+        {
+            WheelSpinController.WheelRegion prize = new WheelSpinController.WheelRegion();
+            prize.Region = region;
+            prize.Discount = (region + 1) * 5;
+            prize.Light = SceneBuilder.Create("Light" + region, wheel.transform);
+            StoreScene.Label(prize.Light.transform, "Text", "wheelPrize").text = string.Format(Localization.Localize("wheelPrize"), prize.Discount);
+            prize.Light.SetActive(false);
+            regions.Add(prize);
+        }
+        WheelSpinController spin = StoreScene.Add<WheelSpinController>(ui, "BonusRound", true, "_wheel", wheel.transform, "_validRegions", regions);
+        wheel.transform.parent = spin.transform;
+        StoreScene.Label(spin.transform, "Title", "bonusRoundTitle");
+        StoreScene.Button(spin, "_spinButton", "bonusRoundSpin");
+        StoreScene.Button(spin, "_stopButton", "bonusRoundStop");
+        UIKeyButtonMessage back = spin.gameObject.AddComponent<UIKeyButtonMessage>();
+        back.target = RunnerApp.Instance.gameObject;
+        back.functionName = "Home";
+        StoreScene.Finish(ui);
+    }
+}

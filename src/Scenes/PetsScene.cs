@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Builds the Pets scene: the pet list (hatch slots, pets, empty slots, add-slot button) and the
+// evolve list with their row prefabs, the pet info, evolve and egg screens, and the pet tips.
+public static class PetsScene
+{
+    private static GameObject _petItem;
+    private static GameObject _hatchItem;
+    private static GameObject _emptyItem;
+    private static GameObject _addItem;
+
+    public static void Build()
+    {
+        GameContent.Load();
+        if (_petItem == null)
+        {
+            PetListItem pet = StoreScene.Row<PetListItem>("PetListItem", 1f, 1f);
+            StoreScene.Under(pet, "_itemCount", "_itemCountGroup");
+            _petItem = pet.gameObject;
+            HatchSlotListItem hatch = StoreScene.Row<HatchSlotListItem>("HatchSlotListItem", 1f, 1f);
+            SceneBuilder.Set(hatch, "_eggMaterial", new Material());
+            SceneBuilder.Set(hatch, "_rareEggMaterial", new Material());
+            SceneBuilder.Create("Egg", SceneBuilder.Get<GameObject>(hatch, "_eggVisual").transform).AddComponent<MeshRenderer>();
+            StoreScene.Button(hatch, "_finishButtom", "petSlotFinishNow");
+            StoreScene.Under(hatch, "_hatchButtonLabel", "_openButton");
+            SceneBuilder.Get<UILabel>(hatch, "_hatchButtonLabel").text = Localization.Localize("petSlotOpen");
+            _hatchItem = hatch.gameObject;
+            _emptyItem = StoreScene.Row<EmptySlotListItem>("EmptySlotListItem", 1f, 1f).gameObject;
+            StoreScene.Label(_emptyItem.transform, "Text", "petSlotEmpty");
+            _addItem = StoreScene.Row<AddSlotListItem>("AddSlotListItem", 1f, 1f).gameObject;
+            StoreScene.Label(_addItem.transform, "Text", "petSlotAdd");
+        }
+
+        Transform ui = SceneBuilder.Create("UI").transform;
+        PopupController popup = StoreScene.Popup(ui);
+        WaitMessagePopupController wait = StoreScene.Wait(ui);
+        EggUIController egg = StoreScene.Egg(ui);
+        PetInfoUIController info = Info(ui, "PetInfo");
+        PetInfoUIController evolved = Info(ui, "PetEvolved");
+        StoreScene.Label(evolved.transform, "Title", "petEvolveSuccess");
+        PetEvolveUIController evolve = StoreScene.Add<PetEvolveUIController>(ui, "PetEvolve", false);
+        StoreScene.Label(evolve.transform, "Evolve", "petEvolveConfirm");
+
+        PetUIController pets = StoreScene.Add<PetUIController>(ui, "Pets", true,
+            "_listItem", _petItem, "_addSlotListItem", _addItem, "_emptySlotListItem", _emptyItem, "_hatchEggListItem", _hatchItem,
+            "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg, "_petInfoUIController", info,
+            "_petEvolveSuccessUIController", evolved, "_petEvolveUIController", evolve,
+            "_currencyOfferPacks", new List<StoreItemSoftCurrency>(MainContent.CoinPacks), "_topBarItem", MainContent.CoinPacks[0],
+            "_petEgg", MainContent.Egg, "_rarePetEgg", MainContent.RareEgg, "_petSlotStoreItem", MainContent.PetSlot, "_petEvolveStoreItem", MainContent.Evolve,
+            "storeNoEnoughCoinsMessageTextId", "storeNoEnoughCoinsMessage", "storeNoEnoughCoinsTitleTextId", "storeNoEnoughCoinsTitle",
+            "storePurchaseFailTitleTextId", "storePurchaseFailTitle", "storePurchaseFailMessageTextId", "storePurchaseFailMessage",
+            "storePurchaseSucessTitleTextId", "storePurchaseSucessTitle", "storePurchaseSucessMessageTextId", "storePurchaseSucessMessage",
+            "storeItemDescriptionTitleTextId", "storeItemDescriptionTitle");
+        StoreScene.Label(pets.transform, "Title", "petsTitle");
+        StoreScene.Label(SceneBuilder.Get<UILabel>(pets, "_eggPriceLabel").transform, "Text", "petBuyEgg");
+        StoreScene.Under(pets, "_dragPanel", "_allPetsGroup");
+        StoreScene.Under(pets, "_listAnchor", "_dragPanel");
+        foreach (string field in new[] { "_dragPanelEvolve", "_evolveItemAnchor", "_evolvePetName", "_evolveColorBG" })
+        {
+            StoreScene.Under(pets, field, "_evolvePetGroup");
+        }
+        StoreScene.Under(pets, "_listAnchorEvolve", "_dragPanelEvolve");
+        GameObject evolveGroup = SceneBuilder.Get<GameObject>(pets, "_evolvePetGroup");
+        StoreScene.Label(evolveGroup.transform, "Title", "petEvolveSelect");
+        evolveGroup.SetActive(false);
+        SceneBuilder.Get<GameObjectToggle>(pets, "_screenFlash").gameObject.SetActive(false);
+        StoreScene.Button(pets, "_cancelEvolveGroup", "petEvolveCancel");
+        StoreScene.Button(pets, "_backGroup", "storeBack");
+        foreach (string tip in new[] { "FinishEggTip", "OpenEggTip", "AboutPetsTip", "AboutEvolveTip" })
+        {
+            StoreScene.Tip(pets.transform, tip);
+        }
+        StoreScene.Finish(ui);
+    }
+
+    // The pet detail screen: the action buttons sit in their group, the egg offer in its own.
+    private static PetInfoUIController Info(Transform ui, string name)
+    {
+        PetInfoUIController info = StoreScene.Add<PetInfoUIController>(ui, name, false);
+        foreach (string button in new[] { "_buttonEquip", "_buttonEquipped", "_buttonSell", "_buttonEvolve", "_sellPetPrizeLabel" })
+        {
+            StoreScene.Under(info, button, "_buttonsGroup");
+        }
+        StoreScene.Under(info, "_eggPriceLabel", "_buyEggGroup");
+        StoreScene.Button(info, "_buttonEquip", "petEquip");
+        StoreScene.Button(info, "_buttonEquipped", "petEquipped");
+        StoreScene.Button(info, "_buttonSell", "petSell");
+        StoreScene.Button(info, "_buttonEvolve", "petEvolve");
+        StoreScene.Button(info, "_buyEggGroup", "petBuyEgg");
+        return info;
+    }
+}
