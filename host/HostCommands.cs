@@ -36,6 +36,10 @@ public static class HostCommands
                 return "";
             case "screen":
                 return Screen();
+            case "background":
+            case "foreground":
+                Engine.ApplicationPause(words[0] == "background"); Engine.Step();
+                return "";
             case "quit":
                 return "";
             default:

@@ -378,6 +378,7 @@ public class RunnerController : Singleton<RunnerController>
                 CheckDailyBonus(DateToString(DateTime.Now));
 
                 StartCoroutine(TapToStart());
+                ShowHomeOffer();
                 // The home interstitial is attempted 1.6 s after the home screen appears, slightly
                 // after the tap-to-start delay of 1.5 s.
                 StartCoroutine(ShowInterstitial(InterstitialHome, 1.6f));

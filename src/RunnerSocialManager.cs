@@ -179,6 +179,8 @@ public class RunnerSocialManager : Singleton<RunnerSocialManager>
         {
             friend.Score = Find(scores, friend);
         }
+        // Best first, as the leaderboard lays the friends out.
+        PlayerProfile.Friends.Sort((a, b) => b.Score.value.CompareTo(a.Score.value));
         return true;
     }
 

@@ -103,7 +103,7 @@ public static class GameContent
         Sequences = new[]
         {
             Sequence(Block("Road", 1f, 1, 2, coins), Block("Obstacles", 1f, 1, 2, barrels, jump, slide), Block("PowerUps", 0.5f, 1, 1, pickUps.ToArray()),
-                Block("Extras", 0.5f, 1, 1, letter, box))
+                Block("Extras", 1f, 1, 1, letter, box))
         };
 
         GameObject projectile = SceneBuilder.Prefab("Shuriken");

@@ -117,8 +117,9 @@ public static class GameScene
         Label(highScore.transform, "Title", "newHighScore");
 
         SettingsUIController settings = Add<SettingsUIController>(ui, "Settings", false);
-        Checkbox(settings, "_musicCheckBox", "OnActivateMusic");
-        Checkbox(settings, "_sfxCheckBox", "OnActivateSFX");
+        Label(settings.transform, "Title", "settings");
+        Checkbox(settings, "_musicCheckBox", "OnActivateMusic", "music");
+        Checkbox(settings, "_sfxCheckBox", "OnActivateSFX", "sound");
 
         GameObject tryAgainMessage = SceneBuilder.Create("TryAgain", ui);
         Label(tryAgainMessage.transform, "Text", "tutorialTryAgain");
@@ -290,18 +291,20 @@ public static class GameScene
         Label(button, "Text", key);
     }
 
-    private static void Checkbox(SettingsUIController settings, string field, string function)
+    private static void Checkbox(SettingsUIController settings, string field, string function, string key)
     {
         UICheckbox checkbox = SceneBuilder.Get<UICheckbox>(settings, field);
         checkbox.eventReceiver = settings.gameObject;
         checkbox.functionName = function;
+        Label(checkbox.transform, "Text", key);
     }
 
     private static GameHudUIController Hud(Transform ui)
     {
         GameObject digits = SceneBuilder.Create("Distance");
+        // Slot 0 is the last digit; made from the first digit on, so the screen reads them in order.
         UILabel[] digitLabels = new UILabel[6];
-        for (int i = 0; i < digitLabels.Length; i++)
+        for (int i = digitLabels.Length - 1; i >= 0; i--)
         {
             digitLabels[i] = SceneBuilder.Create("Digit" + i, digits.transform).AddComponent<UILabel>();
         }
@@ -317,6 +320,7 @@ public static class GameScene
             "_powerUpHudButtonOne", HudButton("PowerUpButtonOne"), "_powerUpHudButtonTwo", HudButton("PowerUpButtonTwo"),
             "_powerUpHudButtonFixed", HudButton("PowerUpButtonFixed"));
         Adopt(hud, "_splitDigitLabel", "_collectWordAlert", "_highScoreLabelAnimation", "_powerUpHudButtonOne", "_powerUpHudButtonTwo", "_powerUpHudButtonFixed");
+        Drop(hud, "_distanceLabel");
         SceneBuilder.Set(SceneBuilder.Get<MissionAlertBox>(hud, "_missionAlertBox"), "_missionSetCompleteTextId", Localization.Localize("missionSetComplete"));
         // Templates the HUD copies: the timer box stays hidden, the life icon shows through its copies.
         SceneBuilder.Get<PowerUpTimerBox>(hud, "_powerUpTimerBox").gameObject.SetActive(false);

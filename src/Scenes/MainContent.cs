@@ -52,6 +52,7 @@ public static class MainContent
         SceneBuilder.Set(app, "_missionSets", missionSets);
 
         SceneBuilder.Set(Find<StoreManager>(main).StoreData, "_categories", Catalogue());
+        SceneBuilder.Set(Find<DefaultNotifications>(main), "_messageTextIds", new[] { "notificationComeBack" });
 
         DailyEventsManager events = Find<DailyEventsManager>(main);
         SceneBuilder.Set(events, "_coinsPackMultiplier", 1.4f);

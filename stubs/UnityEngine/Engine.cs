@@ -107,6 +107,12 @@ namespace UnityEngine
             for (int i = (int)Math.Round(seconds * 30f); i > 0; i--) Step();
         }
 
+        // The app goes to the background (true) or comes back (false): OnApplicationPause to every live script.
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Behaviours.ToArray()) if (mb.m_Live && !mb.m_Destroyed) Call(mb, "OnApplicationPause", paused);
+        }
+
         public static void Touch(TouchPhase phase, Vector2 position) { Input.AddTouch(phase, position); }
         public static void Key(KeyCode key) { Input.AddKey(key); }
 

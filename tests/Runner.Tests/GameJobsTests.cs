@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Jobs 1, 5-8, 13, 17, 19 and 20 through the Game scene, driven with the host's commands.
+[Collection("Engine")]
+public class GameJobsTests : IDisposable
+{
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "runner-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> _log = new List<string>();
+
+    public GameJobsTests()
+    {
+        Directory.CreateDirectory(_dir);
+        Engine.Logged += _log.Add;
+    }
+
+    public void Dispose()
+    {
+        Engine.Logged -= _log.Add;
+        Engine.Reset();
+        Directory.Delete(_dir, true);
+    }
+
+    private static PlayerProfile Profile
+    {
+        get { return RunnerApp.Instance.PlayerProfile; }
+    }
+
+    private static MovementController Hero
+    {
+        get { return RunnerController.Instance.MovementController; }
+    }
+
+    // Starts the program on the test's data folder, past the tutorial, and waits on the home screen.
+    private void StartApp(float wait = 2f)
+    {
+        Engine.Reset(_dir);
+        Engine.LoadScene("Main");
+        Profile.TutorialDone = true;
+        Engine.Run(wait);
+    }
+
+    private static void Do(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Assert.Equal("", HostCommands.Execute(command));
+        }
+    }
+
+    private static void Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 3000 && !condition(); i++)
+        {
+            Engine.Step();
+        }
+        Assert.True(condition());
+    }
+
+    // Runs without input until the hero crashes, declines the revive and taps on to the end screen.
+    private static void PlayToEnd()
+    {
+        Until(() => Active("Revive") || Active("ReviveTimed"));
+        Do("click ReviveUIController.OnReviveContinueButton", "wait 0.5");
+        if (Active("NewHighScore"))
+        {
+            Do("click HighScoreUIController.ScreenTap");
+        }
+        Until(() => Active("End"));
+        Do("wait 1");
+    }
+
+    // The active object at the path under the UI root.
+    private static GameObject Find(string path)
+    {
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            string name = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+            {
+                name = t.name + "/" + name;
+            }
+            if (go.activeInHierarchy && name == "UI/" + path)
+            {
+                return go;
+            }
+        }
+        return null;
+    }
+
+    private static bool Active(string path)
+    {
+        return Find(path) != null;
+    }
+
+    private static string Text(string path)
+    {
+        GameObject go = Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void Job1HomeShowsTheHighScoreAndTapsStartOnlyAfterOneAndAHalfSeconds()
+    {
+        StartApp();
+        Profile.Score = 321;
+        RunnerApp.Instance.SaveGame();
+
+        StartApp(1f);
+        Do("tap", "wait 1");
+        Assert.False(Active("Hud"));
+        Assert.True(Active("Start"));
+        Assert.Equal("321", Text("Start/HighScore/Score"));
+        Do("tap", "wait 1.2");
+        Assert.True(Active("Hud"));
+        Assert.False(Active("Start"));
+    }
+
+    [Fact]
+    public void Job5CrashOpensReviveThenTheNewHighScoreAndEndScreensAndSavesTheBestScore()
+    {
+        StartApp();
+        Profile.Score = 30;
+        Profile.ExtralLifes = 1;
+        int coins = Profile.SoftCurrency;
+        Do("tap");
+        Until(() => Active("Revive") || Active("ReviveTimed"));
+        Do("click ReviveUIController.OnReviveButton", "wait 1");
+        Assert.Equal(0, Profile.ExtralLifes);
+        Assert.Equal(Hero.MaxLifes, Hero.Lifes);
+        Assert.True(Active("Hud"));
+
+        Until(() => Active("Revive") || Active("ReviveTimed"));
+        Do("click ReviveUIController.OnReviveContinueButton", "wait 0.5");
+        Assert.Equal("New high score!", Text("NewHighScore/Title"));
+        Do("click HighScoreUIController.ScreenTap", "wait 1");
+        int score = int.Parse(Text("End/distanceLabel"));
+        Assert.True(score > 30);
+        Assert.Equal((Profile.SoftCurrency - coins).ToString(), Text("End/coinsLabel"));
+        Assert.Equal(Profile.SoftCurrency.ToString(), Text("End/softCurrencyLabel"));
+        Assert.NotNull(Find("End/Missions/listAnchor/MissionListItem(Clone)/descriptionLabel"));
+
+        StartApp();
+        Assert.Equal(score, Profile.Score);
+    }
+
+    [Fact]
+    public void Job6HudButtonsOfferOwnedPowerUpsAndSpendTheStock()
+    {
+        StartApp();
+        Profile.SetPowerUpQuantity(GameContent.HeadStart, 2);
+        Profile.SetPowerUpQuantity(GameContent.Invencible, 1);
+        bool flying = false;
+        Hero.EventFlyStart += () => flying = true;
+        Do("tap", "wait 1.2");
+        Assert.Equal("x2", Text("Hud/PowerUpButtonOne/countLabel"));
+        Assert.False(Active("Hud/PowerUpButtonTwo"));
+        Assert.True(Active("Hud/PowerUpButtonFixed"));
+
+        Do("click RunnerController.PowerUpButtonOnePressed");
+        Assert.True(flying);
+        Assert.Equal("Head start!", Text("Hud/infoTextLabel"));
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+        Assert.False(Active("Hud/PowerUpButtonOne"));
+        Do("click RunnerController.PowerUpButtonFixedPressed");
+        Assert.True(Hero.Invencible);
+        Assert.Equal(0, Profile.GetPowerUpQuantity(GameContent.Invencible));
+    }
+
+    [Fact]
+    public void Job7PauseStopsTheRunResumeCountsDownAndHomeAndRestartReload()
+    {
+        StartApp();
+        Do("tap", "wait 2", "click RunnerController.PauseGame", "wait 0.5");
+        Assert.Equal("Paused", Text("Pause/Title"));
+        float z = Hero.transform.position.z;
+        Do("wait 2");
+        Assert.Equal(z, Hero.transform.position.z);
+
+        Do("click RunnerController.TogglePause", "wait 0.5");
+        Assert.Equal("3", Text("Hud/countdownLabel"));
+        Do("wait 2");
+        Assert.Equal("1", Text("Hud/countdownLabel"));
+        Assert.Equal(z, Hero.transform.position.z);
+        Do("wait 1");
+        Assert.True(Hero.transform.position.z > z);
+
+        RunnerController game = RunnerController.Instance;
+        Do("click RunnerController.Restart", "wait 1.2");
+        Assert.NotSame(game, RunnerController.Instance);
+        Assert.True(Active("Hud"));
+        Assert.True(Hero.transform.position.z > 0f);
+
+        Do("click RunnerController.PauseGame", "click RunnerController.Home", "wait 2");
+        Assert.True(Active("Start"));
+        Assert.Equal(0f, Hero.transform.position.z);
+    }
+
+    [Fact]
+    public void Job8MusicAndSoundTogglesPersist()
+    {
+        StartApp();
+        Do("click RunnerController.ShowSettings", "click UICheckbox.OnClick Music");
+        Assert.False(SoundManager.Instance.EnableBGM);
+        Do("click RunnerController.HideSettings");
+
+        StartApp();
+        Assert.False(SoundManager.Instance.EnableBGM);
+        Assert.True(SoundManager.Instance.EnableSFX);
+        Do("click RunnerController.ShowSettings");
+        Assert.False(Find("Settings/musicCheckBox").GetComponent<UICheckbox>().isChecked);
+        Do("click UICheckbox.OnClick Sound");
+        Assert.False(SoundManager.Instance.EnableSFX);
+        Assert.Equal(0, PlayerPrefs.GetInt("SfxEnabledSaveKey", 1));
+    }
+
+    [Fact]
+    public void Job13MysteryBoxesCollectedInTheRunOpenAfterItAndGiveTheirPrizes()
+    {
+        StartApp();
+        Do("tap");
+        // Kept invincible, as by the power-up, until a box of the level is collected.
+        Until(() =>
+        {
+            Hero.Invencible = Hero.CollectedMisteryBoxes == 0;
+            return !Hero.Invencible;
+        });
+        Until(() => Active("Revive") || Active("ReviveTimed"));
+        Do("click ReviveUIController.OnReviveContinueButton");
+        Until(() => Active("MisteryBox"));
+        Assert.Equal("Tap to open", Text("MisteryBox/tapToOpenLabel"));
+        string saved = File.ReadAllText(Path.Combine(_dir, "profile.json"));
+
+        Do("click MisteryBoxUIController.MisteryBoxTap", "wait 2");
+        Assert.Equal("Tap to continue", Text("MisteryBox/tapToOpenLabel"));
+        Assert.Contains(Text("MisteryBox/itemNameLabel"), new[] { "250 coins", "1000 coins", "Head start", "1 revive", "Score multiplier" });
+        Assert.NotEqual(saved, File.ReadAllText(Path.Combine(_dir, "profile.json")));
+        Do("click MisteryBoxUIController.MisteryBoxTap", "wait 1");
+        Assert.False(Active("MisteryBox"));
+        Assert.True(Active("End"));
+    }
+
+    [Fact]
+    public void Job17ServerConfigIsFetchedAtStartAndOnResumeAndKeptWhenTheFetchFails()
+    {
+        string folder = Path.Combine(_dir, "files", "ninjakidrun");
+        Directory.CreateDirectory(folder);
+        string old = Environment.GetEnvironmentVariable("RUNNER_FILES_URL");
+        try
+        {
+            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", new Uri(Path.Combine(_dir, "files")).AbsoluteUri);
+            File.WriteAllText(Path.Combine(folder, "config_android.json"), "{\"rateItMessageMaxBuild\":\"999\",\"socialLoginPrize\":500,\"adsPerSession\":3}");
+            StartApp();
+            Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
+            Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
+
+            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", null);
+            StartApp();
+            Assert.Contains(_log, line => line.StartsWith("Warning: Could not load https://files.example/ninjakidrun/config_android.json"));
+            Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
+            Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
+
+            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", new Uri(Path.Combine(_dir, "files")).AbsoluteUri);
+            File.WriteAllText(Path.Combine(folder, "config_android.json"), "{\"rateItMessageMaxBuild\":\"999\",\"socialLoginPrize\":700}");
+            Engine.ApplicationPause(true);
+            Engine.ApplicationPause(false);
+            Engine.Step();
+            Assert.Equal(700, PlayerPrefs.GetInt("SocialLoginPrizeSaveKey"));
+            Assert.Equal(1, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", old);
+        }
+    }
+
+    [Fact]
+    public void Job19HomeOfferSpecialPackExitPopupReviewAndOffersEveryFewRuns()
+    {
+        // The special pack window as the config and the first app pause leave it: open since an hour ago.
+        Engine.Reset(_dir);
+        DateTime opened = DateTime.Now.AddHours(-1);
+        PlayerPrefs.SetInt("SpecialPackEnabledSaveKey", 1);
+        PlayerPrefs.SetInt("SpecialPackStartAfterSaveKey", 0);
+        PlayerPrefs.SetString("SpecialPackInitialTimeSaveKey", opened.ToShortDateString() + " " + opened.ToLongTimeString());
+        StartApp();
+        Assert.Equal("Double all the coins you collect!", Text("Offer/description"));
+        Assert.Equal("1 day", Text("Start/specialPackGroup/specialPackTimeLabel"));
+        Do("click OfferItemUIController.Close", "click RunnerController.ShowSpecialPackOffer");
+        Assert.Equal("Special pack: coins, revives and a head start!", Text("SpecialOffer/description"));
+        Do("click OfferItemUIController.Close", "key Escape");
+        Assert.Equal("Exit", Text("Popup/titleLabel"));
+        Do("click PopupController.OnLeftButtonClick", "tap");
+
+        // Run 3 asks for a review, run 4 (the offer put off by it) brings an offer.
+        for (int run = 1; run <= 4; run++)
+        {
+            PlayToEnd();
+            // Only a home start computes the window; a restarted run skips it.
+            Assert.Equal(run == 1, Active("End/specialPackGroup"));
+            Assert.Equal(run == 3 ? "Rate the game" : null, Text("Popup/titleLabel"));
+            Assert.Equal(run == 4 ? "5 revives for 2000 coins!" : null, Text("Offer/description"));
+            Do(run == 3 ? "click PopupController.OnLeftButtonClick" : "wait 0", "click RunnerController.Restart");
+        }
+        StartApp();
+        Assert.False(Active("Offer"));
+    }
+
+    [Fact]
+    public void Job20AdsFollowTheRulesAnalyticsAreLoggedAndNotificationsFollowTheAppPause()
+    {
+        AdLog.Requests.Clear();
+        StartApp();
+        Do("tap");
+        PlayToEnd();
+        // No interstitial in the first session; the banner on the end screen.
+        Assert.DoesNotContain("Interstitial.HasCachedInterstitial home", AdLog.Requests);
+        Assert.Contains(AdLog.Requests, r => r.StartsWith("AdMobPlugin.CreateBannerView"));
+        Assert.Contains("Analytics: RunStart tryAgain=False", _log);
+        Assert.Contains(_log, line => line.StartsWith("Analytics: GameResults lifes=0"));
+
+        Engine.ApplicationPause(true);
+        Assert.Equal(7, GameNotificationServices.Scheduled.Count);
+        Engine.ApplicationPause(false);
+        Assert.Empty(GameNotificationServices.Scheduled);
+
+        StartApp();
+        Assert.Contains("Interstitial.HasCachedInterstitial home", AdLog.Requests);
+
+        // After a purchase neither interstitials nor banners are asked for.
+        RunnerApp.Instance.IAPItemPurchased();
+        AdLog.Requests.Clear();
+        StartApp();
+        Do("tap");
+        PlayToEnd();
+        Assert.DoesNotContain(AdLog.Requests, r => r.StartsWith("Interstitial.HasCached") || r.StartsWith("AdMobPlugin.CreateBannerView"));
+    }
+}

@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// Jobs 9-12, 14-16, 18 and 22 through the menu scenes, driven as the host drives them.
+[Collection("Engine")]
+public class MenuJobsTests : IDisposable
+{
+    private readonly string _dir;
+    private readonly string _filesUrl;
+
+    public MenuJobsTests()
+    {
+        _dir = Path.Combine(Path.GetTempPath(), "runner-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(_dir);
+        _filesUrl = Environment.GetEnvironmentVariable("RUNNER_FILES_URL");
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("RUNNER_FILES_URL", _filesUrl);
+        Engine.Reset();
+        Directory.Delete(_dir, true);
+    }
+
+    // Job 9: restore, a coin purchase, the coin pack offered when coins are short, and the billed pack failing.
+    [Fact]
+    public void StoreSellsForCoinsOffersAPackAndBilledItemsFail()
+    {
+        Start();
+        Do("click RunnerController.RestorePastPurchases", "wait 0.5");
+        Assert.Contains("Your purchases were restored.", Screen());
+        Profile.SoftCurrency = 250;
+
+        Do("click PopupController.OnMiddleButtonClick", "click RunnerController.ShowStore", "wait 0.5",
+            "click StoreListItem.ItemClick Head start", "wait 0.2");
+        Assert.Equal(50, Profile.SoftCurrency);
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+
+        Do("click StoreListItem.ItemClick Score multiplier", "wait 0.2");
+        Assert.Contains("You need 150 more coins. Buy a pack of 5000 coins?", Screen());
+        Do("click PopupController.OnRightButtonClick", "wait 0.5");
+        Assert.DoesNotContain("Purchase failed", Screen());
+        Do("wait 1");
+        Assert.Contains("Purchase failed", Screen());
+        Assert.Equal(50, Profile.SoftCurrency);
+        Assert.False(RunnerApp.Instance.UserPurchasedIAP());
+    }
+
+    // Job 10: a bought character is equipped and the next run uses its double jump.
+    [Fact]
+    public void BoughtAndEquippedCharacterRunsNext()
+    {
+        Start();
+        CharacterData ninja = GameContent.Characters[0], girl = GameContent.Characters[1];
+        Profile.SoftCurrency = 2500;
+        Do("click RunnerController.ShowStore", "wait 0.5", "click StoreListItem.ItemClick Ninja girl", "wait 0.2");
+        Assert.Equal(500, Profile.SoftCurrency);
+        Assert.True(Profile.IsCharacterOwned(girl));
+
+        Do("click StoreListItem.ItemEquipClick classic ninja");
+        Assert.True(Profile.IsCharacterEquipped(ninja));
+        Do("click StoreListItem.ItemEquipClick Ninja girl", "click StoreUIController.Home", "wait 1");
+        Assert.True(Profile.IsCharacterEquipped(girl));
+        MovementController hero = RunnerController.Instance.MovementController;
+        Assert.NotNull(hero.transform.Find("NinjaGirl"));
+        Assert.Equal(2, hero.MaxJumps);
+    }
+
+    // Job 11: the first egg hatches free, a bought egg waits with a timer and hatches at once for coins, a slot is added.
+    [Fact]
+    public void PetEggsHatchIntoPetsAndSlotsAreBought()
+    {
+        Start();
+        Profile.SoftCurrency = 100500;
+        Do("click GameStartUIController.OnMorePets", "wait 0.5", "click HatchSlotListItem.ItemClick", "wait 0.2",
+            "click HatchSlotListItem.ItemClick", "wait 2", "click EggUIController.Equip", "wait 0.5");
+        Assert.NotNull(Profile.GetEquippedPet());
+        Assert.Empty(Profile.PendingItems);
+
+        Do("click PetUIController.BuyEgg", "wait 0.5", "click PopupController.OnMiddleButtonClick", "wait 0.5");
+        Assert.Equal(100000, Profile.SoftCurrency);
+        Assert.Single(Profile.PendingItems);
+        Assert.Matches(@"HatchSlotListItem\(Clone\)/timeLabel: (\d\d:\d\d:\d\d|\d+ days?)", Screen());
+
+        Do("click HatchSlotListItem.ItemClick", "wait 0.2");
+        Assert.Contains("Hatch it now for", Screen());
+        Do("click PopupController.OnRightButtonClick", "wait 0.5");
+        Assert.InRange(Profile.SoftCurrency, 1, 98000);
+        Assert.True(Profile.PendingItems[0].IsReady());
+        Do("click HatchSlotListItem.ItemClick", "wait 2", "click EggUIController.Collect", "wait 0.5");
+        Assert.Empty(Profile.PendingItems);
+        Assert.Equal(2, Profile.GetTotalPetsCount());
+
+        int coins = Profile.SoftCurrency;
+        Do("click AddSlotListItem.ItemClick", "wait 0.5");
+        Assert.Equal(5, Profile.PetSlots);
+        Assert.Equal(coins - 1000, Profile.SoftCurrency);
+    }
+
+    // Job 11: equip, sell and evolve (fox and cat always fuse into an owl) from the pet info screen.
+    [Fact]
+    public void PetsAreEquippedSoldAndEvolved()
+    {
+        Start();
+        List<PetData> pets = RunnerApp.Instance.Pets;
+        PetData fox = pets[0], cat = pets[1], owl = pets[2], dragon = pets[3];
+        Profile.SoftCurrency = 1000;
+        Profile.CollectPet(fox, 1);
+        Profile.SetPetEquipped(fox, true);
+        Profile.CollectPet(cat, 1);
+        Profile.CollectPet(dragon, 1);
+
+        Do("click GameStartUIController.OnMorePets", "wait 0.5", "click PetListItem.ItemClick Dragon", "click PetInfoUIController.Equip", "wait 0.3");
+        Assert.Same(dragon, Profile.GetEquippedPet());
+        Do("click PetListItem.ItemClick Dragon", "click PetInfoUIController.Sell", "wait 0.3");
+        Assert.Equal(0, Profile.PetCount(dragon));
+        Assert.Same(fox, Profile.GetEquippedPet());
+        Assert.Equal(1100, Profile.SoftCurrency);
+
+        Do("click PetListItem.ItemClick Fox", "click PetInfoUIController.Evolve", "wait 0.3", "click PetListItem.ItemClick Cat",
+            "click PetEvolveUIController.Evolve", "wait 3");
+        Assert.Equal(600, Profile.SoftCurrency);
+        Assert.Equal(1, Profile.PetCount(owl));
+        Assert.Equal(0, Profile.PetCount(fox) + Profile.PetCount(cat));
+        Assert.Same(owl, Profile.GetEquippedPet());
+        Assert.Contains("Evolved!", Screen());
+    }
+
+    // Job 12: jumps in a run count, the popup shows the progress, and skipping every mission in the store completes the set.
+    [Fact]
+    public void MissionsCountInARunAndSkippedSetRaisesTheMultiplier()
+    {
+        Start();
+        Do("tap", "wait 2", "swipe up", "wait 1", "swipe up", "wait 1");
+        Assert.Equal(2, ((MissionPerformMovements)Profile.CurrentMissionSet.Missions[1]).PerformedAmount);
+
+        Do("click RunnerController.PauseGame", "wait 0.5", "click RunnerController.Home", "wait 2", "click RunnerController.ShowMissionsPopup");
+        Assert.Contains("Jump 5 times", Screen());
+        Assert.Contains("3 left", Screen());
+
+        Profile.SoftCurrency = 900;
+        Do("click RunnerController.HideMissionsPopup", "click RunnerController.ShowStore", "wait 0.5");
+        foreach (string mission in new[] { "Collect 30 coins", "Jump 5 times", "Score 1000 points" })
+        {
+            Do("click StoreListItem.ItemClick " + mission, "wait 0.2");
+        }
+        Assert.Equal(0, Profile.SoftCurrency);
+        Assert.Equal(2, Profile.ScoreMultiplier);
+        Assert.Equal(3, Profile.SkippedMissions);
+        Assert.Contains("Dodge 10 times", Screen());
+    }
+
+    // Job 14: with the config's daily bonus on, the next day opens the panel for the day count; a gap resets the streak.
+    [Fact]
+    public void DailyBonusOpensNextDayGrantsItsPrizeAndResetsAfterAGap()
+    {
+        Config("\"dailyBonusEnabled\": true");
+        Start(() =>
+        {
+            PlayerPrefs.SetString("LastDateTimeStringSaveKey", DateTime.Now.AddDays(-1).ToShortDateString());
+            PlayerPrefs.SetInt("DailyBonusDayCountSaveKey", 1);
+        }, 4f);
+        Assert.Contains("DailyBonus/dayLabel: Day 2", Screen());
+        Assert.Contains("DailyBonus/prizeLabel: Head start", Screen());
+        Do("click DailyBonusUIController.OnCollectButton");
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+        Assert.Equal(2, PlayerPrefs.GetInt("DailyBonusDayCountSaveKey"));
+
+        Start(() => PlayerPrefs.SetString("LastDateTimeStringSaveKey", DateTime.Now.AddDays(-3).ToShortDateString()), 4f);
+        Assert.DoesNotContain("DailyBonus/", Screen());
+        Assert.Equal(0, PlayerPrefs.GetInt("DailyBonusDayCountSaveKey"));
+    }
+
+    // Job 15: today's character-day event is shown, leads to the store, marks its character and adds its score bonus.
+    [Fact]
+    public void DailyEventCharacterDayIsShownAndApplied()
+    {
+        Config("\"dailyEvents\": {\"Enabled\": true, \"Events\": [{\"weekDay\": " + (int)DateTime.UtcNow.DayOfWeek +
+            ", \"type\": \"CharacterDay\", \"title\": \"Character day\", \"description\": \"Run with her!\", \"param\": \"\"}]}");
+        Start();
+        Profile.TutorialDone = true;
+        RunnerApp.Instance.SaveGame();
+        Start(() => PlayerPrefs.SetInt("RunsCountSaveKey", 3), 2f);
+        Assert.Contains("DailyEvents/title: Character day", Screen());
+        Assert.Same(GameContent.Characters[1], DailyEventsManager.Instance.GetSelectedSpecialCharacter());
+
+        Profile.SoftCurrency = 2000;
+        Do("click DailyEventsUIController.HideOrGoToStore", "wait 0.5");
+        Assert.Contains("Score bonus today!", Screen());
+        Do("click StoreListItem.ItemClick Ninja girl", "wait 0.2", "click StoreUIController.Home", "wait 1");
+        Assert.Equal(5f, RunnerController.Instance.MovementController.ScoreMultiplierSum);
+    }
+
+    // Job 16: on a configured run the continue from the result goes to the wheel, which stops on a prize.
+    [Fact]
+    public void BonusRoundWheelFollowsAConfiguredRun()
+    {
+        Config("\"bonusRoundEnabled\": true, \"bonusRoundRuns\": \"1\"");
+        Start();
+        Profile.TutorialDone = true;
+        Profile.CollectPet(RunnerApp.Instance.Pets[0], 1);
+        Profile.SetPetEquipped(RunnerApp.Instance.Pets[0], true);
+        RunnerApp.Instance.SaveGame();
+        Start();
+
+        Do("tap");
+        for (int i = 0; i < 3000 && RunnerController.Instance.MovementController.Lifes > 0; i++)
+        {
+            Engine.Step();
+        }
+        Do("wait 3", "click ReviveUIController.OnReviveContinueButton", "wait 1", "click RunnerController.ShowStoreResultContinue", "wait 0.5");
+        Assert.Contains("Bonus round", Screen());
+        Do("click WheelSpinController.StartSpin", "wait 1", "click WheelSpinController.StopSpin");
+        Assert.Matches(@"Light\d/Text: You won \d+% off!", Screen());
+    }
+
+    // Job 18: the sign-in stand-in logs in: the prize once, the friends leaderboard by score, the next friend in the HUD.
+    [Fact]
+    public void SocialLoginGivesThePrizeOnceAndRanksFriends()
+    {
+        File.WriteAllText(Path.Combine(_dir, "social.json"), "{\"player\": {\"id\": \"me\", \"name\": \"Me\", \"score\": 0}, \"friends\": [" +
+            "{\"id\": \"a\", \"name\": \"Ann\", \"score\": 200}, {\"id\": \"b\", \"name\": \"Bob\", \"score\": 1500}, {\"id\": \"c\", \"name\": \"Cid\", \"score\": 500}]}");
+        Start();
+        Assert.Equal(1000, Profile.SoftCurrency);
+
+        Do("click RunnerController.ShowRanking", "wait 1");
+        List<string> names = new List<string>();
+        foreach (Match m in Regex.Matches(Screen(), @"Leaderboard/.*/userName: (\w+)"))
+        {
+            names.Add(m.Groups[1].Value);
+        }
+        Assert.Equal(new[] { "Bob", "Cid", "Ann", "Me" }, names);
+
+        Do("click LeaderboardUIController.Close", "tap", "wait 2");
+        Assert.Matches(@"Hud/.*userName: Ann", Screen());
+
+        Start();
+        Assert.Equal(1000, Profile.SoftCurrency);
+    }
+
+    // Job 22 (beyond ProfileTests): characters, pets, power-up stock, upgrades and mission progress survive a restart.
+    [Fact]
+    public void OwnedItemsAndMissionProgressSurviveRestart()
+    {
+        Start();
+        PlayerProfile profile = Profile;
+        PetData owl = RunnerApp.Instance.Pets[2];
+        profile.SetCharacterOwned(GameContent.Characters[1], true);
+        profile.SetCharacterEquipped(GameContent.Characters[1], true);
+        profile.CollectPet(owl, 2);
+        profile.SetPetEquipped(owl, true);
+        profile.SetPowerUpQuantity(GameContent.Invencible, 3);
+        profile.SetPowerUpUpgradeLevel(GameContent.HeadStart, 2);
+        ((MissionCollectCoins)profile.CurrentMissionSet.Missions[0]).CollectedAmount = 12;
+        RunnerApp.Instance.SaveGame();
+
+        Start();
+        profile = Profile;
+        Assert.True(profile.IsCharacterEquipped(GameContent.Characters[1]));
+        Assert.Equal(2, profile.PetCount(owl));
+        Assert.Equal("PetOwl", profile.GetEquippedPet().name);
+        Assert.Equal(3, profile.GetPowerUpQuantity(GameContent.Invencible));
+        Assert.Equal(2, profile.GetPowerUpUpgradeLevel(GameContent.HeadStart));
+        Assert.Equal(12, ((MissionCollectCoins)profile.CurrentMissionSet.Missions[0]).CollectedAmount);
+    }
+
+    private static PlayerProfile Profile
+    {
+        get { return RunnerApp.Instance.PlayerProfile; }
+    }
+
+    // A start of the program on the test's data folder; prefs set before the start go in first.
+    private void Start(Action prefs = null, float seconds = 2f)
+    {
+        Engine.Reset(_dir);
+        if (prefs != null)
+        {
+            prefs();
+            PlayerPrefs.Save();
+        }
+        Engine.LoadScene("Main");
+        Engine.Run(seconds);
+    }
+
+    // The server config (with the build gate the game reads first) served from the data folder.
+    private void Config(string settings)
+    {
+        string folder = Path.Combine(_dir, "files");
+        Directory.CreateDirectory(Path.Combine(folder, "ninjakidrun"));
+        File.WriteAllText(Path.Combine(folder, "ninjakidrun", "config_android.json"), "{\"rateItMessageMaxBuild\": \"0\", " + settings + "}");
+        Environment.SetEnvironmentVariable("RUNNER_FILES_URL", folder);
+    }
+
+    private static void Do(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Assert.Equal("", HostCommands.Execute(command));
+        }
+    }
+
+    private static string Screen()
+    {
+        return HostCommands.Execute("screen");
+    }
+}
