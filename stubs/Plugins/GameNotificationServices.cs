@@ -1,4 +1,4 @@
-// Stands in for the device's local notification service: keeps the list of scheduled notifications.
+// Stands in for the device's local notification service: keeps the list of scheduled notifications and logs changes.
 using System;
 using System.Collections.Generic;
 
@@ -30,10 +30,12 @@ public static class GameNotificationServices
     public static void ScheduleLocalNotification(GameNotification notification)
     {
         _scheduled.Add(notification);
+        UnityEngine.Debug.Log("Notification scheduled for " + notification.fireUTCDate.ToString("u") + ": " + notification.alertBody);
     }
 
     public static void CancelAllLocalNotifications()
     {
+        UnityEngine.Debug.Log("Notifications cancelled");
         _scheduled.Clear();
     }
 
