@@ -40,8 +40,6 @@ public static class HostCommands
             case "foreground":
                 Engine.ApplicationPause(words[0] == "background"); Engine.Step();
                 return "";
-            case "quit":
-                return "";
             default:
                 return "unknown command";
         }
@@ -79,7 +77,7 @@ public static class HostCommands
         string component = target.Substring(0, dot), method = target.Substring(dot + 1);
         foreach (GameObject go in Engine.AllObjects)
         {
-            if (!go.activeInHierarchy || Find(go, t => t.Name == component) == null) continue;
+            if (!go.activeInHierarchy || !Holds(go, component)) continue;
             if (text.Length > 0 && !Path(go).Contains(text) && !Labels(go).Contains(text)) continue;
             go.SendMessage(method);
             Engine.Step(); Engine.Step();
@@ -90,39 +88,29 @@ public static class HostCommands
 
     private static string Screen()
     {
-        // NGUI is part of the stand-ins (global namespace of the Stubs assembly).
-        Type labelType = typeof(GameObject).Assembly.GetType("UILabel"), panelType = typeof(GameObject).Assembly.GetType("UIPanel");
         var lines = new List<string>();
         foreach (GameObject go in Engine.AllObjects)
         {
-            Behaviour label = labelType == null ? null : Find(go, labelType.IsAssignableFrom) as Behaviour;
-            if (go.activeInHierarchy && label != null && label.enabled)
-                lines.Add(Path(go) + ": " + Text(label));
+            UILabel label = go.GetComponent<UILabel>();
+            if (go.activeInHierarchy && label != null && label.enabled) lines.Add(Path(go) + ": " + label.text);
         }
         foreach (GameObject go in Engine.AllObjects)
-            if (go.activeInHierarchy && panelType != null && Find(go, panelType.IsAssignableFrom) != null) lines.Add("[panel] " + Path(go));
+            if (go.activeInHierarchy && go.GetComponent<UIPanel>() != null) lines.Add("[panel] " + Path(go));
         return string.Join("\n", lines);
     }
 
     private static string Labels(GameObject go)
     {
         var sb = new StringBuilder();
-        foreach (Behaviour c in go.GetComponentsInChildren<Behaviour>())
-            if (c.GetType().Name == "UILabel" && c.enabled) sb.Append(Text(c)).Append('\n');
+        foreach (UILabel label in go.GetComponentsInChildren<UILabel>()) if (label.enabled) sb.Append(label.text).Append('\n');
         return sb.ToString();
     }
 
-    private static object Text(object label)
+    // Whether the object itself holds a component of the class with this name.
+    private static bool Holds(GameObject go, string className)
     {
-        Type t = label.GetType();
-        return t.GetProperty("text") != null ? t.GetProperty("text").GetValue(label) : t.GetField("text")?.GetValue(label);
-    }
-
-    // The first component of the object itself whose class matches.
-    private static Component Find(GameObject go, Predicate<Type> match)
-    {
-        foreach (Component c in go.GetComponentsInChildren<Component>(true)) if (c.gameObject == go && match(c.GetType())) return c;
-        return null;
+        foreach (Component c in go.GetComponentsInChildren<Component>(true)) if (c.gameObject == go && c.GetType().Name == className) return true;
+        return false;
     }
 
     private static string Path(GameObject go)

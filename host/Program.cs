@@ -8,8 +8,7 @@ internal static class Program
     {
         Engine.Reset();
         Engine.Logged += Console.WriteLine;
-        if (Type.GetType("MainScene, Runner") != null) Engine.LoadScene("Main");
-        else Console.WriteLine("no Main scene yet");
+        Engine.LoadScene("Main");
         Engine.Run(1f);
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)

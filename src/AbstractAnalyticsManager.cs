@@ -5,8 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Analytics base: starts the session with the key and version the game supplies, hands out a
-/// fresh base dictionary per event and remembers in PlayerPrefs which single-time events and when
-/// the first launch happened.
+/// fresh base dictionary per event and remembers in PlayerPrefs which single-time events were
+/// logged and when the first launch happened.
 /// </summary>
 public abstract class AbstractAnalyticsManager<T> : Singleton<T> where T : MonoBehaviour
 {

@@ -5,20 +5,20 @@ using UnityEngine;
 /// </summary>
 public static class GameTime
 {
-    public static bool IsPaused { get; private set; }
+    private static bool _paused;
 
     public static float DeltaTime
     {
-        get { return IsPaused ? 0f : Time.deltaTime; }
+        get { return _paused ? 0f : Time.deltaTime; }
     }
 
     public static void Pause()
     {
-        IsPaused = true;
+        _paused = true;
     }
 
     public static void Resume()
     {
-        IsPaused = false;
+        _paused = false;
     }
 }

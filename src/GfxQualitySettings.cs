@@ -12,5 +12,5 @@ public static class GfxQualitySettings
         Fantastic
     }
 
-    public static GfxQuality Quality { get; set; } = GfxQuality.Fantastic;
+    public static GfxQuality Quality { get; } = GfxQuality.Fantastic;
 }

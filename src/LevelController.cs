@@ -13,7 +13,6 @@ public class LevelController : MonoBehaviour
         public LevelChunk Chunk;
         public LevelChunk Prefab;
         public bool Tutorial;
-        public float EndZ;
         public Vector3 EndPosition;
         public Quaternion EndRotation;
     }
@@ -84,7 +83,7 @@ public class LevelController : MonoBehaviour
             }
         }
 
-        while (_placed.Count > 1 && _placed[0].EndZ < _hero.position.z - _behindDistance)
+        while (_placed.Count > 1 && _placed[0].EndPosition.z < _hero.position.z - _behindDistance)
         {
             Remove(0);
         }
@@ -149,7 +148,7 @@ public class LevelController : MonoBehaviour
 
         PlacedChunk placed = Insert(_playAgainChunk, true);
         start = placed.Chunk.transform.position;
-        endZ = placed.EndZ;
+        endZ = placed.EndPosition.z;
         return true;
     }
 
@@ -205,7 +204,7 @@ public class LevelController : MonoBehaviour
         LevelChunk chunk = go.GetComponent<LevelChunk>();
         Transform connector = chunk.Connectors[Random.Range(0, chunk.Connectors.Length)];
 
-        PlacedChunk placed = new PlacedChunk { Chunk = chunk, Prefab = prefab, Tutorial = tutorial, EndZ = connector.position.z, EndPosition = connector.position, EndRotation = connector.rotation };
+        PlacedChunk placed = new PlacedChunk { Chunk = chunk, Prefab = prefab, Tutorial = tutorial, EndPosition = connector.position, EndRotation = connector.rotation };
         _placed.Add(placed);
         _nextPosition = connector.position;
         _nextRotation = connector.rotation;
@@ -226,7 +225,7 @@ public class LevelController : MonoBehaviour
         float z = _hero != null ? _hero.position.z : 0f;
         for (int i = 0; i < _placed.Count; i++)
         {
-            if (z < _placed[i].EndZ)
+            if (z < _placed[i].EndPosition.z)
             {
                 return i;
             }

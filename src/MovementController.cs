@@ -631,11 +631,6 @@ public class MovementController : MonoBehaviour
         }
     }
 
-    private void OnCollisionEnter(Collision collision)
-    {
-        OnTriggerEnter(collision.collider);
-    }
-
     private void OnTriggerEnter(Collider other)
     {
         if (!_running)

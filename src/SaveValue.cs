@@ -7,21 +7,16 @@ using System.Globalization;
 /// </summary>
 public class SaveValue
 {
-    private readonly object _value;
-
     protected SaveValue()
     {
     }
 
     private SaveValue(object value)
     {
-        _value = value;
+        Value = value;
     }
 
-    internal object Value
-    {
-        get { return _value; }
-    }
+    internal object Value { get; }
 
     public static implicit operator SaveValue(int value)
     {
@@ -48,29 +43,29 @@ public class SaveValue
     /// </summary>
     public static implicit operator int(SaveValue value)
     {
-        if (value == null || value._value == null)
+        if (value == null || value.Value == null)
         {
             return 0;
         }
-        if (value._value is float)
+        if (value.Value is float)
         {
-            return (int)(float)value._value;
+            return (int)(float)value.Value;
         }
-        return Convert.ToInt32(value._value, CultureInfo.InvariantCulture);
+        return Convert.ToInt32(value.Value, CultureInfo.InvariantCulture);
     }
 
     public static implicit operator float(SaveValue value)
     {
-        return value == null || value._value == null ? 0f : Convert.ToSingle(value._value, CultureInfo.InvariantCulture);
+        return value == null || value.Value == null ? 0f : Convert.ToSingle(value.Value, CultureInfo.InvariantCulture);
     }
 
     public static implicit operator string(SaveValue value)
     {
-        return value == null || value._value == null ? null : Convert.ToString(value._value, CultureInfo.InvariantCulture);
+        return value == null || value.Value == null ? null : Convert.ToString(value.Value, CultureInfo.InvariantCulture);
     }
 
     public static implicit operator bool(SaveValue value)
     {
-        return value != null && value._value != null && Convert.ToBoolean(value._value, CultureInfo.InvariantCulture);
+        return value != null && value.Value != null && Convert.ToBoolean(value.Value, CultureInfo.InvariantCulture);
     }
 }

@@ -18,15 +18,15 @@ public static class BonusRoundScene
             prize.Region = region;
             prize.Discount = (region + 1) * 5;
             prize.Light = SceneBuilder.Create("Light" + region, wheel.transform);
-            StoreScene.Label(prize.Light.transform, "Text", "wheelPrize").text = string.Format(Localization.Localize("wheelPrize"), prize.Discount);
+            SceneBuilder.Label(prize.Light.transform, "Text", "wheelPrize").text = string.Format(Localization.Localize("wheelPrize"), prize.Discount);
             prize.Light.SetActive(false);
             regions.Add(prize);
         }
-        WheelSpinController spin = StoreScene.Add<WheelSpinController>(ui, "BonusRound", true, "_wheel", wheel.transform, "_validRegions", regions);
+        WheelSpinController spin = SceneBuilder.Add<WheelSpinController>(ui, "BonusRound", true, "_wheel", wheel.transform, "_validRegions", regions);
         wheel.transform.parent = spin.transform;
-        StoreScene.Label(spin.transform, "Title", "bonusRoundTitle");
-        StoreScene.Button(spin, "_spinButton", "bonusRoundSpin");
-        StoreScene.Button(spin, "_stopButton", "bonusRoundStop");
+        SceneBuilder.Label(spin.transform, "Title", "bonusRoundTitle");
+        SceneBuilder.Button(spin, "_spinButton", "bonusRoundSpin");
+        SceneBuilder.Button(spin, "_stopButton", "bonusRoundStop");
         UIKeyButtonMessage back = spin.gameObject.AddComponent<UIKeyButtonMessage>();
         back.target = RunnerApp.Instance.gameObject;
         back.functionName = "Home";

@@ -8,7 +8,7 @@ using UnityEngine;
 // long on three lanes (x = -2, 0, 2); coins sit on layer 9.
 public static class GameContent
 {
-    public const float ChunkLength = 30f;
+    private const float ChunkLength = 30f;
 
     private static readonly Dictionary<string, SFXData> _sounds = new Dictionary<string, SFXData>();
 
@@ -16,8 +16,6 @@ public static class GameContent
     public static PowerUp HeadStart { get; private set; }
     public static PowerUp ScoreMultiplier { get; private set; }
     public static PowerUp Invencible { get; private set; }
-    // The power-ups met in the level, one of each kind; stock and upgrades go by their names.
-    public static List<PowerUp> PickUps { get; private set; }
     public static LevelChunkSequence FirstSequence { get; private set; }
     public static LevelChunkSequence[] Sequences { get; private set; }
     public static LevelChunk EmptyChunk { get; private set; }
@@ -26,8 +24,6 @@ public static class GameContent
     public static ProjectileController Projectile { get; private set; }
     public static GameObject MissionListItem { get; private set; }
     public static GameObject FriendListItem { get; private set; }
-    // Prize, revive and offer items; a store catalogue can list them too.
-    public static List<StoreItemData> StoreItems { get; private set; }
     public static List<StoreItemRevive> RevivePacks { get; private set; }
     public static MisteryBoxUIController.MisteryBoxPrize[] MisteryBoxPrizes { get; private set; }
     public static MisteryBoxUIController.MisteryBoxPrize EggPrize { get; private set; }
@@ -65,7 +61,6 @@ public static class GameContent
         LevelChunk slide = Chunk("ChunkSlide");
         Obstacle(slide, "Bar", 0, 15f, new Vector3(7f, 2f, 1f), 1.2f, null);
 
-        PickUps = new List<PowerUp>();
         List<LevelChunk> pickUps = new List<LevelChunk>
         {
             PickUpChunk<MagnetPowerUp>("PowerUpMagnet"),
@@ -114,25 +109,18 @@ public static class GameContent
         SceneBuilder.Set(Projectile, "_hitWallSound", Sound("HitWall"));
         SceneBuilder.FillReferences(Projectile);
 
-        MissionListItem = ListItem<MissionListItem>("MissionListItem");
-        FriendListItem = ListItem<ProfileImageFrame>("FriendListItem");
+        MissionListItem = SceneBuilder.Row<MissionListItem>("MissionListItem", 4f, 0.2f).gameObject;
+        FriendListItem = SceneBuilder.Row<ProfileImageFrame>("FriendListItem", 4f, 0.2f).gameObject;
 
-        StoreItems = new List<StoreItemData>();
-        StoreItemSoftCurrency coinsSmall = StoreItem<StoreItemSoftCurrency>("Coins250", 0, null);
-        SceneBuilder.Set(coinsSmall, "_quantity", 250);
-        StoreItemSoftCurrency coinsBig = StoreItem<StoreItemSoftCurrency>("Coins1000", 0, null);
-        SceneBuilder.Set(coinsBig, "_quantity", 1000);
-        StoreItemPowerUp headStartItem = StoreItem<StoreItemPowerUp>("HeadStart1", 0, null);
-        SceneBuilder.Set(headStartItem, "_powerUp", HeadStart);
-        StoreItemPowerUp multiplierItem = StoreItem<StoreItemPowerUp>("ScoreMultiplier1", 0, null);
-        SceneBuilder.Set(multiplierItem, "_powerUp", ScoreMultiplier);
+        StoreItemSoftCurrency coinsSmall = StoreItem<StoreItemSoftCurrency>("Coins250", 0, null, "_quantity", 250);
+        StoreItemSoftCurrency coinsBig = StoreItem<StoreItemSoftCurrency>("Coins1000", 0, null, "_quantity", 1000);
+        StoreItemPowerUp headStartItem = StoreItem<StoreItemPowerUp>("HeadStart1", 0, null, "_powerUp", HeadStart);
+        StoreItemPowerUp multiplierItem = StoreItem<StoreItemPowerUp>("ScoreMultiplier1", 0, null, "_powerUp", ScoreMultiplier);
         StoreItemRevive reviveOne = StoreItem<StoreItemRevive>("Revive1", 500, null);
-        StoreItemRevive reviveFive = StoreItem<StoreItemRevive>("Revive5", 2000, null);
-        SceneBuilder.Set(reviveFive, "_quantity", 5);
+        StoreItemRevive reviveFive = StoreItem<StoreItemRevive>("Revive5", 2000, null, "_quantity", 5);
         StoreItemEgg egg = StoreItem<StoreItemEgg>("Egg1", 0, null);
         StoreItemDoubleCoins doubleCoins = StoreItem<StoreItemDoubleCoins>("DoubleCoins", 0, "double_coins");
-        StoreItemPack pack = StoreItem<StoreItemPack>("SpecialPack", 0, "special_pack");
-        SceneBuilder.Set(pack, "_items", new StoreItemData[] { coinsBig, reviveFive, headStartItem });
+        StoreItemPack pack = StoreItem<StoreItemPack>("SpecialPack", 0, "special_pack", "_items", new StoreItemData[] { coinsBig, reviveFive, headStartItem });
         RevivePacks = new List<StoreItemRevive> { reviveOne, reviveFive };
 
         GameObject visual = SceneBuilder.Prefab("PrizeVisual");
@@ -186,17 +174,22 @@ public static class GameContent
         CharacterData data = ScriptableObject.CreateInstance<CharacterData>();
         data.name = name;
         SceneBuilder.Set(data, "_ability", ability);
-        SceneBuilder.Set(data, "_characterPrefabName", name);
-        SceneBuilder.Set(data, "_characterUIPrefabName", name + "UI");
-        SceneBuilder.Set(data, "_characterPreviewPrefabName", name + "Preview");
-        foreach (string prefabName in new[] { name, name + "UI", name + "Preview" })
+        foreach (string suffix in new[] { "", "UI", "Preview" })
         {
-            GameObject model = SceneBuilder.Prefab(prefabName);
-            model.AddComponent<Animator>();
-            SceneBuilder.Create("Body", model.transform).AddComponent<MeshRenderer>();
-            Resources.Add(prefabName, model);
+            SceneBuilder.Set(data, "_character" + suffix + "PrefabName", name + suffix);
+            Model(name + suffix);
         }
         return data;
+    }
+
+    // An animated model prefab registered under its name.
+    public static GameObject Model(string name)
+    {
+        GameObject model = SceneBuilder.Prefab(name);
+        model.AddComponent<Animator>();
+        SceneBuilder.Create("Body", model.transform).AddComponent<MeshRenderer>();
+        Resources.Add(name, model);
+        return model;
     }
 
     // A power-up kind: a prefab (parent null) or a pick-up in a chunk, with its icon and visual.
@@ -219,9 +212,7 @@ public static class GameContent
     private static LevelChunk PickUpChunk<T>(string name) where T : PowerUp
     {
         LevelChunk chunk = Chunk("Chunk" + name);
-        T powerUp = PowerUpObject<T>(name, chunk.transform);
-        powerUp.transform.localPosition = new Vector3(0f, 0f, 15f);
-        PickUps.Add(powerUp);
+        PowerUpObject<T>(name, chunk.transform).transform.localPosition = new Vector3(0f, 0f, 15f);
         Coins(chunk, 0, 20f, 4);
         return chunk;
     }
@@ -314,29 +305,16 @@ public static class GameContent
         return sequence;
     }
 
-    // A list row: the component with its labels and sprites, and a collider whose height spaces the rows.
-    private static GameObject ListItem<T>(string name) where T : Component
-    {
-        GameObject go = SceneBuilder.Prefab(name);
-        go.AddComponent<Collider>().size = new Vector3(4f, 0.2f, 0.1f);
-        SceneBuilder.FillReferences(go.AddComponent<T>());
-        return go;
-    }
-
-    // A store item: title and description keys from its name; an IAP id makes it a billed item.
-    private static T StoreItem<T>(string name, int cost, string iapId) where T : StoreItemData
+    // A store item: title and description keys from its name, fields from name/value pairs; an IAP id makes it a billed item.
+    public static T StoreItem<T>(string name, int cost, string iapId, params object[] fields) where T : StoreItemData
     {
         T item = ScriptableObject.CreateInstance<T>();
         item.name = name;
         SceneBuilder.Set(item, "_title", "item" + name);
         SceneBuilder.Set(item, "_description", "item" + name + "Desc");
         SceneBuilder.Set(item, "_softCurrencyCost", cost);
-        SceneBuilder.Set(item, "_visible", true);
-        StoreItemData.IapId id = new StoreItemData.IapId();
-        SceneBuilder.Set(id, "_defaultId", iapId ?? string.Empty);
-        SceneBuilder.Set(id, "_platformIds", Activator.CreateInstance(typeof(StoreItemData.IapId).GetField("_platformIds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType));
-        SceneBuilder.Set(item, "_iapId", id);
-        StoreItems.Add(item);
+        SceneBuilder.Set(SceneBuilder.Get<StoreItemData.IapId>(item, "_iapId"), "_defaultId", iapId ?? string.Empty);
+        SceneBuilder.SetFields(item, fields);
         return item;
     }
 
@@ -355,10 +333,16 @@ public static class GameContent
         offer.name = description;
         SceneBuilder.Set(offer, "_description", description);
         SceneBuilder.Set(offer, "_storeItem", item);
-        SceneBuilder.Set(offer, "_imageName", description);
-        Texture2D image = new Texture2D(1, 1);
-        image.name = description;
-        Resources.Add(description, image);
+        SceneBuilder.Set(offer, "_imageName", Image(description).name);
         return offer;
+    }
+
+    // A texture registered under its name.
+    public static Texture2D Image(string name)
+    {
+        Texture2D image = new Texture2D(1, 1);
+        image.name = name;
+        Resources.Add(name, image);
+        return image;
     }
 }

@@ -21,7 +21,7 @@ public static class GameScene
         InputController inputController = input.AddComponent<InputController>();
         input.AddComponent<GestureController>();
 
-        LevelController level = Add<LevelController>(null, "Level", true,
+        LevelController level = SceneBuilder.Add<LevelController>(null, "Level", true,
             "_firstSequence", GameContent.FirstSequence, "_sequences", GameContent.Sequences, "_emptyChunk", GameContent.EmptyChunk,
             "_landZoneChunk", GameContent.LandZoneChunk, "_playAgainChunk", GameContent.PlayAgainChunk);
 
@@ -47,8 +47,8 @@ public static class GameScene
         SceneBuilder.Set(boxTimer, "_maxTimeToSpawn", 4.5f);
         Fill(hero);
         // The magnet pulls coins to the hero while the magnet power-up has it enabled.
-        Add<MagnetController>(hero.transform, "Magnet", true).enabled = false;
-        BlobShadow shadow = Add<BlobShadow>(hero.transform, "Shadow", true, "_target", hero.transform);
+        SceneBuilder.Add<MagnetController>(hero.transform, "Magnet", true).enabled = false;
+        BlobShadow shadow = SceneBuilder.Add<BlobShadow>(hero.transform, "Shadow", true, "_target", hero.transform);
 
         GameObject follower = SceneBuilder.Create("Follower");
         follower.AddComponent<Animator>();
@@ -67,23 +67,18 @@ public static class GameScene
         cameraObject.AddComponent<Camera>();
         cameraObject.AddComponent<CharacterCamera>();
 
-        Add<CharacterLight>(null, "Light", true,
+        SceneBuilder.Add<CharacterLight>(null, "Light", true,
             "_interpolationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
 
         // Game-wide helpers beside RunnerController.
-        CurveChanceController curveChance = Add<CurveChanceController>(game.transform, "CurveChance", true,
+        CurveChanceController curveChance = SceneBuilder.Add<CurveChanceController>(game.transform, "CurveChance", true,
             "_chanceCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(30f, 1f)));
-        ServerFileLoader serverFileLoader = Add<ServerFileLoader>(game.transform, "ServerFileLoader", true);
-        AdController ads = Add<AdController>(game.transform, "Ads", true);
+        ServerFileLoader serverFileLoader = SceneBuilder.Add<ServerFileLoader>(game.transform, "ServerFileLoader", true);
+        AdController ads = SceneBuilder.Add<AdController>(game.transform, "Ads", true);
 
         Transform ui = SceneBuilder.Create("UI").transform;
-        PopupController popup = Add<PopupController>(ui, "Popup", false,
-            "_popupYesTextId", "popupYes", "_popupNoTextId", "popupNo", "_popupOkTextId", "popupOk");
-        Under(popup, "_leftButtonLabel", "_leftButton");
-        Under(popup, "_rightButtonLabel", "_rightButton");
-        Under(popup, "_middleButtonLabel", "_middleButton");
-        WaitMessagePopupController wait = Add<WaitMessagePopupController>(ui, "WaitMessage", false);
-        Label(wait.transform, "Text", "waitMessage");
+        PopupController popup = StoreScene.Popup(ui);
+        WaitMessagePopupController wait = StoreScene.Wait(ui);
 
         GameObject missionItem = GameContent.MissionListItem;
         GameObject friendItem = GameContent.FriendListItem;
@@ -91,47 +86,42 @@ public static class GameScene
         GameHudUIController hud = Hud(ui);
 
         GameObject highScoreGroup = SceneBuilder.Create("HighScore");
-        Label(highScoreGroup.transform, "Title", "highScore");
+        SceneBuilder.Label(highScoreGroup.transform, "Title", "highScore");
         UILabel highScoreLabel = SceneBuilder.Create("Score", highScoreGroup.transform).AddComponent<UILabel>();
         GameObject loginPrizeGroup = SceneBuilder.Create("LoginPrize");
         UILabelLocalize loginPrize = SceneBuilder.Create("Prize", loginPrizeGroup.transform).AddComponent<UILabelLocalize>();
         SceneBuilder.Set(loginPrize, "_key", "loginPrize");
-        GameStartUIController start = Add<GameStartUIController>(ui, "Start", false, "_highScoreGroup", highScoreGroup,
+        GameStartUIController start = SceneBuilder.Add<GameStartUIController>(ui, "Start", false, "_highScoreGroup", highScoreGroup,
             "_highScoreLabel", highScoreLabel, "_loginPrizeGroup", loginPrizeGroup, "_loginPrize", loginPrize);
         Adopt(start, "_highScoreGroup", "_loginPrizeGroup");
-        Label(start.transform, "TapToStart", "tapToStart");
-        Under(start, "_specialPackTimeLabel", "_specialPackGroup");
+        SceneBuilder.Label(start.transform, "TapToStart", "tapToStart");
+        SceneBuilder.Under(start, "_specialPackTimeLabel", "_specialPackGroup");
 
-        MissionsPopupController endMissions = Add<MissionsPopupController>(null, "Missions", false, "_missionListItem", missionItem);
-        GameEndUIController end = Add<GameEndUIController>(ui, "End", false, "_missionsPopupController", endMissions, "_friendListItem", friendItem);
+        MissionsPopupController endMissions = SceneBuilder.Add<MissionsPopupController>(null, "Missions", false, "_missionListItem", missionItem);
+        GameEndUIController end = SceneBuilder.Add<GameEndUIController>(ui, "End", false, "_missionsPopupController", endMissions, "_friendListItem", friendItem);
         Adopt(end, "_missionsPopupController");
         SceneBuilder.Get<UILabel>(end, "_notConnecteLabel").text = Localization.Localize("socialNotConnected");
-        Under(end, "_listAnchor", "_dragPanel");
-        Under(end, "_specialPackTimeLabel", "_specialPackGroup");
+        SceneBuilder.Under(end, "_listAnchor", "_dragPanel");
+        SceneBuilder.Under(end, "_specialPackTimeLabel", "_specialPackGroup");
         Group(end, "_runAgainGroup", "_tryAgain", "tryAgain");
         Group(end, "_continueGroup", "_continue", "continue");
 
-        GamePauseUIController pause = Add<GamePauseUIController>(ui, "Pause", false, "_missionListItem", missionItem);
-        Label(pause.transform, "Title", "paused");
-        HighScoreUIController highScore = Add<HighScoreUIController>(ui, "NewHighScore", false);
-        Label(highScore.transform, "Title", "newHighScore");
+        GamePauseUIController pause = SceneBuilder.Add<GamePauseUIController>(ui, "Pause", false, "_missionListItem", missionItem);
+        SceneBuilder.Label(pause.transform, "Title", "paused");
+        HighScoreUIController highScore = SceneBuilder.Add<HighScoreUIController>(ui, "NewHighScore", false);
+        SceneBuilder.Label(highScore.transform, "Title", "newHighScore");
 
-        SettingsUIController settings = Add<SettingsUIController>(ui, "Settings", false);
-        Label(settings.transform, "Title", "settings");
+        SettingsUIController settings = SceneBuilder.Add<SettingsUIController>(ui, "Settings", false);
+        SceneBuilder.Label(settings.transform, "Title", "settings");
         Checkbox(settings, "_musicCheckBox", "OnActivateMusic", "music");
         Checkbox(settings, "_sfxCheckBox", "OnActivateSFX", "sound");
 
         GameObject tryAgainMessage = SceneBuilder.Create("TryAgain", ui);
-        Label(tryAgainMessage.transform, "Text", "tutorialTryAgain");
-        TutorialController tutorial = Add<TutorialController>(game.transform, "Tutorial", true, "_tryAgainMessage", tryAgainMessage);
+        SceneBuilder.Label(tryAgainMessage.transform, "Text", "tutorialTryAgain");
+        TutorialController tutorial = SceneBuilder.Add<TutorialController>(game.transform, "Tutorial", true, "_tryAgainMessage", tryAgainMessage);
 
-        MisteryBoxUIController misteryBox = Add<MisteryBoxUIController>(ui, "MisteryBox", false,
-            "_prizes", GameContent.MisteryBoxPrizes, "_eggPrize", GameContent.EggPrize, "_itemPopAnchor", Animated(null, "ItemPopAnchor"),
-            "_boxAnimation", Animated(null, "BoxAnimation").GetComponent<Animation>(),
-            "_tapToOpenTextId", "misteryBoxTapToOpen", "_tapToContinueTextId", "misteryBoxTapToContinue");
-        Adopt(misteryBox, "_itemPopAnchor", "_boxAnimation");
-
-        EggUIController egg = Egg(ui);
+        MisteryBoxUIController misteryBox = StoreScene.MisteryBox(ui);
+        EggUIController egg = StoreScene.Egg(ui);
 
         List<StoreItemRevive> revivePacks = new List<StoreItemRevive>(GameContent.RevivePacks);
         ReviveUIController reviveDefault = Revive(ui, "Revive", popup, wait, revivePacks);
@@ -144,15 +134,15 @@ public static class GameScene
         Drop(offer, "_timeLabel");
         OfferItemUIController specialOffer = Offer(ui, "SpecialOffer", popup, wait, egg);
 
-        LeaderboardUIController leaderboard = Add<LeaderboardUIController>(ui, "Leaderboard", false, "_friendListItem", friendItem);
+        LeaderboardUIController leaderboard = SceneBuilder.Add<LeaderboardUIController>(ui, "Leaderboard", false, "_friendListItem", friendItem);
         SceneBuilder.Get<UILabel>(leaderboard, "_notConnecteLabel").text = Localization.Localize("socialNotConnected");
-        Under(leaderboard, "_listAnchor", "_dragPanel");
+        SceneBuilder.Under(leaderboard, "_listAnchor", "_dragPanel");
 
-        DailyBonusUIController dailyBonus = Add<DailyBonusUIController>(ui, "DailyBonus", false, "_prizePerDay", GameContent.DailyBonusPrizes);
-        Label(dailyBonus.transform, "Title", "dailyBonusTitle");
-        DailyEventsUIController dailyEvents = Add<DailyEventsUIController>(ui, "DailyEvents", false, "_letters", Textures(null, "Letters", 8));
+        DailyBonusUIController dailyBonus = SceneBuilder.Add<DailyBonusUIController>(ui, "DailyBonus", false, "_prizePerDay", GameContent.DailyBonusPrizes);
+        SceneBuilder.Label(dailyBonus.transform, "Title", "dailyBonusTitle");
+        DailyEventsUIController dailyEvents = SceneBuilder.Add<DailyEventsUIController>(ui, "DailyEvents", false, "_letters", Textures("Letters", 8));
         Adopt(dailyEvents, "_letters");
-        MissionsPopupController missions = Add<MissionsPopupController>(ui, "Missions", false, "_missionListItem", missionItem);
+        MissionsPopupController missions = SceneBuilder.Add<MissionsPopupController>(ui, "Missions", false, "_missionListItem", missionItem);
 
         object[] runnerFields =
         {
@@ -172,41 +162,16 @@ public static class GameScene
             "_defaultCharacterData", GameContent.Characters[0], "_singleTimeHomeOfferItem", GameContent.SingleTimeHomeOffer,
             "_specialPackHomeOfferItem", GameContent.SpecialPackOffer, "_offerItens", GameContent.Offers, "_offerFrequencyTable", new[] { 3, 5 }
         };
-        SetFields(runner, runnerFields);
+        SceneBuilder.SetFields(runner, runnerFields);
 
-        // Each screen is a panel; tweens wait until the game plays them; every script gets blank sounds.
-        foreach (Transform screen in ui)
-        {
-            screen.gameObject.AddComponent<UIPanel>();
-        }
+        StoreScene.Finish(ui, game, hero, follower);
+        // Tweens wait until the game plays them.
         foreach (GameObject root in new[] { game, hero, follower, ui.gameObject })
         {
             foreach (UITweener tween in root.GetComponentsInChildren<UITweener>(true))
             {
                 tween.enabled = false;
             }
-            foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(true))
-            {
-                GameContent.FillSounds(script);
-            }
-        }
-    }
-
-    // A new object under parent holding T: fields set from name/value pairs, the rest filled.
-    private static T Add<T>(Transform parent, string name, bool active, params object[] fields) where T : Component
-    {
-        T component = SceneBuilder.Create(name, parent).AddComponent<T>();
-        SetFields(component, fields);
-        SceneBuilder.FillReferences(component);
-        component.gameObject.SetActive(active);
-        return component;
-    }
-
-    private static void SetFields(object target, object[] fields)
-    {
-        for (int i = 0; i < fields.Length; i += 2)
-        {
-            SceneBuilder.Set(target, (string)fields[i], fields[i + 1]);
         }
     }
 
@@ -228,23 +193,9 @@ public static class GameScene
         return child;
     }
 
-    private static UILabel Label(Transform parent, string name, string key)
+    private static UITexture[] Textures(string name, int count)
     {
-        UILabel label = SceneBuilder.Create(name, parent).AddComponent<UILabel>();
-        label.text = Localization.Localize(key);
-        return label;
-    }
-
-    private static GameObject Animated(Transform parent, string name)
-    {
-        GameObject go = SceneBuilder.Create(name, parent);
-        go.AddComponent<Animation>();
-        return go;
-    }
-
-    private static UITexture[] Textures(Transform parent, string name, int count)
-    {
-        Transform group = SceneBuilder.Create(name, parent).transform;
+        Transform group = SceneBuilder.Create(name).transform;
         UITexture[] textures = new UITexture[count];
         for (int i = 0; i < count; i++)
         {
@@ -267,28 +218,16 @@ public static class GameScene
         {
             object value = SceneBuilder.Get<object>(owner, field);
             // An array's elements share one group object.
-            TransformOf(value is Component[] ? ((Component[])value)[0].transform.parent : value).parent = owner.transform;
+            SceneBuilder.TransformOf(value is Component[] ? ((Component[])value)[0].transform.parent : value).parent = owner.transform;
         }
-    }
-
-    // Moves what one field holds under what another holds (a list under its scroll panel, a label in its group).
-    private static void Under(Component owner, string field, string parentField)
-    {
-        TransformOf(SceneBuilder.Get<object>(owner, field)).parent = TransformOf(SceneBuilder.Get<object>(owner, parentField));
-    }
-
-    private static Transform TransformOf(object value)
-    {
-        return value is GameObject ? ((GameObject)value).transform : ((Component)value).transform;
     }
 
     // A button shown later, inside its group.
     private static void Group(Component owner, string groupField, string buttonField, string key)
     {
-        Under(owner, buttonField, groupField);
-        Transform button = SceneBuilder.Get<UIImageButton>(owner, buttonField).transform;
-        button.gameObject.SetActive(false);
-        Label(button, "Text", key);
+        SceneBuilder.Under(owner, buttonField, groupField);
+        SceneBuilder.Get<UIImageButton>(owner, buttonField).gameObject.SetActive(false);
+        SceneBuilder.Button(owner, buttonField, key);
     }
 
     private static void Checkbox(SettingsUIController settings, string field, string function, string key)
@@ -296,7 +235,7 @@ public static class GameScene
         UICheckbox checkbox = SceneBuilder.Get<UICheckbox>(settings, field);
         checkbox.eventReceiver = settings.gameObject;
         checkbox.functionName = function;
-        Label(checkbox.transform, "Text", key);
+        SceneBuilder.Label(checkbox.transform, "Text", key);
     }
 
     private static GameHudUIController Hud(Transform ui)
@@ -311,18 +250,18 @@ public static class GameScene
         SplitDigitUILabel split = digits.AddComponent<SplitDigitUILabel>();
         SceneBuilder.Set(split, "_digits", digitLabels);
 
-        CollectWordAlert wordAlert = Add<CollectWordAlert>(null, "CollectWordAlert", false, "_letters", Textures(null, "Letters", 8));
+        CollectWordAlert wordAlert = SceneBuilder.Add<CollectWordAlert>(null, "CollectWordAlert", false, "_letters", Textures("Letters", 8));
         Adopt(wordAlert, "_letters");
 
-        GameHudUIController hud = Add<GameHudUIController>(ui, "Hud", false,
+        GameHudUIController hud = SceneBuilder.Add<GameHudUIController>(ui, "Hud", false,
             "_splitDigitLabel", split, "_collectWordAlert", wordAlert, "_infoTextDisplayTime", 2f,
-            "_highScoreLabelAnimation", Animated(null, "NewHighScoreLabel").GetComponent<Animation>(),
+            "_highScoreLabelAnimation", SceneBuilder.Create("NewHighScoreLabel").AddComponent<Animation>(),
             "_powerUpHudButtonOne", HudButton("PowerUpButtonOne"), "_powerUpHudButtonTwo", HudButton("PowerUpButtonTwo"),
             "_powerUpHudButtonFixed", HudButton("PowerUpButtonFixed"));
         Adopt(hud, "_splitDigitLabel", "_collectWordAlert", "_highScoreLabelAnimation", "_powerUpHudButtonOne", "_powerUpHudButtonTwo", "_powerUpHudButtonFixed");
         Drop(hud, "_distanceLabel");
         SceneBuilder.Set(SceneBuilder.Get<MissionAlertBox>(hud, "_missionAlertBox"), "_missionSetCompleteTextId", Localization.Localize("missionSetComplete"));
-        // Templates the HUD copies: the timer box stays hidden, the life icon shows through its copies.
+        // The timer box is a template the HUD copies; the flash shows only when played.
         SceneBuilder.Get<PowerUpTimerBox>(hud, "_powerUpTimerBox").gameObject.SetActive(false);
         SceneBuilder.Get<GameObjectToggle>(hud, "_screenFlash").gameObject.SetActive(false);
         return hud;
@@ -339,32 +278,19 @@ public static class GameScene
         return button;
     }
 
-    private static EggUIController Egg(Transform ui)
-    {
-        GameObject eggVisual = SceneBuilder.Create("EggVisual");
-        GameObject model = SceneBuilder.Create("Egg", eggVisual.transform);
-        Animator animator = model.AddComponent<Animator>();
-        animator.AddTransition("Open", "Base Layer.WaitOpened");
-        model.AddComponent<MeshRenderer>();
-        EggUIController egg = Add<EggUIController>(ui, "Egg", false, "_eggVisual", eggVisual, "_eggAnimator", animator,
-            "_eggMaterial", new Material(), "_rareEggMaterial", new Material(), "_tapToOpenTextId", "eggTapToOpen", "_tapToContinueTextId", "eggTapToContinue");
-        Adopt(egg, "_eggVisual");
-        return egg;
-    }
-
     private static ReviveUIController Revive(Transform ui, string name, PopupController popup, WaitMessagePopupController wait, List<StoreItemRevive> packs)
     {
-        ReviveUIController revive = Add<ReviveUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait,
+        ReviveUIController revive = SceneBuilder.Add<ReviveUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait,
             "_revivesOfferPacks", packs, "_storeNoEnoughRevivesTitleTextId", "storeNoEnoughRevivesTitle",
             "_storeNoEnoughRevivesMessageTextId", "storeNoEnoughRevivesMessage", "_storePurchaseFailTitleTextId", "storePurchaseFailTitle",
             "_storePurchaseFailMessageTextId", "storePurchaseFailMessage");
-        Label(revive.transform, "Title", "reviveTitle");
+        SceneBuilder.Label(revive.transform, "Title", "reviveTitle");
         return revive;
     }
 
     private static OfferItemUIController Offer(Transform ui, string name, PopupController popup, WaitMessagePopupController wait, EggUIController egg)
     {
-        return Add<OfferItemUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg,
+        return SceneBuilder.Add<OfferItemUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg,
             "_storePurchaseFailTitleTextId", "storePurchaseFailTitle", "_storePurchaseFailMessageTextId", "storePurchaseFailMessage");
     }
 }

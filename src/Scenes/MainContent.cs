@@ -64,7 +64,7 @@ public static class MainContent
             DailyEventsManager.SpecialCharacter special = new DailyEventsManager.SpecialCharacter();
             SceneBuilder.Set(special, "_description", "item" + character.name);
             SceneBuilder.Set(special, "_character", character);
-            SceneBuilder.Set(special, "_imageName", Image("EventCharacterDay" + character.name).name);
+            SceneBuilder.Set(special, "_imageName", GameContent.Image("EventCharacterDay" + character.name).name);
             specials.Add(special);
         }
         SceneBuilder.Set(events, "_specialCharacters", specials);
@@ -73,7 +73,7 @@ public static class MainContent
         {
             DailyEventsManager.EventIcon icon = new DailyEventsManager.EventIcon();
             SceneBuilder.Set(icon, "_event", type);
-            SceneBuilder.Set(icon, "_imageName", Image("Event" + type).name);
+            SceneBuilder.Set(icon, "_imageName", GameContent.Image("Event" + type).name);
             icons.Add(icon);
         }
         SceneBuilder.Set(events, "_eventsIcon", icons);
@@ -81,7 +81,7 @@ public static class MainContent
         List<Texture2D> letters = new List<Texture2D>();
         for (char c = 'A'; c <= 'Z'; c++)
         {
-            letters.Add(Image("Letter" + c));
+            letters.Add(GameContent.Image("Letter" + c));
         }
         SceneBuilder.Set(events, "_letters", letters);
 
@@ -94,15 +94,6 @@ public static class MainContent
         return main.GetComponentsInChildren<T>(true)[0];
     }
 
-    // Sets name/value pairs of fields.
-    private static void Set(object target, object[] fields)
-    {
-        for (int i = 0; i < fields.Length; i += 2)
-        {
-            SceneBuilder.Set(target, (string)fields[i], fields[i + 1]);
-        }
-    }
-
     // A pet with its game, UI and preview prefabs registered under the names PetData loads.
     private static PetData Pet(string name, PetData.PetTier tier, params object[] ability)
     {
@@ -113,18 +104,15 @@ public static class MainContent
         SceneBuilder.Set(pet, "_details", "pet" + name + "Details");
         SceneBuilder.Set(pet, "_description", "pet" + name + "Desc");
         SceneBuilder.Set(pet, "_sound", GameContent.Sound("Pet" + name));
-        Set(pet.Ability, ability);
+        SceneBuilder.SetFields(pet.Ability, ability);
         foreach (string suffix in new[] { "", "UI", "Preview" })
         {
-            SceneBuilder.Set(pet, "_petPrefabName".Replace("Prefab", suffix + "Prefab"), pet.name + suffix);
-            GameObject model = SceneBuilder.Prefab(pet.name + suffix);
-            model.AddComponent<Animator>();
-            SceneBuilder.Create("Body", model.transform).AddComponent<MeshRenderer>();
+            SceneBuilder.Set(pet, "_pet" + suffix + "PrefabName", pet.name + suffix);
+            GameObject model = GameContent.Model(pet.name + suffix);
             if (suffix.Length == 0)
             {
                 model.AddComponent<PetFollow>();
             }
-            Resources.Add(pet.name + suffix, model);
         }
         return pet;
     }
@@ -180,7 +168,7 @@ public static class MainContent
         SceneBuilder.Set(mission, "_textFormat", text);
         SceneBuilder.Set(mission, "_progressTextFormat", "missionProgress");
         SceneBuilder.Set(mission, "_total", total);
-        Set(mission, fields);
+        SceneBuilder.SetFields(mission, fields);
         return mission;
     }
 
@@ -191,28 +179,31 @@ public static class MainContent
 
     private static List<StoreCategory> Catalogue()
     {
-        StoreItemPowerUp headStart = Item<StoreItemPowerUp>("HeadStart", 200, null, "_powerUp", GameContent.HeadStart);
-        StoreItemPowerUp multiplier = Item<StoreItemPowerUp>("ScoreMultiplier", 200, null, "_powerUp", GameContent.ScoreMultiplier);
-        StoreItemPowerUp invencible = Item<StoreItemPowerUp>("Invencible", 200, null, "_powerUp", GameContent.Invencible);
+        StoreItemPowerUp headStart = GameContent.StoreItem<StoreItemPowerUp>("HeadStart", 200, null, "_powerUp", GameContent.HeadStart);
+        StoreItemPowerUp multiplier = GameContent.StoreItem<StoreItemPowerUp>("ScoreMultiplier", 200, null, "_powerUp", GameContent.ScoreMultiplier);
+        StoreItemPowerUp invencible = GameContent.StoreItem<StoreItemPowerUp>("Invencible", 200, null, "_powerUp", GameContent.Invencible);
         StoreItemRevive revive = GameContent.RevivePacks[0];
         CoinPacks = new List<StoreItemSoftCurrency>
         {
-            Item<StoreItemSoftCurrency>("Coins5000", 0, "coins_5000", "_quantity", 5000), Item<StoreItemSoftCurrency>("Coins20000", 0, "coins_20000", "_quantity", 20000)
+            GameContent.StoreItem<StoreItemSoftCurrency>("Coins5000", 0, "coins_5000", "_quantity", 5000),
+            GameContent.StoreItem<StoreItemSoftCurrency>("Coins20000", 0, "coins_20000", "_quantity", 20000)
         };
-        Egg = Item<StoreItemEgg>("PetEgg", 500, null, "_fastHatchTime", 30, "_mediumHatchTime", 60);
-        RareEgg = Item<StoreItemEgg>("RarePetEgg", 2000, null, "_rare", true);
-        PetSlot = Item<StoreItemPetSlot>("PetSlot", 1000, null);
-        Evolve = Item<StoreItemEvolve>("PetEvolve", 500, null);
-        List<StoreItemData> currency = new List<StoreItemData>(CoinPacks) { Item<StoreItemFreeCoins>("FreeCoins", 0, null) };
-        currency.AddRange(GameContent.StoreItems.FindAll(i => i is StoreItemDoubleCoins || (i is StoreItemPack && i.IsIap)));
+        Egg = GameContent.StoreItem<StoreItemEgg>("PetEgg", 500, null, "_fastHatchTime", 30, "_mediumHatchTime", 60);
+        RareEgg = GameContent.StoreItem<StoreItemEgg>("RarePetEgg", 2000, null, "_rare", true);
+        PetSlot = GameContent.StoreItem<StoreItemPetSlot>("PetSlot", 1000, null);
+        Evolve = GameContent.StoreItem<StoreItemEvolve>("PetEvolve", 500, null);
+        List<StoreItemData> currency = new List<StoreItemData>(CoinPacks)
+        {
+            GameContent.StoreItem<StoreItemFreeCoins>("FreeCoins", 0, null), GameContent.SingleTimeHomeOffer.StoreItem, GameContent.SpecialPackOffer.StoreItem
+        };
         return new List<StoreCategory>
         {
             Category("storeItemCategoryCharacters", true,
-                Item<StoreItemCharacter>("Ninja", 0, null, "_character", GameContent.Characters[0], "_preview", true),
-                Item<StoreItemCharacter>("NinjaGirl", 2000, null, "_character", GameContent.Characters[1], "_preview", true)),
+                GameContent.StoreItem<StoreItemCharacter>("Ninja", 0, null, "_character", GameContent.Characters[0], "_preview", true),
+                GameContent.StoreItem<StoreItemCharacter>("NinjaGirl", 2000, null, "_character", GameContent.Characters[1], "_preview", true)),
             Category("storeItemCategoryPowerUps", false, headStart, multiplier, invencible, revive, GameContent.RevivePacks[1],
-                Item<StoreItemMysteryBox>("MysteryBox", 250, null),
-                Item<StoreItemPack>("StarterPack", 800, null, "_items", new StoreItemData[] { headStart, multiplier, revive })),
+                GameContent.StoreItem<StoreItemMysteryBox>("MysteryBox", 250, null),
+                GameContent.StoreItem<StoreItemPack>("StarterPack", 800, null, "_items", new StoreItemData[] { headStart, multiplier, revive })),
             Category("storeItemCategoryMissions", false, Skip(0), Skip(1), Skip(2)),
             Category(StoreUIController.UgradesCategory, false, Upgrade(GameContent.HeadStart), Upgrade(GameContent.ScoreMultiplier), Upgrade(GameContent.Invencible)),
             Category("storeItemCategoryEggs", false, Egg, RareEgg, PetSlot),
@@ -229,22 +220,9 @@ public static class MainContent
         return category;
     }
 
-    // Title and description keys from the name; an IAP id makes it a billed item.
-    private static T Item<T>(string name, int cost, string iapId, params object[] fields) where T : StoreItemData
-    {
-        T item = ScriptableObject.CreateInstance<T>();
-        item.name = name;
-        SceneBuilder.Set(item, "_title", "item" + name);
-        SceneBuilder.Set(item, "_description", "item" + name + "Desc");
-        SceneBuilder.Set(item, "_softCurrencyCost", cost);
-        SceneBuilder.Set(SceneBuilder.Get<StoreItemData.IapId>(item, "_iapId"), "_defaultId", iapId ?? string.Empty);
-        Set(item, fields);
-        return item;
-    }
-
     private static StoreItemSkipMission Skip(int index)
     {
-        StoreItemSkipMission item = Item<StoreItemSkipMission>("SkipMission", 0, null, "_missionSetIndex", index);
+        StoreItemSkipMission item = GameContent.StoreItem<StoreItemSkipMission>("SkipMission", 0, null, "_missionSetIndex", index);
         item.name += index;
         return item;
     }
@@ -252,15 +230,7 @@ public static class MainContent
     // One cost per level below the top; the entry for the top level is never charged.
     private static StoreItemPowerUpUpgrade Upgrade(PowerUp powerUp)
     {
-        return Item<StoreItemPowerUpUpgrade>("Upgrade" + powerUp.name.Replace("PowerUp", string.Empty), 0, null, "_powerUp", powerUp, "_costPerLevel", new List<int> { 200, 400, 800, 1600, 3200, 0 });
-    }
-
-    private static Texture2D Image(string name)
-    {
-        Texture2D image = new Texture2D(1, 1);
-        image.name = name;
-        Resources.Add(name, image);
-        return image;
+        return GameContent.StoreItem<StoreItemPowerUpUpgrade>("Upgrade" + powerUp.name.Replace("PowerUp", string.Empty), 0, null, "_powerUp", powerUp, "_costPerLevel", new List<int> { 200, 400, 800, 1600, 3200, 0 });
     }
 
     private static BGMData Music(string label)

@@ -15,21 +15,21 @@ public static class PetsScene
         GameContent.Load();
         if (_petItem == null)
         {
-            PetListItem pet = StoreScene.Row<PetListItem>("PetListItem", 1f, 1f);
-            StoreScene.Under(pet, "_itemCount", "_itemCountGroup");
+            PetListItem pet = SceneBuilder.Row<PetListItem>("PetListItem", 1f, 1f);
+            SceneBuilder.Under(pet, "_itemCount", "_itemCountGroup");
             _petItem = pet.gameObject;
-            HatchSlotListItem hatch = StoreScene.Row<HatchSlotListItem>("HatchSlotListItem", 1f, 1f);
+            HatchSlotListItem hatch = SceneBuilder.Row<HatchSlotListItem>("HatchSlotListItem", 1f, 1f);
             SceneBuilder.Set(hatch, "_eggMaterial", new Material());
             SceneBuilder.Set(hatch, "_rareEggMaterial", new Material());
             SceneBuilder.Create("Egg", SceneBuilder.Get<GameObject>(hatch, "_eggVisual").transform).AddComponent<MeshRenderer>();
-            StoreScene.Button(hatch, "_finishButtom", "petSlotFinishNow");
-            StoreScene.Under(hatch, "_hatchButtonLabel", "_openButton");
+            SceneBuilder.Button(hatch, "_finishButtom", "petSlotFinishNow");
+            SceneBuilder.Under(hatch, "_hatchButtonLabel", "_openButton");
             SceneBuilder.Get<UILabel>(hatch, "_hatchButtonLabel").text = Localization.Localize("petSlotOpen");
             _hatchItem = hatch.gameObject;
-            _emptyItem = StoreScene.Row<EmptySlotListItem>("EmptySlotListItem", 1f, 1f).gameObject;
-            StoreScene.Label(_emptyItem.transform, "Text", "petSlotEmpty");
-            _addItem = StoreScene.Row<AddSlotListItem>("AddSlotListItem", 1f, 1f).gameObject;
-            StoreScene.Label(_addItem.transform, "Text", "petSlotAdd");
+            _emptyItem = SceneBuilder.Row<EmptySlotListItem>("EmptySlotListItem", 1f, 1f).gameObject;
+            SceneBuilder.Label(_emptyItem.transform, "Text", "petSlotEmpty");
+            _addItem = SceneBuilder.Row<AddSlotListItem>("AddSlotListItem", 1f, 1f).gameObject;
+            SceneBuilder.Label(_addItem.transform, "Text", "petSlotAdd");
         }
 
         Transform ui = SceneBuilder.Create("UI").transform;
@@ -38,11 +38,11 @@ public static class PetsScene
         EggUIController egg = StoreScene.Egg(ui);
         PetInfoUIController info = Info(ui, "PetInfo");
         PetInfoUIController evolved = Info(ui, "PetEvolved");
-        StoreScene.Label(evolved.transform, "Title", "petEvolveSuccess");
-        PetEvolveUIController evolve = StoreScene.Add<PetEvolveUIController>(ui, "PetEvolve", false);
-        StoreScene.Label(evolve.transform, "Evolve", "petEvolveConfirm");
+        SceneBuilder.Label(evolved.transform, "Title", "petEvolveSuccess");
+        PetEvolveUIController evolve = SceneBuilder.Add<PetEvolveUIController>(ui, "PetEvolve", false);
+        SceneBuilder.Label(evolve.transform, "Evolve", "petEvolveConfirm");
 
-        PetUIController pets = StoreScene.Add<PetUIController>(ui, "Pets", true,
+        PetUIController pets = SceneBuilder.Add<PetUIController>(ui, "Pets", true,
             "_listItem", _petItem, "_addSlotListItem", _addItem, "_emptySlotListItem", _emptyItem, "_hatchEggListItem", _hatchItem,
             "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg, "_petInfoUIController", info,
             "_petEvolveSuccessUIController", evolved, "_petEvolveUIController", evolve,
@@ -52,21 +52,21 @@ public static class PetsScene
             "storePurchaseFailTitleTextId", "storePurchaseFailTitle", "storePurchaseFailMessageTextId", "storePurchaseFailMessage",
             "storePurchaseSucessTitleTextId", "storePurchaseSucessTitle", "storePurchaseSucessMessageTextId", "storePurchaseSucessMessage",
             "storeItemDescriptionTitleTextId", "storeItemDescriptionTitle");
-        StoreScene.Label(pets.transform, "Title", "petsTitle");
-        StoreScene.Label(SceneBuilder.Get<UILabel>(pets, "_eggPriceLabel").transform, "Text", "petBuyEgg");
-        StoreScene.Under(pets, "_dragPanel", "_allPetsGroup");
-        StoreScene.Under(pets, "_listAnchor", "_dragPanel");
+        SceneBuilder.Label(pets.transform, "Title", "petsTitle");
+        SceneBuilder.Label(SceneBuilder.Get<UILabel>(pets, "_eggPriceLabel").transform, "Text", "petBuyEgg");
+        SceneBuilder.Under(pets, "_dragPanel", "_allPetsGroup");
+        SceneBuilder.Under(pets, "_listAnchor", "_dragPanel");
         foreach (string field in new[] { "_dragPanelEvolve", "_evolveItemAnchor", "_evolvePetName", "_evolveColorBG" })
         {
-            StoreScene.Under(pets, field, "_evolvePetGroup");
+            SceneBuilder.Under(pets, field, "_evolvePetGroup");
         }
-        StoreScene.Under(pets, "_listAnchorEvolve", "_dragPanelEvolve");
+        SceneBuilder.Under(pets, "_listAnchorEvolve", "_dragPanelEvolve");
         GameObject evolveGroup = SceneBuilder.Get<GameObject>(pets, "_evolvePetGroup");
-        StoreScene.Label(evolveGroup.transform, "Title", "petEvolveSelect");
+        SceneBuilder.Label(evolveGroup.transform, "Title", "petEvolveSelect");
         evolveGroup.SetActive(false);
         SceneBuilder.Get<GameObjectToggle>(pets, "_screenFlash").gameObject.SetActive(false);
-        StoreScene.Button(pets, "_cancelEvolveGroup", "petEvolveCancel");
-        StoreScene.Button(pets, "_backGroup", "storeBack");
+        SceneBuilder.Button(pets, "_cancelEvolveGroup", "petEvolveCancel");
+        SceneBuilder.Button(pets, "_backGroup", "storeBack");
         foreach (string tip in new[] { "FinishEggTip", "OpenEggTip", "AboutPetsTip", "AboutEvolveTip" })
         {
             StoreScene.Tip(pets.transform, tip);
@@ -77,17 +77,17 @@ public static class PetsScene
     // The pet detail screen: the action buttons sit in their group, the egg offer in its own.
     private static PetInfoUIController Info(Transform ui, string name)
     {
-        PetInfoUIController info = StoreScene.Add<PetInfoUIController>(ui, name, false);
+        PetInfoUIController info = SceneBuilder.Add<PetInfoUIController>(ui, name, false);
         foreach (string button in new[] { "_buttonEquip", "_buttonEquipped", "_buttonSell", "_buttonEvolve", "_sellPetPrizeLabel" })
         {
-            StoreScene.Under(info, button, "_buttonsGroup");
+            SceneBuilder.Under(info, button, "_buttonsGroup");
         }
-        StoreScene.Under(info, "_eggPriceLabel", "_buyEggGroup");
-        StoreScene.Button(info, "_buttonEquip", "petEquip");
-        StoreScene.Button(info, "_buttonEquipped", "petEquipped");
-        StoreScene.Button(info, "_buttonSell", "petSell");
-        StoreScene.Button(info, "_buttonEvolve", "petEvolve");
-        StoreScene.Button(info, "_buyEggGroup", "petBuyEgg");
+        SceneBuilder.Under(info, "_eggPriceLabel", "_buyEggGroup");
+        SceneBuilder.Button(info, "_buttonEquip", "petEquip");
+        SceneBuilder.Button(info, "_buttonEquipped", "petEquipped");
+        SceneBuilder.Button(info, "_buttonSell", "petSell");
+        SceneBuilder.Button(info, "_buttonEvolve", "petEvolve");
+        SceneBuilder.Button(info, "_buyEggGroup", "petBuyEgg");
         return info;
     }
 }

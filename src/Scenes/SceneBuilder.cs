@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-// Shared helper of the scene builders: objects, serialized fields by reflection, prefabs.
+// Shared helper of the scene builders: objects, serialized fields by reflection, prefabs, rows and labels.
 public static class SceneBuilder
 {
 	private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -21,22 +21,31 @@ public static class SceneBuilder
 
 	public static void Set(object target, string field, object value)
 	{
-		FieldInfo info = Find(target.GetType(), field);
-		if (info == null)
-		{
-			throw new ArgumentException(target.GetType().Name + " has no field " + field);
-		}
-		info.SetValue(target, value);
+		Find(target, field).SetValue(target, value);
 	}
 
 	public static T Get<T>(object target, string field)
 	{
-		FieldInfo info = Find(target.GetType(), field);
-		if (info == null)
+		return (T)Find(target, field).GetValue(target);
+	}
+
+	// Sets the fields of name/value pairs.
+	public static void SetFields(object target, params object[] fields)
+	{
+		for (int i = 0; i < fields.Length; i += 2)
 		{
-			throw new ArgumentException(target.GetType().Name + " has no field " + field);
+			Set(target, (string)fields[i], fields[i + 1]);
 		}
-		return (T)info.GetValue(target);
+	}
+
+	// A new object under parent holding T: fields set from name/value pairs, the rest filled.
+	public static T Add<T>(Transform parent, string name, bool active, params object[] fields) where T : Component
+	{
+		T component = Create(name, parent).AddComponent<T>();
+		SetFields(component, fields);
+		FillReferences(component);
+		component.gameObject.SetActive(active);
+		return component;
 	}
 
 	// GameObject fields of outside code (message receivers) are left alone.
@@ -54,9 +63,43 @@ public static class SceneBuilder
 		return go;
 	}
 
-	private static FieldInfo Find(Type type, string field)
+	// A list row prefab; its collider's size spaces the rows.
+	public static T Row<T>(string name, float width, float height) where T : Component
 	{
-		for (; type != null; type = type.BaseType)
+		GameObject go = Prefab(name);
+		go.AddComponent<Collider>().size = new Vector3(width, height, 0.1f);
+		T row = go.AddComponent<T>();
+		FillReferences(row);
+		return row;
+	}
+
+	public static UILabel Label(Transform parent, string name, string key)
+	{
+		UILabel label = Create(name, parent).AddComponent<UILabel>();
+		label.text = Localization.Localize(key);
+		return label;
+	}
+
+	// Moves what one field holds under what another holds (a list under its panel, a button in its group).
+	public static void Under(Component owner, string field, string parentField)
+	{
+		TransformOf(Get<object>(owner, field)).parent = TransformOf(Get<object>(owner, parentField));
+	}
+
+	// A button (or group) field gets a label with the key as its text.
+	public static void Button(Component owner, string field, string key)
+	{
+		Label(TransformOf(Get<object>(owner, field)), "Text", key);
+	}
+
+	public static Transform TransformOf(object value)
+	{
+		return value is GameObject ? ((GameObject)value).transform : ((Component)value).transform;
+	}
+
+	private static FieldInfo Find(object target, string field)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
 		{
 			FieldInfo info = type.GetField(field, Flags);
 			if (info != null)
@@ -64,7 +107,7 @@ public static class SceneBuilder
 				return info;
 			}
 		}
-		return null;
+		throw new ArgumentException(target.GetType().Name + " has no field " + field);
 	}
 
 	private static IEnumerable<FieldInfo> SerializedFields(Type type)

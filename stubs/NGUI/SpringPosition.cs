@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class SpringPosition : MonoBehaviour
 {
-    public Vector3 target;
-    public float strength = 10f;
+    [SerializeField] private Vector3 _target;
+    [SerializeField] private float _strength;
 
     public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
     {
@@ -13,18 +13,18 @@ public class SpringPosition : MonoBehaviour
         {
             sp = go.AddComponent<SpringPosition>();
         }
-        sp.target = pos;
-        sp.strength = strength;
+        sp._target = pos;
+        sp._strength = strength;
         sp.enabled = true;
         return sp;
     }
 
     private void Update()
     {
-        Vector3 pos = Vector3.Lerp(transform.localPosition, target, 1f - Mathf.Exp(-strength * Time.deltaTime));
-        if ((target - pos).magnitude < 0.001f)
+        Vector3 pos = Vector3.Lerp(transform.localPosition, _target, 1f - Mathf.Exp(-_strength * Time.deltaTime));
+        if ((_target - pos).magnitude < 0.001f)
         {
-            pos = target;
+            pos = _target;
             enabled = false;
         }
         transform.localPosition = pos;

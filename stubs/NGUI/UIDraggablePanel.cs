@@ -74,8 +74,8 @@ public class UIDraggablePanel : MonoBehaviour
 
     private void LateUpdate()
     {
-        float x = horizontalScrollBar != null ? horizontalScrollBar.scrollValue : float.NaN;
-        float y = verticalScrollBar != null ? verticalScrollBar.scrollValue : float.NaN;
+        float x = ScrollValue(horizontalScrollBar);
+        float y = ScrollValue(verticalScrollBar);
         if (!Same(x, _appliedX) || !Same(y, _appliedY))
         {
             Scroll(x, y);
@@ -117,8 +117,13 @@ public class UIDraggablePanel : MonoBehaviour
         {
             verticalScrollBar.scrollValue = (b.max.y - clip.w * 0.5f - clip.y) / (b.size.y - clip.w);
         }
-        _appliedX = horizontalScrollBar != null ? horizontalScrollBar.scrollValue : float.NaN;
-        _appliedY = verticalScrollBar != null ? verticalScrollBar.scrollValue : float.NaN;
+        _appliedX = ScrollValue(horizontalScrollBar);
+        _appliedY = ScrollValue(verticalScrollBar);
+    }
+
+    private static float ScrollValue(UIScrollBar bar)
+    {
+        return bar != null ? bar.scrollValue : float.NaN;
     }
 
     private static float Clamp(float value, float a, float b)

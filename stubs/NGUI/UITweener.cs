@@ -1,4 +1,4 @@
-// Stands in for NGUI's UITweener: plays from 0 to 1 (forward) or back over duration seconds of game time, after delay;
+// Stands in for NGUI's UITweener: plays from 0 to 1 (forward) or back over a second, after delay;
 // at the end it reports onFinished and sends callWhenFinished to eventReceiver. Nothing is drawn.
 using UnityEngine;
 
@@ -6,8 +6,9 @@ public class UITweener : MonoBehaviour
 {
     public delegate void OnFinished(UITweener tween);
 
+    private const float Duration = 1f;
+
     public float delay;
-    public float duration = 1f;
     public GameObject eventReceiver;
     public string callWhenFinished;
 
@@ -49,7 +50,7 @@ public class UITweener : MonoBehaviour
             return;
         }
 
-        float step = duration > 0f ? Time.deltaTime / duration : 1f;
+        float step = Time.deltaTime / Duration;
         _factor += _reverse ? -step : step;
         // The small margin keeps float sums of frame times from adding a frame.
         if (_reverse ? _factor > 0.0001f : _factor < 0.9999f)

@@ -6,22 +6,17 @@ public static class GameNotificationServices
 {
     public class GameNotification
     {
-        public readonly int id;
-        public readonly int type;
         public DateTime fireUTCDate;
         public int badgeCount;
         public string alertBody;
 
+        // The id and type matter only to the device's service.
         public GameNotification(int id, int type)
         {
-            this.id = id;
-            this.type = type;
         }
     }
 
-    private static readonly List<GameNotification> _scheduled = new List<GameNotification>();
-
-    public static IList<GameNotification> Scheduled { get { return _scheduled.AsReadOnly(); } }
+    public static readonly List<GameNotification> Scheduled = new List<GameNotification>();
 
     public static void RegisterForNotifications()
     {
@@ -29,18 +24,18 @@ public static class GameNotificationServices
 
     public static void ScheduleLocalNotification(GameNotification notification)
     {
-        _scheduled.Add(notification);
+        Scheduled.Add(notification);
         UnityEngine.Debug.Log("Notification scheduled for " + notification.fireUTCDate.ToString("u") + ": " + notification.alertBody);
     }
 
     public static void CancelAllLocalNotifications()
     {
         UnityEngine.Debug.Log("Notifications cancelled");
-        _scheduled.Clear();
+        Scheduled.Clear();
     }
 
+    // Clears the delivered notifications; none are shown here.
     public static void ClearLocalNotifications()
     {
-        _scheduled.Clear();
     }
 }

@@ -36,9 +36,9 @@ public class SignInService
     public bool SignIn()
     {
         JsonNode file = Read();
-        LocalUser = file != null && file["player"] != null ? ReadUser(file["player"]) : null;
+        LocalUser = file != null ? ReadUser(file["player"]) : null;
         Friends = new List<User>();
-        if (LocalUser != null && file["friends"] is JsonArray friends)
+        if (file != null && file["friends"] is JsonArray friends)
         {
             foreach (JsonNode friend in friends)
             {
@@ -58,7 +58,7 @@ public class SignInService
     public Dictionary<string, Score> LoadScores()
     {
         JsonNode file = LocalUser != null ? Read() : null;
-        if (file == null || file["player"] == null)
+        if (file == null)
         {
             return null;
         }
@@ -85,7 +85,7 @@ public class SignInService
     public bool ReportScore(long value)
     {
         JsonNode file = LocalUser != null ? Read() : null;
-        if (file == null || file["player"] == null)
+        if (file == null)
         {
             return false;
         }
@@ -101,11 +101,13 @@ public class SignInService
         return file != null && file["invites"] != null ? (int)file["invites"] : 0;
     }
 
+    // The file, or null when it is missing, unreadable or has no player.
     private static JsonNode Read()
     {
         try
         {
-            return File.Exists(FilePath) ? JsonNode.Parse(File.ReadAllText(FilePath)) : null;
+            JsonNode file = File.Exists(FilePath) ? JsonNode.Parse(File.ReadAllText(FilePath)) : null;
+            return file != null && file["player"] != null ? file : null;
         }
         catch (System.Text.Json.JsonException)
         {

@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         private float _time, _stamp, _speed = 1f;
         internal bool playing;
-        public string name { get; internal set; }
+        internal string name;
         public bool enabled { get; set; }
         public float length { get; set; } = 1f;
         public float speed { get { return _speed; } set { Rebase(); _speed = value; } }
@@ -69,7 +69,7 @@ namespace UnityEngine
     {
         public Keyframe(float time, float value) : this() { this.time = time; this.value = value; }
         public float time { get; set; }
-        public float value { get; set; }
+        internal float value { get; set; }
     }
 
     [Serializable]
@@ -103,7 +103,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
-        private readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
         private readonly Dictionary<int, int> _transitions = new Dictionary<int, int>();
         private int _state;
 
@@ -125,7 +124,7 @@ namespace UnityEngine
         public bool GetBool(int id) { return _parameters.TryGetValue(id, out object v) && v is bool b && b; }
         public void SetFloat(int id, float value) { _parameters[id] = value; }
         public void SetInteger(int id, int value) { _parameters[id] = value; }
-        public void SetLayerWeight(int layerIndex, float weight) { _layerWeights[layerIndex] = weight; }
+        public void SetLayerWeight(int layerIndex, float weight) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { nameHash = layerIndex == 0 ? _state : 0 }; }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return GetCurrentAnimatorStateInfo(layerIndex); }
     }

@@ -12,8 +12,6 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string persistentDataPath { get { return Engine.DataDir; } }
-        public static string loadedLevelName { get; internal set; } = "";
 
         // Applied at the end of the frame.
         public static void LoadLevel(string name) { Engine.PendingLevel = name; }
@@ -25,7 +23,7 @@ namespace UnityEngine
     {
         public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { Log("Warning: " + message); }
-        public static void LogError(object message) { Log("Error: " + message); }
+        internal static void LogError(object message) { Log("Error: " + message); }
         internal static void LogException(Exception e) { Log("Exception: " + e); }
     }
 

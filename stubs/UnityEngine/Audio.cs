@@ -3,8 +3,7 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        [SerializeField] private float _length = 1f;
-        public float length { get { return _length; } set { _length = value; } }
+        [SerializeField] internal float _length = 1f;
     }
 
     public class AudioSource : Behaviour
@@ -23,7 +22,7 @@ namespace UnityEngine
         public float pitch { get { return _pitch; } set { _pitch = value; } }
         public int priority { get { return _priority; } set { _priority = value; } }
         // A clip that does not loop plays for its length in game time.
-        public bool isPlaying { get { return _playing && _clip != null && (_loop || Time._time - _startTime < _clip.length); } }
+        public bool isPlaying { get { return _playing && _clip != null && (_loop || Time._time - _startTime < _clip._length); } }
 
         public void Play() { _playing = true; _startTime = Time._time; }
         public void Stop() { _playing = false; }

@@ -45,7 +45,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && ReferenceEquals(routine._owner, this)) routine._done = true; }
         public void StopAllCoroutines() { Engine.StopCoroutines(this); }
     }
 }

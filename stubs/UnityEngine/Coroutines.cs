@@ -99,9 +99,8 @@ namespace UnityEngine
             _done = true;
         }
 
-        public bool isDone { get { return _done; } }
+        internal bool isDone { get { return _done; } }
         public string error { get; private set; }
-        public byte[] bytes { get { return _done ? _bytes : new byte[0]; } }
         public string text
         {
             get
@@ -111,16 +110,7 @@ namespace UnityEngine
                 return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
             }
         }
-        // The size is read from a PNG header; other data gives an empty texture.
-        public Texture2D texture
-        {
-            get
-            {
-                byte[] b = bytes;
-                bool png = b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G';
-                return png ? new Texture2D(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]) : new Texture2D(0, 0);
-            }
-        }
+        public Texture2D texture { get { return new Texture2D(0, 0); } }
         public void Dispose() { }
     }
 }

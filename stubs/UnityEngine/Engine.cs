@@ -45,9 +45,7 @@ namespace UnityEngine
             Objects.Clear(); Behaviours.Clear(); Colliders.Clear(); Bodies.Clear();
             _coroutines.Clear(); _invokes.Clear(); _destroys.Clear(); _pending.Clear(); _levels.Clear();
             _defer = false; Frame = 0; PendingLevel = null; QuitRequested = false;
-            Application.loadedLevelName = "";
-            Time.Reset(); Input.Reset(); Physics.Reset(); PlayerPrefs.Reset(); Resources.Clear();
-            Random.seed = 0;
+            Time.Reset(); Input.Reset(); Physics.Reset(); PlayerPrefs.Reset(); Resources.Clear(); Random.Reset();
             _dataDir = null;
             if (dataDir != null) Directory.CreateDirectory(_dataDir = Path.GetFullPath(dataDir));
         }
@@ -62,7 +60,6 @@ namespace UnityEngine
             try { build.Invoke(null, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             finally { _defer = false; }
-            Application.loadedLevelName = name;
             if (!_levels.Contains(name)) _levels.Add(name);
             FlushPending();
             foreach (MonoBehaviour mb in Behaviours.ToArray()) if (mb.m_Live) Call(mb, "OnLevelWasLoaded", _levels.IndexOf(name));
@@ -98,7 +95,6 @@ namespace UnityEngine
                 if (d.due <= Time._time && _destroys.Remove(d) && !d.target.m_Destroyed) DestroyNow(d.target);
             if (PendingLevel != null) { string level = PendingLevel; PendingLevel = null; LoadScene(level); }
             Time._time += Time.deltaTime;
-            Time._realtime += deltaTime;
             PlayerPrefs.Save();
         }
 
@@ -116,7 +112,7 @@ namespace UnityEngine
         public static void Touch(TouchPhase phase, Vector2 position) { Input.AddTouch(phase, position); }
         public static void Key(KeyCode key) { Input.AddKey(key); }
 
-        public static string FilesUrl(string url)
+        internal static string FilesUrl(string url)
         {
             const string prefix = "https://files.example/";
             string root = Environment.GetEnvironmentVariable("RUNNER_FILES_URL");

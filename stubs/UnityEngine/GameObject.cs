@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool _activeSelf = true, _dontDestroy;
         private readonly Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool active)
         {
@@ -37,8 +36,6 @@ namespace UnityEngine
         }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)
         {

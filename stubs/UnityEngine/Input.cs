@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public enum KeyCode
     {
         None = 0, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, X = 120,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
     }
 
     public struct Touch
@@ -27,12 +27,10 @@ namespace UnityEngine
         private static bool _mouseDown;
 
         public static int touchCount { get { return _touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
         public static Touch GetTouch(int index) { return _touches[index]; }
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButton(int button) { return button == 0 && _mouseDown; }
         public static bool GetButton(string buttonName) { return buttonName == "Fire1" && _mouseDown; }
-        public static bool GetKey(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
         public static float GetAxis(string axisName) { return 0f; }
@@ -46,7 +44,7 @@ namespace UnityEngine
             _touches = _touchQueue.Count > 0 ? new[] { _touchQueue.Dequeue() } : new Touch[0];
             if (_touches.Length > 0)
             {
-                mousePosition = _touches[0].position;
+                mousePosition = new Vector3(_touches[0].position.x, _touches[0].position.y);
                 _mouseDown = _touches[0].phase != TouchPhase.Ended && _touches[0].phase != TouchPhase.Canceled;
             }
             _up = _down;

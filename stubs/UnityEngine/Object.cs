@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum HideFlags { None = 0, HideInInspector = 2, HideAndDontSave = 13 }
 
     public class Object
     {
@@ -39,15 +39,12 @@ namespace UnityEngine
         }
         public static Object FindObjectOfType(Type type) { return Engine.FindObjectOfType(type); }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
-        public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
-
-        private static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
+        public static Object Instantiate(Object original)
         {
             if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (original is GameObject go) return Cloner.CloneTree(go, map, place, position, rotation);
-            if (original is Component c) { Cloner.CloneTree(c.gameObject, map, place, position, rotation); return (Object)map[c]; }
+            if (original is GameObject go) return Cloner.CloneTree(go, map);
+            if (original is Component c) { Cloner.CloneTree(c.gameObject, map); return (Object)map[c]; }
             Object copy = (Object)original.MemberwiseClone();
             copy.m_Destroyed = false;
             copy.m_InstanceId = ++_nextId;
@@ -59,8 +56,7 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Cloner.FillDefaults(Activator.CreateInstance(type, true), 0); }
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)Cloner.FillDefaults(Activator.CreateInstance(typeof(T), true), 0); }
     }
 
     // Copies object trees and serialized fields the way Unity's Instantiate does.
@@ -68,7 +64,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static GameObject CloneTree(GameObject src, Dictionary<object, object> map, bool place, Vector3 position, Quaternion rotation)
+        internal static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
         {
             // A prefab (inactive root kept across loads) gives an active copy, as Unity's prefab assets do.
             bool active = src.activeSelf || (src.transform.parent is null && Engine.IsKept(src));
@@ -76,8 +72,8 @@ namespace UnityEngine
             foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
                 if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map, 0);
             Transform t = root.transform, s = src.transform;
-            t._localPosition = place ? position : s.position;
-            t._localRotation = place ? rotation : s.rotation;
+            t._localPosition = s.position;
+            t._localRotation = s.rotation;
             t._localScale = s.lossyScale;
             root.name = src.name + "(Clone)";
             root.SetActive(active);

@@ -145,7 +145,7 @@ namespace UnityEngine
         }
 
         // Once a frame: moves non-kinematic bodies by their velocity (no gravity), then sends the
-        // enter (and trigger exit) messages for boxes of a body that start (stop) to overlap another box.
+        // enter messages for boxes of a body that start to overlap another box.
         internal static void Step()
         {
             foreach (Rigidbody rb in Engine.Bodies.ToArray())
@@ -171,15 +171,12 @@ namespace UnityEngine
                     if (now.Add(key) && !_contacts.Contains(key)) entered.Add(key);
                 }
             }
-            HashSet<(Collider, Collider)> old = _contacts;
             _contacts = now;
             foreach ((Collider a, Collider b) in entered)
             {
                 if (a.isTrigger || b.isTrigger) { Send(a, "OnTriggerEnter", b); Send(b, "OnTriggerEnter", a); }
                 else { Send(a, "OnCollisionEnter", new Collision(b)); Send(b, "OnCollisionEnter", new Collision(a)); }
             }
-            foreach ((Collider a, Collider b) in old)
-                if (!now.Contains((a, b)) && (a.isTrigger || b.isTrigger) && a.Live && b.Live) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
         }
 
         // To the collider's object and, when elsewhere, to its body's object.

@@ -45,7 +45,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) _dirty = true; }
-        public static void DeleteAll() { Values.Clear(); _dirty = true; }
 
         public static void Save()
         {

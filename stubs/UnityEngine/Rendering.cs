@@ -1,26 +1,19 @@
-// Stand-in for the Unity engine: renderers, materials, textures, shaders, cameras, gizmos and particles (state only, no drawing).
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine: renderers, materials, textures, shaders, the screen, cameras, gizmos and particles (state only, no drawing).
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Material : Object
     {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         [SerializeField] private Texture _mainTexture;
         public Texture mainTexture { get { return _mainTexture; } set { _mainTexture = value; } }
-        public void SetColor(string propertyName, Color color) { _values[propertyName] = color; }
-        public void SetFloat(string propertyName, float value) { _values[propertyName] = value; }
+        public void SetColor(string propertyName, Color color) { }
+        public void SetFloat(string propertyName, float value) { }
     }
 
     public class Renderer : Component
@@ -80,9 +73,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void Clear() { }
     }
 }

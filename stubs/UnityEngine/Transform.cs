@@ -33,9 +33,8 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale, false); } }
-        public Matrix4x4 worldToLocalMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale, true); } }
+        public Matrix4x4 localToWorldMatrix { get { return new Matrix4x4(); } }
+        public Matrix4x4 worldToLocalMatrix { get { return new Matrix4x4(); } }
 
         internal Vector3 TransformPoint(Vector3 p)
         {
@@ -73,9 +72,7 @@ namespace UnityEngine
                 Engine.RefreshTree(gameObject);
             }
         }
-        public Transform root { get { Transform t = this; while (t._parent is not null) t = t._parent; return t; } }
-        public int childCount { get { return _children.Count; } }
-        public Transform GetChild(int index) { return _children[index]; }
+        internal Transform root { get { Transform t = this; while (t._parent is not null) t = t._parent; return t; } }
         public Transform Find(string name)
         {
             Transform t = this;

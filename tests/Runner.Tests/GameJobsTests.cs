@@ -6,58 +6,27 @@ using Xunit;
 
 // Jobs 1, 5-8, 13, 17, 19 and 20 through the Game scene, driven with the host's commands.
 [Collection("Engine")]
-public class GameJobsTests : IDisposable
+public class GameJobsTests : TestGame
 {
-    private readonly string _dir = Path.Combine(Path.GetTempPath(), "runner-tests-" + Guid.NewGuid().ToString("N"));
     private readonly List<string> _log = new List<string>();
 
     public GameJobsTests()
     {
-        Directory.CreateDirectory(_dir);
         Engine.Logged += _log.Add;
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         Engine.Logged -= _log.Add;
-        Engine.Reset();
-        Directory.Delete(_dir, true);
+        base.Dispose();
     }
 
-    private static PlayerProfile Profile
+    // Starts the program past the tutorial and waits on the home screen.
+    private void StartApp(float wait = 2f, Action prefs = null)
     {
-        get { return RunnerApp.Instance.PlayerProfile; }
-    }
-
-    private static MovementController Hero
-    {
-        get { return RunnerController.Instance.MovementController; }
-    }
-
-    // Starts the program on the test's data folder, past the tutorial, and waits on the home screen.
-    private void StartApp(float wait = 2f)
-    {
-        Engine.Reset(_dir);
-        Engine.LoadScene("Main");
+        Start(prefs, 0f);
         Profile.TutorialDone = true;
         Engine.Run(wait);
-    }
-
-    private static void Do(params string[] commands)
-    {
-        foreach (string command in commands)
-        {
-            Assert.Equal("", HostCommands.Execute(command));
-        }
-    }
-
-    private static void Until(Func<bool> condition)
-    {
-        for (int i = 0; i < 3000 && !condition(); i++)
-        {
-            Engine.Step();
-        }
-        Assert.True(condition());
     }
 
     // Runs without input until the hero crashes, declines the revive and taps on to the end screen.
@@ -103,13 +72,16 @@ public class GameJobsTests : IDisposable
     }
 
     [Fact]
-    public void Job1HomeShowsTheHighScoreAndTapsStartOnlyAfterOneAndAHalfSeconds()
+    public void Job1MainCountsTheSessionAndHomeShowsTheHighScoreAndTapsStartOnlyAfterOneAndAHalfSeconds()
     {
         StartApp();
+        Assert.Equal(1, RunnerApp.Instance.GetSessionCount());
+        Assert.False(RunnerApp.Instance.IsRestart());
         Profile.Score = 321;
         RunnerApp.Instance.SaveGame();
 
         StartApp(1f);
+        Assert.Equal(2, RunnerApp.Instance.GetSessionCount());
         Do("tap", "wait 1");
         Assert.False(Active("Hud"));
         Assert.True(Active("Start"));
@@ -128,9 +100,15 @@ public class GameJobsTests : IDisposable
         int coins = Profile.SoftCurrency;
         Do("tap");
         Until(() => Active("Revive") || Active("ReviveTimed"));
+        // The crashed hero stands still; the revive brings him back past the obstacle with full lives.
+        float z = Hero.transform.position.z;
+        Do("wait 0.5");
+        Assert.Equal(0, Hero.Lifes);
+        Assert.Equal(z, Hero.transform.position.z);
         Do("click ReviveUIController.OnReviveButton", "wait 1");
         Assert.Equal(0, Profile.ExtralLifes);
         Assert.Equal(Hero.MaxLifes, Hero.Lifes);
+        Assert.True(Hero.transform.position.z > z + 3f);
         Assert.True(Active("Hud"));
 
         Until(() => Active("Revive") || Active("ReviveTimed"));
@@ -246,65 +224,63 @@ public class GameJobsTests : IDisposable
     [Fact]
     public void Job17ServerConfigIsFetchedAtStartAndOnResumeAndKeptWhenTheFetchFails()
     {
-        string folder = Path.Combine(_dir, "files", "ninjakidrun");
-        Directory.CreateDirectory(folder);
-        string old = Environment.GetEnvironmentVariable("RUNNER_FILES_URL");
-        try
-        {
-            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", new Uri(Path.Combine(_dir, "files")).AbsoluteUri);
-            File.WriteAllText(Path.Combine(folder, "config_android.json"), "{\"rateItMessageMaxBuild\":\"999\",\"socialLoginPrize\":500,\"adsPerSession\":3}");
-            StartApp();
-            Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
-            Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
+        Config("\"socialLoginPrize\": 500, \"adsPerSession\": 3");
+        StartApp();
+        Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
+        Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
 
-            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", null);
-            StartApp();
-            Assert.Contains(_log, line => line.StartsWith("Warning: Could not load https://files.example/ninjakidrun/config_android.json"));
-            Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
-            Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
+        Environment.SetEnvironmentVariable("RUNNER_FILES_URL", null);
+        StartApp();
+        Assert.Contains(_log, line => line.StartsWith("Warning: Could not load https://files.example/ninjakidrun/config_android.json"));
+        Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
+        Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
 
-            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", new Uri(Path.Combine(_dir, "files")).AbsoluteUri);
-            File.WriteAllText(Path.Combine(folder, "config_android.json"), "{\"rateItMessageMaxBuild\":\"999\",\"socialLoginPrize\":700}");
-            Engine.ApplicationPause(true);
-            Engine.ApplicationPause(false);
-            Engine.Step();
-            Assert.Equal(700, PlayerPrefs.GetInt("SocialLoginPrizeSaveKey"));
-            Assert.Equal(1, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("RUNNER_FILES_URL", old);
-        }
+        Config("\"socialLoginPrize\": 700");
+        Engine.ApplicationPause(true);
+        Engine.ApplicationPause(false);
+        Engine.Step();
+        Assert.Equal(700, PlayerPrefs.GetInt("SocialLoginPrizeSaveKey"));
+        Assert.Equal(1, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
     }
 
     [Fact]
     public void Job19HomeOfferSpecialPackExitPopupReviewAndOffersEveryFewRuns()
     {
         // The special pack window as the config and the first app pause leave it: open since an hour ago.
-        Engine.Reset(_dir);
         DateTime opened = DateTime.Now.AddHours(-1);
-        PlayerPrefs.SetInt("SpecialPackEnabledSaveKey", 1);
-        PlayerPrefs.SetInt("SpecialPackStartAfterSaveKey", 0);
-        PlayerPrefs.SetString("SpecialPackInitialTimeSaveKey", opened.ToShortDateString() + " " + opened.ToLongTimeString());
-        StartApp();
+        StartApp(2f, () =>
+        {
+            PlayerPrefs.SetInt("SpecialPackEnabledSaveKey", 1);
+            PlayerPrefs.SetInt("SpecialPackStartAfterSaveKey", 0);
+            PlayerPrefs.SetString("SpecialPackInitialTimeSaveKey", opened.ToShortDateString() + " " + opened.ToLongTimeString());
+        });
         Assert.Equal("Double all the coins you collect!", Text("Offer/description"));
         Assert.Equal("1 day", Text("Start/specialPackGroup/specialPackTimeLabel"));
         Do("click OfferItemUIController.Close", "click RunnerController.ShowSpecialPackOffer");
         Assert.Equal("Special pack: coins, revives and a head start!", Text("SpecialOffer/description"));
         Do("click OfferItemUIController.Close", "key Escape");
         Assert.Equal("Exit", Text("Popup/titleLabel"));
-        Do("click PopupController.OnLeftButtonClick", "tap");
+        Do("click PopupController.OnLeftButtonClick");
 
         // Run 3 asks for a review, run 4 (the offer put off by it) brings an offer.
         for (int run = 1; run <= 4; run++)
         {
+            Do(run == 1 ? "tap" : "click RunnerController.Restart");
             PlayToEnd();
             // Only a home start computes the window; a restarted run skips it.
             Assert.Equal(run == 1, Active("End/specialPackGroup"));
             Assert.Equal(run == 3 ? "Rate the game" : null, Text("Popup/titleLabel"));
             Assert.Equal(run == 4 ? "5 revives for 2000 coins!" : null, Text("Offer/description"));
-            Do(run == 3 ? "click PopupController.OnLeftButtonClick" : "wait 0", "click RunnerController.Restart");
+            Do(run == 3 ? "click PopupController.OnLeftButtonClick" : "wait 0");
         }
+        // The offer sells for coins, and the coins spent count for the missions.
+        Profile.SoftCurrency = 2000;
+        int spent = 0;
+        MissionsController.Instance.SpentCoins += coins => spent += coins;
+        Do("click OfferItemUIController.ItemClick", "wait 0.2");
+        Assert.Equal(0, Profile.SoftCurrency);
+        Assert.Equal(2000, spent);
+        Assert.False(Active("Offer"));
         StartApp();
         Assert.False(Active("Offer"));
     }

@@ -7,25 +7,8 @@ using Xunit;
 
 // Jobs 9-12, 14-16, 18 and 22 through the menu scenes, driven as the host drives them.
 [Collection("Engine")]
-public class MenuJobsTests : IDisposable
+public class MenuJobsTests : TestGame
 {
-    private readonly string _dir;
-    private readonly string _filesUrl;
-
-    public MenuJobsTests()
-    {
-        _dir = Path.Combine(Path.GetTempPath(), "runner-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(_dir);
-        _filesUrl = Environment.GetEnvironmentVariable("RUNNER_FILES_URL");
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("RUNNER_FILES_URL", _filesUrl);
-        Engine.Reset();
-        Directory.Delete(_dir, true);
-    }
-
     // Job 9: restore, a coin purchase, the coin pack offered when coins are short, and the billed pack failing.
     [Fact]
     public void StoreSellsForCoinsOffersAPackAndBilledItemsFail()
@@ -33,12 +16,17 @@ public class MenuJobsTests : IDisposable
         Start();
         Do("click RunnerController.RestorePastPurchases", "wait 0.5");
         Assert.Contains("Your purchases were restored.", Screen());
+        // Each change of coins is reported with the new total and the amount added.
+        List<int[]> changes = new List<int[]>();
+        Profile.EventSoftCurrencyChanged += (total, added) => changes.Add(new[] { total, added });
         Profile.SoftCurrency = 250;
 
         Do("click PopupController.OnMiddleButtonClick", "click RunnerController.ShowStore", "wait 0.5",
             "click StoreListItem.ItemClick Head start", "wait 0.2");
         Assert.Equal(50, Profile.SoftCurrency);
         Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+        Assert.Equal(new[] { 250, 250 }, changes[0]);
+        Assert.Equal(new[] { 50, -200 }, changes[1]);
 
         Do("click StoreListItem.ItemClick Score multiplier", "wait 0.2");
         Assert.Contains("You need 150 more coins. Buy a pack of 5000 coins?", Screen());
@@ -65,9 +53,8 @@ public class MenuJobsTests : IDisposable
         Assert.True(Profile.IsCharacterEquipped(ninja));
         Do("click StoreListItem.ItemEquipClick Ninja girl", "click StoreUIController.Home", "wait 1");
         Assert.True(Profile.IsCharacterEquipped(girl));
-        MovementController hero = RunnerController.Instance.MovementController;
-        Assert.NotNull(hero.transform.Find("NinjaGirl"));
-        Assert.Equal(2, hero.MaxJumps);
+        Assert.NotNull(Hero.transform.Find("NinjaGirl"));
+        Assert.Equal(2, Hero.MaxJumps);
     }
 
     // Job 11: the first egg hatches free, a bought egg waits with a timer and hatches at once for coins, a slot is added.
@@ -192,7 +179,7 @@ public class MenuJobsTests : IDisposable
         Do("click DailyEventsUIController.HideOrGoToStore", "wait 0.5");
         Assert.Contains("Score bonus today!", Screen());
         Do("click StoreListItem.ItemClick Ninja girl", "wait 0.2", "click StoreUIController.Home", "wait 1");
-        Assert.Equal(5f, RunnerController.Instance.MovementController.ScoreMultiplierSum);
+        Assert.Equal(5f, Hero.ScoreMultiplierSum);
     }
 
     // Job 16: on a configured run the continue from the result goes to the wheel, which stops on a prize.
@@ -208,10 +195,7 @@ public class MenuJobsTests : IDisposable
         Start();
 
         Do("tap");
-        for (int i = 0; i < 3000 && RunnerController.Instance.MovementController.Lifes > 0; i++)
-        {
-            Engine.Step();
-        }
+        Until(() => Hero.Lifes == 0);
         Do("wait 3", "click ReviveUIController.OnReviveContinueButton", "wait 1", "click RunnerController.ShowStoreResultContinue", "wait 0.5");
         Assert.Contains("Bonus round", Screen());
         Do("click WheelSpinController.StartSpin", "wait 1", "click WheelSpinController.StopSpin");
@@ -242,13 +226,18 @@ public class MenuJobsTests : IDisposable
         Assert.Equal(1000, Profile.SoftCurrency);
     }
 
-    // Job 22 (beyond ProfileTests): characters, pets, power-up stock, upgrades and mission progress survive a restart.
+    // Job 22: coins, best score, owned items, power-up stock and upgrades, characters, pets and slots, missions and pending eggs survive a restart.
     [Fact]
-    public void OwnedItemsAndMissionProgressSurviveRestart()
+    public void ProfileSurvivesRestart()
     {
         Start();
         PlayerProfile profile = Profile;
         PetData owl = RunnerApp.Instance.Pets[2];
+        profile.SoftCurrency += 120;
+        profile.Score = 345;
+        profile.DoubleCoins = true;
+        profile.PetSlots += 2;
+        profile.PendingItems.Add(new PendingItem(DateTime.Now.AddHours(1), "commomEgg", "Rare"));
         profile.SetCharacterOwned(GameContent.Characters[1], true);
         profile.SetCharacterEquipped(GameContent.Characters[1], true);
         profile.CollectPet(owl, 2);
@@ -260,47 +249,19 @@ public class MenuJobsTests : IDisposable
 
         Start();
         profile = Profile;
+        Assert.Equal(120, profile.SoftCurrency);
+        Assert.Equal(345, profile.Score);
+        Assert.True(profile.DoubleCoins);
+        Assert.Equal(6, profile.PetSlots);
+        Assert.Single(profile.PendingItems);
+        Assert.Equal("Rare", profile.PendingItems[0].Data);
+        Assert.False(profile.PendingItems[0].IsReady());
         Assert.True(profile.IsCharacterEquipped(GameContent.Characters[1]));
         Assert.Equal(2, profile.PetCount(owl));
         Assert.Equal("PetOwl", profile.GetEquippedPet().name);
         Assert.Equal(3, profile.GetPowerUpQuantity(GameContent.Invencible));
         Assert.Equal(2, profile.GetPowerUpUpgradeLevel(GameContent.HeadStart));
         Assert.Equal(12, ((MissionCollectCoins)profile.CurrentMissionSet.Missions[0]).CollectedAmount);
-    }
-
-    private static PlayerProfile Profile
-    {
-        get { return RunnerApp.Instance.PlayerProfile; }
-    }
-
-    // A start of the program on the test's data folder; prefs set before the start go in first.
-    private void Start(Action prefs = null, float seconds = 2f)
-    {
-        Engine.Reset(_dir);
-        if (prefs != null)
-        {
-            prefs();
-            PlayerPrefs.Save();
-        }
-        Engine.LoadScene("Main");
-        Engine.Run(seconds);
-    }
-
-    // The server config (with the build gate the game reads first) served from the data folder.
-    private void Config(string settings)
-    {
-        string folder = Path.Combine(_dir, "files");
-        Directory.CreateDirectory(Path.Combine(folder, "ninjakidrun"));
-        File.WriteAllText(Path.Combine(folder, "ninjakidrun", "config_android.json"), "{\"rateItMessageMaxBuild\": \"0\", " + settings + "}");
-        Environment.SetEnvironmentVariable("RUNNER_FILES_URL", folder);
-    }
-
-    private static void Do(params string[] commands)
-    {
-        foreach (string command in commands)
-        {
-            Assert.Equal("", HostCommands.Execute(command));
-        }
     }
 
     private static string Screen()

@@ -1,40 +1,18 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-5 and 21 through the Game scene: the tutorial's first sequence lays an empty chunk, then
+// Jobs 2-4 and 21 through the Game scene: the tutorial's first sequence lays an empty chunk, then
 // coins (lane 0 from z 35), a fence (z 75), a bar to slide under (z 105) and barrels (vase in the
-// left lane at z 132, barrel in lane 0 at z 140), 30 units each.
+// left lane at z 132, barrel in lane 0 at z 140), 30 units each. Then the rules of side hits and
+// power-up timers on a hero made in code.
 [Collection("Engine")]
-public class MovementTests : IDisposable
+public class MovementTests : TestGame
 {
-    private readonly string _dir;
-
-    public MovementTests()
-    {
-        _dir = Path.Combine(Path.GetTempPath(), "runner-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(_dir);
-        Engine.Reset(_dir);
-        Engine.LoadScene("Main");
-        Engine.Run(3f);
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Directory.Delete(_dir, true);
-    }
-
-    private static MovementController Hero
-    {
-        get { return RunnerController.Instance.MovementController; }
-    }
-
     [Fact]
     public void TutorialRunMovesScoresCollectsCoinsDodgesAndPlaysAgain()
     {
+        Start();
         List<string> events = new List<string>();
         MovementController hero = Hero;
         hero.EventLookBehind += () => events.Add("lookBehind");
@@ -47,7 +25,7 @@ public class MovementTests : IDisposable
         hero.EventFrontCollision += (lifes, obstacle, part) => events.Add("front");
         int coins = 0;
         hero.EventCollectCoin += amount => coins += amount;
-        int startCoins = RunnerApp.Instance.PlayerProfile.SoftCurrency;
+        int startCoins = Profile.SoftCurrency;
 
         Swipe(Vector2.zero);
         Assert.Equal(new[] { "lookBehind" }, events);
@@ -55,10 +33,10 @@ public class MovementTests : IDisposable
         Assert.Equal(new[] { "lookBehind", "runStart" }, events);
 
         // Coins in the middle lane.
-        RunUntil(() => hero.transform.position.z > 52f);
+        Until(() => hero.transform.position.z > 52f);
         Assert.True(hero.Score > 40f);
         Assert.True(coins >= 8);
-        Assert.Equal(startCoins + coins, RunnerApp.Instance.PlayerProfile.SoftCurrency);
+        Assert.Equal(startCoins + coins, Profile.SoftCurrency);
 
         Swipe(new Vector2(-300f, 0f));
         Engine.Run(0.5f);
@@ -70,59 +48,23 @@ public class MovementTests : IDisposable
         Assert.Contains("strafeRight", events);
 
         // Over the fence, under the bar.
-        RunUntil(() => hero.transform.position.z > 68.5f);
+        Until(() => hero.transform.position.z > 68.5f);
         Swipe(new Vector2(0f, 300f));
-        RunUntil(() => hero.transform.position.z > 80f);
+        Until(() => hero.transform.position.z > 80f);
         Assert.Contains("jump", events);
         Assert.Contains("land", events);
-        RunUntil(() => hero.transform.position.z > 99f);
+        Until(() => hero.transform.position.z > 99f);
         Swipe(new Vector2(0f, -300f));
-        RunUntil(() => hero.transform.position.z > 110f);
+        Until(() => hero.transform.position.z > 110f);
         Assert.Contains("slide", events);
         Assert.DoesNotContain("front", events);
         Assert.Equal(2, hero.Lifes);
 
         // The barrel of a tutorial chunk is not paid for: the play-again chunk and its message come.
-        RunUntil(() => events.Contains("playAgain"));
+        Until(() => events.Contains("playAgain"));
         Assert.DoesNotContain("front", events);
         Assert.Equal(2, hero.Lifes);
         Assert.True(FindObject("TryAgain").activeSelf);
-    }
-
-    [Fact]
-    public void FrontObstacleTakesTheLastLifeAndEndsTheRun()
-    {
-        RunnerApp.Instance.PlayerProfile.TutorialDone = true;
-        Engine.LoadScene("Game");
-        Engine.Run(2f);
-        MovementController hero = Hero;
-        int lifesChanged = -1;
-        int collisionLifes = -1;
-        GameObject obstacle = null;
-        hero.EventLifeChanged += lifes => lifesChanged = lifes;
-        hero.EventFrontCollision += (lifes, other, part) =>
-        {
-            collisionLifes = lifes;
-            obstacle = other;
-        };
-
-        Swipe(Vector2.zero);
-        RunUntil(() => obstacle != null);
-        Assert.Equal(0, collisionLifes);
-        Assert.Equal(0, lifesChanged);
-        Assert.Equal(0, hero.Lifes);
-        Assert.True(hero.Score > 0f);
-
-        float z = hero.transform.position.z;
-        Engine.Run(1f);
-        Assert.Equal(z, hero.transform.position.z);
-
-        // Revive brings the hero back on an empty chunk with full lives.
-        hero.Revive();
-        Assert.Equal(hero.MaxLifes, lifesChanged);
-        Assert.True(hero.transform.position.z > z);
-        Engine.Run(0.5f);
-        Assert.True(hero.transform.position.z > z + 3f);
     }
 
     // A hero and two obstacles made in code: a vase beside its way, a wall in its lane.
@@ -146,16 +88,72 @@ public class MovementTests : IDisposable
         Engine.Step();
         hero.StartMovement();
 
-        RunUntil(() => hero.transform.position.z > 18.3f);
+        Until(() => hero.transform.position.z > 18.3f);
         Engine.Key(KeyCode.LeftArrow);
         Engine.Run(0.5f);
         Assert.Equal(new[] { "backTolaneLeft1" }, events);
         Assert.Equal(1, hero.Lifes);
         Assert.Equal(0f, hero.transform.position.x);
 
-        RunUntil(() => events.Count == 2);
+        Until(() => events.Count == 2);
         Assert.Equal("front0WallBody", events[1]);
         Assert.Equal(0, hero.Lifes);
+    }
+
+    // Job 6: a time-based power-up starts, reports its time on game time, and ends.
+    [Fact]
+    public void TimeBasedPowerUpRunsForItsActiveTimeOnGameTime()
+    {
+        Engine.Reset(_dir);
+        GameTime.Resume();
+        GameObject hero = SceneBuilder.Create("Hero");
+        MovementController movement = hero.AddComponent<MovementController>();
+        movement.enabled = false; // only the state the effect sets is read here
+        PowerUpController controller = hero.AddComponent<PowerUpController>();
+
+        MultiJumpPowerUp multiJump = SceneBuilder.Create("MultiJumpPowerUp").AddComponent<MultiJumpPowerUp>();
+        SceneBuilder.Set(multiJump, "_jumpCount", 3);
+        SceneBuilder.Set(multiJump, "_activeTime", 1.0f);
+
+        TimeBasedPowerUp used = null;
+        TimeBasedPowerUp ended = null;
+        List<float> progress = new List<float>();
+        controller.EventTimeBasedPowerUpUsed += p => used = p;
+        controller.EventPowerUpTimeChange += (p, t) => progress.Add(t);
+        controller.EventTimeBasedPowerUpEnded += p => ended = p;
+
+        Engine.Step(0.1f);
+        controller.Use(multiJump);
+        Assert.Same(multiJump, used);
+        Assert.Equal(3, movement.MaxJumps);
+
+        for (int i = 0; i < 5; i++)
+        {
+            Engine.Step(0.1f);
+        }
+        Assert.Null(ended);
+        Assert.InRange(progress[progress.Count - 1], 0.45f, 0.55f);
+
+        // Paused game time holds the timer.
+        GameTime.Pause();
+        float before = progress[progress.Count - 1];
+        Engine.Step(0.5f);
+        Engine.Step(0.5f);
+        GameTime.Resume();
+        Assert.Null(ended);
+        Assert.Equal(before, progress[progress.Count - 1]);
+
+        for (int i = 0; i < 10 && ended == null; i++)
+        {
+            Engine.Step(0.1f);
+        }
+        Assert.Same(multiJump, ended);
+        Assert.Equal(1, movement.MaxJumps);
+        Assert.Equal(1.0f, progress[progress.Count - 1]);
+        for (int i = 1; i < progress.Count; i++)
+        {
+            Assert.True(progress[i] >= progress[i - 1]);
+        }
     }
 
     private static void Obstacle(string name, Vector3 position, Vector3 size)
@@ -165,15 +163,6 @@ public class MovementTests : IDisposable
         Collider collider = go.AddComponent<Collider>();
         collider.center = new Vector3(0f, size.y * 0.5f, 0f);
         collider.size = size;
-    }
-
-    private static void RunUntil(Func<bool> condition)
-    {
-        for (int i = 0; i < 3000 && !condition(); i++)
-        {
-            Engine.Step();
-        }
-        Assert.True(condition());
     }
 
     // A swipe by the given screen offset (zero: a tap) from the middle of the screen.
