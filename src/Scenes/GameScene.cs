@@ -70,9 +70,10 @@ public static class GameScene
         SceneBuilder.Add<CharacterLight>(null, "Light", true,
             "_interpolationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
 
-        // Game-wide helpers beside RunnerController.
+        // Game-wide helpers beside RunnerController. A reused chunk keeps its letter hidden (DailyEventLetterEnabler
+        // decides in Start), so every new letter chunk shows its letter.
         CurveChanceController curveChance = SceneBuilder.Add<CurveChanceController>(game.transform, "CurveChance", true,
-            "_chanceCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(30f, 1f)));
+            "_chanceCurve", new AnimationCurve(new Keyframe(0f, 1f)));
         ServerFileLoader serverFileLoader = SceneBuilder.Add<ServerFileLoader>(game.transform, "ServerFileLoader", true);
         AdController ads = SceneBuilder.Add<AdController>(game.transform, "Ads", true);
 
@@ -95,6 +96,7 @@ public static class GameScene
             "_highScoreLabel", highScoreLabel, "_loginPrizeGroup", loginPrizeGroup, "_loginPrize", loginPrize);
         Adopt(start, "_highScoreGroup", "_loginPrizeGroup");
         SceneBuilder.Label(start.transform, "TapToStart", "tapToStart");
+        SceneBuilder.Label(SceneBuilder.Get<GameObject>(start, "_loginButton").transform, "Text", "login");
         SceneBuilder.Under(start, "_specialPackTimeLabel", "_specialPackGroup");
 
         MissionsPopupController endMissions = SceneBuilder.Add<MissionsPopupController>(null, "Missions", false, "_missionListItem", missionItem);
@@ -141,7 +143,13 @@ public static class GameScene
         DailyBonusUIController dailyBonus = SceneBuilder.Add<DailyBonusUIController>(ui, "DailyBonus", false, "_prizePerDay", GameContent.DailyBonusPrizes);
         SceneBuilder.Label(dailyBonus.transform, "Title", "dailyBonusTitle");
         DailyEventsUIController dailyEvents = SceneBuilder.Add<DailyEventsUIController>(ui, "DailyEvents", false, "_letters", Textures("Letters", 8));
-        Adopt(dailyEvents, "_letters");
+        // The word's letters or the other events' description and icon show, by the kind of event.
+        SceneBuilder.Get<UITexture[]>(dailyEvents, "_letters")[0].transform.parent.parent = SceneBuilder.Get<GameObject>(dailyEvents, "_collectLettersGroup").transform;
+        SceneBuilder.Under(dailyEvents, "_descriptionLetters", "_collectLettersGroup");
+        SceneBuilder.Under(dailyEvents, "_descriptionOthers", "_otherEventsGroup");
+        SceneBuilder.Under(dailyEvents, "_icon", "_otherEventsGroup");
+        SceneBuilder.Button(dailyEvents, "_checkItButtonGroup", "dailyEventCheckIt");
+        SceneBuilder.Button(dailyEvents, "_awesomeButtonGroup", "dailyEventAwesome");
         MissionsPopupController missions = SceneBuilder.Add<MissionsPopupController>(ui, "Missions", false, "_missionListItem", missionItem);
 
         object[] runnerFields =

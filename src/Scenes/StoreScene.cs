@@ -56,6 +56,8 @@ public static class StoreScene
         SceneBuilder.Set(SceneBuilder.Get<UILabelLocalize>(row, "_itemInventoryCount"), "_key", "storeItemInventoryCount");
         SceneBuilder.Get<UILabel>(row, "_friends").gameObject.SetActive(false);
         SceneBuilder.Under(row, "_saleLabel", "_saleIcon");
+        // The price shows on its buy button, so an owned character shows none.
+        SceneBuilder.Under(row, "_price", "_softCurrencyBuyButton");
         // One mark per upgrade level bought.
         ObjectProgressBar bar = SceneBuilder.Get<ObjectProgressBar>(row, "_upgradeBar");
         GameObject[] levels = new GameObject[PlayerProfile.MaxPowerUpUpgradeLevel];

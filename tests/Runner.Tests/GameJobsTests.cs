@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 5-8, 13, 17, 19 and 20 through the Game scene, driven with the host's commands.
+// Jobs 1, 5-8, 13, 15, 17, 19 and 20 through the Game scene, driven with the host's commands.
 [Collection("Engine")]
 public class GameJobsTests : TestGame
 {
@@ -149,6 +149,36 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
+    public void Job6APickUpOfTheLevelRunsWithItsTimerBoxOnTheHud()
+    {
+        StartApp();
+        PowerUpController powerUps = Hero.GetComponent<PowerUpController>();
+        TimeBasedPowerUp picked = null, ended = null;
+        powerUps.EventTimeBasedPowerUpUsed += p => picked = p;
+        powerUps.EventTimeBasedPowerUpEnded += p => ended = p;
+        Do("tap");
+        // Kept invincible, as by the power-up, until the pick-up's time is over.
+        Until(() =>
+        {
+            Hero.Invencible = true;
+            return picked != null;
+        });
+        Assert.NotNull(picked.transform.parent.GetComponent<LevelChunk>());
+        const string box = "Hud/powerUpIconTransform/powerUpTimerBox(Clone)";
+        Assert.Equal(picked.name, Find(box + "/iconAnchor/Icon(Clone)").GetComponent<UISprite>().spriteName);
+        Hero.Invencible = true;
+        Engine.Run(picked.GetActiveTime(Profile) * 0.5f);
+        Assert.InRange(Find(box).GetComponent<PowerUpTimerBox>().GetProgress(), 0.4f, 0.6f);
+        Until(() =>
+        {
+            Hero.Invencible = true;
+            return ended != null;
+        });
+        Assert.Same(picked, ended);
+        Assert.False(Active(box));
+    }
+
+    [Fact]
     public void Job7PauseStopsTheRunResumeCountsDownAndHomeAndRestartReload()
     {
         StartApp();
@@ -219,6 +249,35 @@ public class GameJobsTests : TestGame
         Do("click MisteryBoxUIController.MisteryBoxTap", "wait 1");
         Assert.False(Active("MisteryBox"));
         Assert.True(Active("End"));
+    }
+
+    [Fact]
+    public void Job15TheLastLetterOfTheWordInTheLevelGivesThePrize()
+    {
+        Config("\"dailyEvents\": {\"Enabled\": true, \"Events\": [{\"weekDay\": " + (int)DateTime.UtcNow.DayOfWeek +
+            ", \"type\": \"CollectWord\", \"title\": \"Collect the word\", \"description\": \"Collect NINJA!\", \"param\": \"NINJA\"}]}");
+        // A second session after three runs.
+        StartApp(2f, () =>
+        {
+            PlayerPrefs.SetInt("SessionCountSaveKey", 1);
+            PlayerPrefs.SetInt("RunsCountSaveKey", 3);
+        });
+        Assert.Equal("Collect NINJA!", Text("DailyEvents/collectLettersGroup/descriptionLetters"));
+        Do("click DailyEventsUIController.HideOrGoToStore", "tap");
+        // Four letters were taken in earlier runs; kept invincible until the level's letter is taken.
+        DailyEventsManager.Instance.CollectedLetters = 4;
+        Until(() =>
+        {
+            Hero.Invencible = DailyEventsManager.Instance.CollectedLetters < 5;
+            return !Hero.Invencible;
+        });
+        Assert.Equal("NINJA", Text("Hud/CollectWordAlert/wordLabel"));
+        Assert.True(DailyEventsManager.Instance.IsLettersPrizeGiven());
+
+        Until(() => Active("Revive") || Active("ReviveTimed"));
+        Do("click ReviveUIController.OnReviveContinueButton");
+        Until(() => Active("MisteryBox"));
+        Assert.Equal("Tap to open", Text("MisteryBox/tapToOpenLabel"));
     }
 
     [Fact]

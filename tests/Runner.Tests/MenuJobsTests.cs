@@ -117,6 +117,24 @@ public class MenuJobsTests : TestGame
         Assert.Contains("Evolved!", Screen());
     }
 
+    // Job 11: the equipped cat's free revive is offered in the run and used; the next revive has its price.
+    [Fact]
+    public void EquippedPetGivesAFreeReviveInTheRun()
+    {
+        Start();
+        Profile.TutorialDone = true;
+        Profile.CollectPet(RunnerApp.Instance.Pets[1], 1);
+        Profile.SetPetEquipped(RunnerApp.Instance.Pets[1], true);
+        RunnerApp.Instance.SaveGame();
+        Start();
+
+        Do("tap");
+        Until(() => Screen().Contains("Revive/amountLabel: free"));
+        Do("click ReviveUIController.OnReviveButton", "wait 0.5");
+        Assert.True(Hero.Lifes > 0);
+        Until(() => Screen().Contains("Revive/amountLabel: 1"));
+    }
+
     // Job 12: jumps in a run count, the popup shows the progress, and skipping every mission in the store completes the set.
     [Fact]
     public void MissionsCountInARunAndSkippedSetRaisesTheMultiplier()
@@ -224,6 +242,28 @@ public class MenuJobsTests : TestGame
 
         Start();
         Assert.Equal(1000, Profile.SoftCurrency);
+    }
+
+    // Job 18: a service score unlike the local best asks which to keep: online sets the local best, this device reports it.
+    [Fact]
+    public void ScoreConflictPopupKeepsTheChosenScore()
+    {
+        Start();
+        Profile.Score = 300;
+        RunnerApp.Instance.SaveGame();
+        string social = Path.Combine(_dir, "social.json");
+        File.WriteAllText(social, "{\"player\": {\"id\": \"me\", \"name\": \"Me\", \"score\": 800}, \"friends\": []}");
+        Start();
+        Assert.Contains("Your best score here is 300, online it is 800.", Screen());
+        Do("click PopupController.OnLeftButtonClick");
+        Assert.Equal(800, Profile.Score);
+        Assert.Contains("Start/HighScore/Score: 800", Screen());
+
+        File.WriteAllText(social, File.ReadAllText(social).Replace("800", "100"));
+        Start();
+        Assert.Contains("Your best score here is 800, online it is 100.", Screen());
+        Do("click PopupController.OnRightButtonClick");
+        Assert.Contains("\"score\":800", File.ReadAllText(social));
     }
 
     // Job 22: coins, best score, owned items, power-up stock and upgrades, characters, pets and slots, missions and pending eggs survive a restart.
