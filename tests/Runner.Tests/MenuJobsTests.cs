@@ -121,12 +121,7 @@ public class MenuJobsTests : TestGame
     [Fact]
     public void EquippedPetGivesAFreeReviveInTheRun()
     {
-        Start();
-        Profile.TutorialDone = true;
-        Profile.CollectPet(RunnerApp.Instance.Pets[1], 1);
-        Profile.SetPetEquipped(RunnerApp.Instance.Pets[1], true);
-        RunnerApp.Instance.SaveGame();
-        Start();
+        StartWithPet(1);
 
         Do("tap");
         Until(() => Screen().Contains("Revive/amountLabel: free"));
@@ -205,12 +200,7 @@ public class MenuJobsTests : TestGame
     public void BonusRoundWheelFollowsAConfiguredRun()
     {
         Config("\"bonusRoundEnabled\": true, \"bonusRoundRuns\": \"1\"");
-        Start();
-        Profile.TutorialDone = true;
-        Profile.CollectPet(RunnerApp.Instance.Pets[0], 1);
-        Profile.SetPetEquipped(RunnerApp.Instance.Pets[0], true);
-        RunnerApp.Instance.SaveGame();
-        Start();
+        StartWithPet(0);
 
         Do("tap");
         Until(() => Hero.Lifes == 0);
@@ -307,5 +297,16 @@ public class MenuJobsTests : TestGame
     private static string Screen()
     {
         return HostCommands.Execute("screen");
+    }
+
+    // A player past the tutorial with the pet of that index equipped, started again.
+    private void StartWithPet(int pet)
+    {
+        Start();
+        Profile.TutorialDone = true;
+        Profile.CollectPet(RunnerApp.Instance.Pets[pet], 1);
+        Profile.SetPetEquipped(RunnerApp.Instance.Pets[pet], true);
+        RunnerApp.Instance.SaveGame();
+        Start();
     }
 }
