@@ -68,22 +68,59 @@ public static class HostCommands
         return "";
     }
 
-    // What NGUI's UIButtonMessage does: the message goes to the object holding the component.
-    // With a text, the holder is the first one whose path or active labels contain it (a row of a list).
+    // A finger's press on the first active button that the scene wired (NGUI's UIButtonMessage) to send
+    // the message to an object holding the component, or on a control of that component (its own OnClick).
+    // With a text, the receiver's path or active labels contain it (a row of a list).
     private static string Click(string target, string text)
     {
         int dot = target.LastIndexOf('.');
-        if (dot <= 0) return "unknown command";
-        string component = target.Substring(0, dot), method = target.Substring(dot + 1);
+        if (dot <= 0)
+        {
+            return "unknown command";
+        }
+        string component = target.Substring(0, dot);
+        string method = target.Substring(dot + 1);
         foreach (GameObject go in Engine.AllObjects)
         {
-            if (!go.activeInHierarchy || !Holds(go, component)) continue;
-            if (text.Length > 0 && !Path(go).Contains(text) && !Labels(go).Contains(text)) continue;
-            go.SendMessage(method);
-            Engine.Step(); Engine.Step();
+            if (!go.activeInHierarchy || !Pressable(go))
+            {
+                continue;
+            }
+            GameObject receiver = method == "OnClick" ? go : Receiver(go, method);
+            if (receiver == null || !receiver.activeInHierarchy || !Holds(receiver, component))
+            {
+                continue;
+            }
+            if (text.Length > 0 && !Path(receiver).Contains(text) && !Labels(receiver).Contains(text))
+            {
+                continue;
+            }
+            go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            Engine.Step();
+            Engine.Step();
             return "";
         }
-        return "no " + component;
+        return "no button " + target;
+    }
+
+    // Where a button on this object sends the message, or null when none sends it.
+    private static GameObject Receiver(GameObject go, string method)
+    {
+        foreach (UIButtonMessage button in go.GetComponentsInChildren<UIButtonMessage>())
+        {
+            if (button.gameObject == go && button.enabled && button.functionName == method)
+            {
+                return button.target != null ? button.target : go;
+            }
+        }
+        return null;
+    }
+
+    // A disabled image button takes no press, as its collider is off in NGUI.
+    private static bool Pressable(GameObject go)
+    {
+        UIImageButton image = go.GetComponent<UIImageButton>();
+        return image == null || image.isEnabled;
     }
 
     private static string Screen()

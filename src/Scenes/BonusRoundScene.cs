@@ -27,6 +27,8 @@ public static class BonusRoundScene
         SceneBuilder.Label(spin.transform, "Title", "bonusRoundTitle");
         SceneBuilder.Button(spin, "_spinButton", "bonusRoundSpin");
         SceneBuilder.Button(spin, "_stopButton", "bonusRoundStop");
+        SceneBuilder.WireField(spin, "_spinButton", spin, "StartSpin");
+        SceneBuilder.WireField(spin, "_stopButton", spin, "StopSpin");
         UIKeyButtonMessage back = spin.gameObject.AddComponent<UIKeyButtonMessage>();
         back.target = RunnerApp.Instance.gameObject;
         back.functionName = "Home";

@@ -84,7 +84,7 @@ public static class GameScene
         GameObject missionItem = GameContent.MissionListItem;
         GameObject friendItem = GameContent.FriendListItem;
 
-        GameHudUIController hud = Hud(ui);
+        GameHudUIController hud = Hud(ui, game);
 
         GameObject highScoreGroup = SceneBuilder.Create("HighScore");
         SceneBuilder.Label(highScoreGroup.transform, "Title", "highScore");
@@ -98,6 +98,17 @@ public static class GameScene
         SceneBuilder.Label(start.transform, "TapToStart", "tapToStart");
         SceneBuilder.Label(SceneBuilder.Get<GameObject>(start, "_loginButton").transform, "Text", "login");
         SceneBuilder.Under(start, "_specialPackTimeLabel", "_specialPackGroup");
+        // The buttons of each screen send their messages to RunnerController (on game) or to the screen itself.
+        SceneBuilder.WireNew(start.transform, "StoreButton", game, "ShowStore");
+        SceneBuilder.WireNew(start.transform, "SettingsButton", game, "ShowSettings");
+        SceneBuilder.WireNew(start.transform, "RankingButton", game, "ShowRanking");
+        SceneBuilder.WireField(start, "_missionsButton", game, "ShowMissionsPopup");
+        SceneBuilder.WireField(start, "_morePetsButton", start, "OnMorePets");
+        SceneBuilder.WireField(start, "_loginButton", game, "FacebookLogIn");
+        SceneBuilder.WireField(start, "_inviteGroupAnim", game, "FacebookInvite");
+        SceneBuilder.WireField(start, "_dailyEventButton", game, "ShowDailyEvent");
+        SceneBuilder.WireField(start, "_otherGameModeButton", game, "MultiplayerMode");
+        SceneBuilder.WireField(start, "_specialPackGroup", game, "ShowSpecialPackOffer");
 
         MissionsPopupController endMissions = SceneBuilder.Add<MissionsPopupController>(null, "Missions", false, "_missionListItem", missionItem);
         GameEndUIController end = SceneBuilder.Add<GameEndUIController>(ui, "End", false, "_missionsPopupController", endMissions, "_friendListItem", friendItem);
@@ -107,16 +118,32 @@ public static class GameScene
         SceneBuilder.Under(end, "_specialPackTimeLabel", "_specialPackGroup");
         Group(end, "_runAgainGroup", "_tryAgain", "tryAgain");
         Group(end, "_continueGroup", "_continue", "continue");
+        SceneBuilder.WireField(end, "_tryAgain", game, "Restart");
+        SceneBuilder.WireField(end, "_continue", game, "ShowStoreResultContinue");
+        SceneBuilder.WireField(end, "_home", game, "Home");
+        SceneBuilder.WireNew(end.transform, "StoreButton", game, "ShowStore");
+        SceneBuilder.WireNew(end.transform, "UpgradesButton", game, "ShowStoreUpgrades");
+        SceneBuilder.WireNew(end.transform, "MissionsButton", game, "ShowMissionsPopup");
+        SceneBuilder.WireField(end, "_notConnecteButton", end, "GameCenterAuthenticate");
+        SceneBuilder.WireField(end, "_specialPackGroup", game, "ShowSpecialPackOffer");
+        SceneBuilder.WireNew(endMissions.transform, "Header", endMissions, "Toggle");
 
         GamePauseUIController pause = SceneBuilder.Add<GamePauseUIController>(ui, "Pause", false, "_missionListItem", missionItem);
         SceneBuilder.Label(pause.transform, "Title", "paused");
+        SceneBuilder.WireNew(pause.transform, "ResumeButton", game, "TogglePause");
+        SceneBuilder.WireNew(pause.transform, "HomeButton", game, "Home");
+        SceneBuilder.WireNew(pause.transform, "RestartButton", game, "Restart");
         HighScoreUIController highScore = SceneBuilder.Add<HighScoreUIController>(ui, "NewHighScore", false);
         SceneBuilder.Label(highScore.transform, "Title", "newHighScore");
+        SceneBuilder.Wire(highScore, null, "ScreenTap");
 
         SettingsUIController settings = SceneBuilder.Add<SettingsUIController>(ui, "Settings", false);
         SceneBuilder.Label(settings.transform, "Title", "settings");
         Checkbox(settings, "_musicCheckBox", "OnActivateMusic", "music");
         Checkbox(settings, "_sfxCheckBox", "OnActivateSFX", "sound");
+        SceneBuilder.WireNew(settings.transform, "CloseButton", game, "HideSettings");
+        SceneBuilder.WireField(settings, "_logoutButton", game, "FacebookLogOut");
+        SceneBuilder.WireNew(settings.transform, "RestoreButton", game, "RestorePastPurchases");
 
         GameObject tryAgainMessage = SceneBuilder.Create("TryAgain", ui);
         SceneBuilder.Label(tryAgainMessage.transform, "Text", "tutorialTryAgain");
@@ -139,9 +166,12 @@ public static class GameScene
         LeaderboardUIController leaderboard = SceneBuilder.Add<LeaderboardUIController>(ui, "Leaderboard", false, "_friendListItem", friendItem);
         SceneBuilder.Get<UILabel>(leaderboard, "_notConnecteLabel").text = Localization.Localize("socialNotConnected");
         SceneBuilder.Under(leaderboard, "_listAnchor", "_dragPanel");
+        SceneBuilder.WireNew(leaderboard.transform, "CloseButton", leaderboard, "Close");
+        SceneBuilder.WireField(leaderboard, "_notConnecteButton", leaderboard, "SocialAuthenticate");
 
         DailyBonusUIController dailyBonus = SceneBuilder.Add<DailyBonusUIController>(ui, "DailyBonus", false, "_prizePerDay", GameContent.DailyBonusPrizes);
         SceneBuilder.Label(dailyBonus.transform, "Title", "dailyBonusTitle");
+        SceneBuilder.WireNew(dailyBonus.transform, "CollectButton", dailyBonus, "OnCollectButton");
         DailyEventsUIController dailyEvents = SceneBuilder.Add<DailyEventsUIController>(ui, "DailyEvents", false, "_letters", Textures("Letters", 8));
         // The word's letters or the other events' description and icon show, by the kind of event.
         SceneBuilder.Get<UITexture[]>(dailyEvents, "_letters")[0].transform.parent.parent = SceneBuilder.Get<GameObject>(dailyEvents, "_collectLettersGroup").transform;
@@ -150,7 +180,10 @@ public static class GameScene
         SceneBuilder.Under(dailyEvents, "_icon", "_otherEventsGroup");
         SceneBuilder.Button(dailyEvents, "_checkItButtonGroup", "dailyEventCheckIt");
         SceneBuilder.Button(dailyEvents, "_awesomeButtonGroup", "dailyEventAwesome");
+        SceneBuilder.WireField(dailyEvents, "_checkItButtonGroup", dailyEvents, "HideOrGoToStore");
+        SceneBuilder.WireField(dailyEvents, "_awesomeButtonGroup", dailyEvents, "HideOrGoToStore");
         MissionsPopupController missions = SceneBuilder.Add<MissionsPopupController>(ui, "Missions", false, "_missionListItem", missionItem);
+        SceneBuilder.WireNew(missions.transform, "CloseButton", game, "HideMissionsPopup");
 
         object[] runnerFields =
         {
@@ -246,7 +279,7 @@ public static class GameScene
         SceneBuilder.Label(checkbox.transform, "Text", key);
     }
 
-    private static GameHudUIController Hud(Transform ui)
+    private static GameHudUIController Hud(Transform ui, GameObject game)
     {
         GameObject digits = SceneBuilder.Create("Distance");
         // Slot 0 is the last digit; made from the first digit on, so the screen reads them in order.
@@ -264,10 +297,12 @@ public static class GameScene
         GameHudUIController hud = SceneBuilder.Add<GameHudUIController>(ui, "Hud", false,
             "_splitDigitLabel", split, "_collectWordAlert", wordAlert, "_infoTextDisplayTime", 2f,
             "_highScoreLabelAnimation", SceneBuilder.Create("NewHighScoreLabel").AddComponent<Animation>(),
-            "_powerUpHudButtonOne", HudButton("PowerUpButtonOne"), "_powerUpHudButtonTwo", HudButton("PowerUpButtonTwo"),
-            "_powerUpHudButtonFixed", HudButton("PowerUpButtonFixed"));
+            "_powerUpHudButtonOne", HudButton("PowerUpButtonOne", game, "PowerUpButtonOnePressed"),
+            "_powerUpHudButtonTwo", HudButton("PowerUpButtonTwo", game, "PowerUpButtonTwoPressed"),
+            "_powerUpHudButtonFixed", HudButton("PowerUpButtonFixed", game, "PowerUpButtonFixedPressed"));
         Adopt(hud, "_splitDigitLabel", "_collectWordAlert", "_highScoreLabelAnimation", "_powerUpHudButtonOne", "_powerUpHudButtonTwo", "_powerUpHudButtonFixed");
         Drop(hud, "_distanceLabel");
+        SceneBuilder.WireNew(hud.transform, "PauseButton", game, "PauseGame");
         SceneBuilder.Set(SceneBuilder.Get<MissionAlertBox>(hud, "_missionAlertBox"), "_missionSetCompleteTextId", Localization.Localize("missionSetComplete"));
         // The timer box is a template the HUD copies; the flash shows only when played.
         SceneBuilder.Get<PowerUpTimerBox>(hud, "_powerUpTimerBox").gameObject.SetActive(false);
@@ -275,11 +310,12 @@ public static class GameScene
         return hud;
     }
 
-    private static PowerUpHudButton HudButton(string name)
+    private static PowerUpHudButton HudButton(string name, GameObject game, string function)
     {
         GameObject go = SceneBuilder.Create(name);
         go.AddComponent<UIImageButton>();
         go.AddComponent<UIButtonSound>();
+        SceneBuilder.Wire(go, game, function);
         PowerUpHudButton button = go.AddComponent<PowerUpHudButton>();
         SceneBuilder.FillReferences(button);
         go.SetActive(false);
@@ -293,12 +329,18 @@ public static class GameScene
             "_storeNoEnoughRevivesMessageTextId", "storeNoEnoughRevivesMessage", "_storePurchaseFailTitleTextId", "storePurchaseFailTitle",
             "_storePurchaseFailMessageTextId", "storePurchaseFailMessage");
         SceneBuilder.Label(revive.transform, "Title", "reviveTitle");
+        SceneBuilder.WireNew(revive.transform, "ReviveButton", revive, "OnReviveButton");
+        SceneBuilder.WireNew(revive.transform, "ContinueButton", revive, "OnReviveContinueButton");
         return revive;
     }
 
     private static OfferItemUIController Offer(Transform ui, string name, PopupController popup, WaitMessagePopupController wait, EggUIController egg)
     {
-        return SceneBuilder.Add<OfferItemUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg,
+        OfferItemUIController offer = SceneBuilder.Add<OfferItemUIController>(ui, name, false, "_popupController", popup, "_waiMessageController", wait, "_eggUIController", egg,
             "_storePurchaseFailTitleTextId", "storePurchaseFailTitle", "_storePurchaseFailMessageTextId", "storePurchaseFailMessage");
+        SceneBuilder.WireField(offer, "_buyButton", offer, "ItemClick");
+        SceneBuilder.WireField(offer, "_freeButton", offer, "ItemClick");
+        SceneBuilder.WireNew(offer.transform, "CloseButton", offer, "Close");
+        return offer;
     }
 }

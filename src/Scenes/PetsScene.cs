@@ -17,6 +17,7 @@ public static class PetsScene
         {
             PetListItem pet = SceneBuilder.Row<PetListItem>("PetListItem", 1f, 1f);
             SceneBuilder.Under(pet, "_itemCount", "_itemCountGroup");
+            SceneBuilder.Wire(pet, null, "ItemClick");
             _petItem = pet.gameObject;
             HatchSlotListItem hatch = SceneBuilder.Row<HatchSlotListItem>("HatchSlotListItem", 1f, 1f);
             SceneBuilder.Set(hatch, "_eggMaterial", new Material());
@@ -25,11 +26,16 @@ public static class PetsScene
             SceneBuilder.Button(hatch, "_finishButtom", "petSlotFinishNow");
             SceneBuilder.Under(hatch, "_hatchButtonLabel", "_openButton");
             SceneBuilder.Get<UILabel>(hatch, "_hatchButtonLabel").text = Localization.Localize("petSlotOpen");
+            SceneBuilder.Wire(hatch, null, "ItemClick");
+            SceneBuilder.WireField(hatch, "_finishButtom", hatch, "ItemClick");
+            SceneBuilder.WireField(hatch, "_openButton", hatch, "ItemClick");
             _hatchItem = hatch.gameObject;
             _emptyItem = SceneBuilder.Row<EmptySlotListItem>("EmptySlotListItem", 1f, 1f).gameObject;
             SceneBuilder.Label(_emptyItem.transform, "Text", "petSlotEmpty");
+            SceneBuilder.Wire(_emptyItem, null, "ItemClick");
             _addItem = SceneBuilder.Row<AddSlotListItem>("AddSlotListItem", 1f, 1f).gameObject;
             SceneBuilder.Label(_addItem.transform, "Text", "petSlotAdd");
+            SceneBuilder.Wire(_addItem, null, "ItemClick");
         }
 
         Transform ui = SceneBuilder.Create("UI").transform;
@@ -40,7 +46,8 @@ public static class PetsScene
         PetInfoUIController evolved = Info(ui, "PetEvolved");
         SceneBuilder.Label(evolved.transform, "Title", "petEvolveSuccess");
         PetEvolveUIController evolve = SceneBuilder.Add<PetEvolveUIController>(ui, "PetEvolve", false);
-        SceneBuilder.Label(evolve.transform, "Evolve", "petEvolveConfirm");
+        SceneBuilder.Wire(SceneBuilder.Label(evolve.transform, "Evolve", "petEvolveConfirm"), evolve, "Evolve");
+        SceneBuilder.WireNew(evolve.transform, "BackButton", evolve, "Back");
 
         PetUIController pets = SceneBuilder.Add<PetUIController>(ui, "Pets", true,
             "_listItem", _petItem, "_addSlotListItem", _addItem, "_emptySlotListItem", _emptyItem, "_hatchEggListItem", _hatchItem,
@@ -67,10 +74,18 @@ public static class PetsScene
         SceneBuilder.Get<GameObjectToggle>(pets, "_screenFlash").gameObject.SetActive(false);
         SceneBuilder.Button(pets, "_cancelEvolveGroup", "petEvolveCancel");
         SceneBuilder.Button(pets, "_backGroup", "storeBack");
-        foreach (string tip in new[] { "FinishEggTip", "OpenEggTip", "AboutPetsTip", "AboutEvolveTip" })
-        {
-            StoreScene.Tip(pets.transform, tip);
-        }
+        SceneBuilder.WireField(pets, "_backGroup", pets, "Home");
+        SceneBuilder.WireField(pets, "_cancelEvolveGroup", pets, "CancelEvolve");
+        SceneBuilder.WireField(pets, "_eggPriceLabel", pets, "BuyEgg");
+        SceneBuilder.WireNew(pets.transform, "RareEggButton", pets, "BuyRareEgg");
+        SceneBuilder.WireNew(pets.transform, "RunButton", pets, "Run");
+        SceneBuilder.WireNew(pets.transform, "TopBar", pets, "BuyTopBarItem");
+        SceneBuilder.WireNew(pets.transform, "BankButton", pets, "ScrollToBank");
+        // Tapping an egg tip also hatches the first pending egg.
+        SceneBuilder.Wire(StoreScene.Tip(pets.transform, "FinishEggTip"), pets, "FinishPendingEgg");
+        SceneBuilder.Wire(StoreScene.Tip(pets.transform, "OpenEggTip"), pets, "OpenPendingEgg");
+        StoreScene.Tip(pets.transform, "AboutPetsTip");
+        StoreScene.Tip(pets.transform, "AboutEvolveTip");
         StoreScene.Finish(ui);
     }
 
@@ -88,6 +103,11 @@ public static class PetsScene
         SceneBuilder.Button(info, "_buttonSell", "petSell");
         SceneBuilder.Button(info, "_buttonEvolve", "petEvolve");
         SceneBuilder.Button(info, "_buyEggGroup", "petBuyEgg");
+        SceneBuilder.WireField(info, "_buttonEquip", info, "Equip");
+        SceneBuilder.WireField(info, "_buttonSell", info, "Sell");
+        SceneBuilder.WireField(info, "_buttonEvolve", info, "Evolve");
+        SceneBuilder.WireField(info, "_buyEggGroup", info, "BuyEgg");
+        SceneBuilder.WireNew(info.transform, "CloseButton", info, "Hide");
         return info;
     }
 }

@@ -92,6 +92,28 @@ public static class SceneBuilder
 		Label(TransformOf(Get<object>(owner, field)), "Text", key);
 	}
 
+	// A button: NGUI's UIButtonMessage on the object sends the function to the target (to the button itself when null).
+	public static void Wire(object button, object target, string function)
+	{
+		UIButtonMessage message = TransformOf(button).gameObject.AddComponent<UIButtonMessage>();
+		message.target = target == null ? null : TransformOf(target).gameObject;
+		message.functionName = function;
+	}
+
+	// The button that a field holds.
+	public static void WireField(Component owner, string field, object target, string function)
+	{
+		Wire(Get<object>(owner, field), target, function);
+	}
+
+	// A new button under parent.
+	public static GameObject WireNew(Transform parent, string name, object target, string function)
+	{
+		GameObject button = Create(name, parent);
+		Wire(button, target, function);
+		return button;
+	}
+
 	public static Transform TransformOf(object value)
 	{
 		return value is GameObject ? ((GameObject)value).transform : ((Component)value).transform;

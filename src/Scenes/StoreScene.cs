@@ -20,6 +20,7 @@ public static class StoreScene
             _categoryItem = SceneBuilder.Row<StoreListCategory>("StoreListCategory", 4f, 0.2f).gameObject;
             StoreListItemPet pet = SceneBuilder.Row<StoreListItemPet>("StoreListItemPet", 4f, 0.5f);
             SceneBuilder.Get<Transform>(pet, "_previewAnchor").gameObject.AddComponent<Animation>();
+            SceneBuilder.Wire(pet, null, "ItemClick");
             _petItem = pet.gameObject;
             VerticalStoreList list = SceneBuilder.Row<VerticalStoreList>("VerticalStoreList", 4f, 0.5f);
             list.gameObject.AddComponent<UIDragPanelContents>();
@@ -32,6 +33,7 @@ public static class StoreScene
         EggUIController egg = Egg(ui);
         MisteryBoxUIController misteryBox = MisteryBox(ui);
         StoreItemPreviewUIController preview = SceneBuilder.Add<StoreItemPreviewUIController>(ui, "ItemPreview", false);
+        SceneBuilder.WireNew(preview.transform, "CloseButton", preview, "Close");
 
         StoreUIController store = SceneBuilder.Add<StoreUIController>(ui, "Store", true,
             "_listItem", _listItem, "_listItemPreviewList", _listItem, "_listItemPreviewOnlyList", _listItem, "_listItemSingleDescription", _listItem,
@@ -47,6 +49,11 @@ public static class StoreScene
         SceneBuilder.Under(store, "_listAnchor", "_dragPanel");
         SceneBuilder.Button(store, "_runAgainGroup", "storeRunAgain");
         SceneBuilder.Button(store, "_backGroup", "storeBack");
+        SceneBuilder.WireField(store, "_runAgainGroup", store, "Continue");
+        SceneBuilder.WireField(store, "_backGroup", store, "Home");
+        SceneBuilder.WireNew(store.transform, "TopBar", store, "BuyTopBarItem");
+        SceneBuilder.WireNew(store.transform, "BankButton", store, "ScrollToBank");
+        SceneBuilder.WireNew(store.transform, "BoostsButton", store, "ScrollToBoosts");
         Tip(store.transform, "MorePetsTip");
         Finish(ui);
     }
@@ -75,6 +82,11 @@ public static class StoreScene
         SceneBuilder.Button(row, "_upgradeComplete", "storeDone");
         SceneBuilder.Button(row, "_infoButton", "storeInfo");
         SceneBuilder.Button(row, "_scoreIncreaseIcon", "storeScoreBonus");
+        SceneBuilder.WireField(row, "_softCurrencyBuyButton", row, "ItemClick");
+        SceneBuilder.WireField(row, "_iapBuyButton", row, "ItemClick");
+        SceneBuilder.WireField(row, "_freeButton", row, "ItemClick");
+        SceneBuilder.WireField(row, "_equipButton", row, "ItemEquipClick");
+        SceneBuilder.WireField(row, "_infoButton", row, "ShowDescription");
         return row.gameObject;
     }
 
@@ -85,6 +97,9 @@ public static class StoreScene
         SceneBuilder.Under(popup, "_leftButtonLabel", "_leftButton");
         SceneBuilder.Under(popup, "_rightButtonLabel", "_rightButton");
         SceneBuilder.Under(popup, "_middleButtonLabel", "_middleButton");
+        SceneBuilder.WireField(popup, "_leftButton", popup, "OnLeftButtonClick");
+        SceneBuilder.WireField(popup, "_rightButton", popup, "OnRightButtonClick");
+        SceneBuilder.WireField(popup, "_middleButton", popup, "OnMiddleButtonClick");
         return popup;
     }
 
@@ -103,6 +118,7 @@ public static class StoreScene
             "_prizes", GameContent.MisteryBoxPrizes, "_eggPrize", GameContent.EggPrize, "_itemPopAnchor", anchor,
             "_tapToOpenTextId", "misteryBoxTapToOpen", "_tapToContinueTextId", "misteryBoxTapToContinue");
         anchor.transform.parent = misteryBox.transform;
+        SceneBuilder.Wire(misteryBox, null, "MisteryBoxTap");
         return misteryBox;
     }
 
@@ -118,17 +134,21 @@ public static class StoreScene
         eggVisual.transform.parent = egg.transform;
         SceneBuilder.Under(egg, "_collectButton", "_petInfo");
         SceneBuilder.Button(egg, "_collectButton", "eggCollect");
-        SceneBuilder.Label(SceneBuilder.Get<GameObject>(egg, "_petInfo").transform, "Equip", "eggEquip");
+        SceneBuilder.Wire(SceneBuilder.Label(SceneBuilder.Get<GameObject>(egg, "_petInfo").transform, "Equip", "eggEquip"), egg, "Equip");
+        SceneBuilder.WireField(egg, "_collectButton", egg, "Collect");
+        SceneBuilder.Wire(eggVisual, egg, "EggTap");
         return egg;
     }
 
-    // A tip: its object shows the text while the tip is on.
-    internal static void Tip(Transform parent, string nameId)
+    // A tip: its object shows the text while the tip is on; tapping it ends the tip.
+    internal static GameObject Tip(Transform parent, string nameId)
     {
         ObjectEnablerTip tip = SceneBuilder.Add<ObjectEnablerTip>(parent, nameId, true, "_nameId", nameId);
         GameObject text = SceneBuilder.Get<GameObject>(tip, "_tipObject");
         SceneBuilder.Label(text.transform, "Text", nameId);
+        SceneBuilder.Wire(text, tip, "TipDone");
         text.SetActive(false);
+        return text;
     }
 
     // Each screen is a panel, and every script under the UI and the other roots gets blank sounds.

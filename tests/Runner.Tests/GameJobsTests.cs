@@ -197,12 +197,12 @@ public class GameJobsTests : TestGame
         Assert.True(Hero.transform.position.z > z);
 
         RunnerController game = RunnerController.Instance;
-        Do("click RunnerController.Restart", "wait 1.2");
+        Do("click RunnerController.PauseGame", "wait 0.5", "click RunnerController.Restart", "wait 1.2");
         Assert.NotSame(game, RunnerController.Instance);
         Assert.True(Active("Hud"));
         Assert.True(Hero.transform.position.z > 0f);
 
-        Do("click RunnerController.PauseGame", "click RunnerController.Home", "wait 2");
+        Do("click RunnerController.PauseGame", "wait 0.5", "click RunnerController.Home", "wait 2");
         Assert.True(Active("Start"));
         Assert.Equal(0f, Hero.transform.position.z);
     }
@@ -324,7 +324,8 @@ public class GameJobsTests : TestGame
         // Run 3 asks for a review, run 4 (the offer put off by it) brings an offer.
         for (int run = 1; run <= 4; run++)
         {
-            Do(run == 1 ? "tap" : "click RunnerController.Restart");
+            // With no pet, the result's continue goes to the pets screen, whose run button starts the next run.
+            Do(run == 1 ? new[] { "tap" } : new[] { "click RunnerController.ShowStoreResultContinue", "wait 0.5", "click PetUIController.Run" });
             PlayToEnd();
             // Only a home start computes the window; a restarted run skips it.
             Assert.Equal(run == 1, Active("End/specialPackGroup"));

@@ -14,14 +14,14 @@ public class MenuJobsTests : TestGame
     public void StoreSellsForCoinsOffersAPackAndBilledItemsFail()
     {
         Start();
-        Do("click RunnerController.RestorePastPurchases", "wait 0.5");
+        Do("click RunnerController.ShowSettings", "click RunnerController.RestorePastPurchases", "wait 0.5");
         Assert.Contains("Your purchases were restored.", Screen());
         // Each change of coins is reported with the new total and the amount added.
         List<int[]> changes = new List<int[]>();
         Profile.EventSoftCurrencyChanged += (total, added) => changes.Add(new[] { total, added });
         Profile.SoftCurrency = 250;
 
-        Do("click PopupController.OnMiddleButtonClick", "click RunnerController.ShowStore", "wait 0.5",
+        Do("click PopupController.OnMiddleButtonClick", "click RunnerController.HideSettings", "click RunnerController.ShowStore", "wait 0.5",
             "click StoreListItem.ItemClick Head start", "wait 0.2");
         Assert.Equal(50, Profile.SoftCurrency);
         Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
@@ -35,6 +35,21 @@ public class MenuJobsTests : TestGame
         Do("wait 1");
         Assert.Contains("Purchase failed", Screen());
         Assert.Equal(50, Profile.SoftCurrency);
+        Assert.False(RunnerApp.Instance.UserPurchasedIAP());
+    }
+
+    // The host presses only what a finger could: a button the scene wired, on a shown panel.
+    [Fact]
+    public void ClickPressesOnlyWiredButtonsOnShownPanels()
+    {
+        Start();
+        Do("click RunnerController.ShowStore", "wait 0.5", "click StoreListItem.ItemClick 5000 coins");
+        Assert.Equal("no button StoreManager.SimulatePurchase", HostCommands.Execute("click StoreManager.SimulatePurchase"));
+        Assert.Equal("no button RunnerApp.IAPItemPurchased", HostCommands.Execute("click RunnerApp.IAPItemPurchased"));
+        // Opened from home, the store's run-again group is hidden.
+        Assert.Equal("no button StoreUIController.Continue", HostCommands.Execute("click StoreUIController.Continue"));
+        Do("wait 3");
+        Assert.Equal(0, Profile.SoftCurrency);
         Assert.False(RunnerApp.Instance.UserPurchasedIAP());
     }
 
@@ -61,9 +76,14 @@ public class MenuJobsTests : TestGame
     [Fact]
     public void PetEggsHatchIntoPetsAndSlotsAreBought()
     {
-        Start();
+        // With no pet, the first run's result goes on to the pets screen.
+        Start(null, 0f);
+        Profile.TutorialDone = true;
+        Do("wait 2", "tap");
+        Until(() => Hero.Lifes == 0);
+        Do("wait 3", "click ReviveUIController.OnReviveContinueButton", "wait 1", "click RunnerController.ShowStoreResultContinue", "wait 0.5");
         Profile.SoftCurrency = 100500;
-        Do("click GameStartUIController.OnMorePets", "wait 0.5", "click HatchSlotListItem.ItemClick", "wait 0.2",
+        Do("click HatchSlotListItem.ItemClick", "wait 0.2",
             "click HatchSlotListItem.ItemClick", "wait 2", "click EggUIController.Equip", "wait 0.5");
         Assert.NotNull(Profile.GetEquippedPet());
         Assert.Empty(Profile.PendingItems);
@@ -92,12 +112,10 @@ public class MenuJobsTests : TestGame
     [Fact]
     public void PetsAreEquippedSoldAndEvolved()
     {
-        Start();
+        StartWithPet(0);
         List<PetData> pets = RunnerApp.Instance.Pets;
         PetData fox = pets[0], cat = pets[1], owl = pets[2], dragon = pets[3];
         Profile.SoftCurrency = 1000;
-        Profile.CollectPet(fox, 1);
-        Profile.SetPetEquipped(fox, true);
         Profile.CollectPet(cat, 1);
         Profile.CollectPet(dragon, 1);
 
