@@ -45,7 +45,7 @@ namespace UnityEngine
             Objects.Clear(); Behaviours.Clear(); Colliders.Clear(); Bodies.Clear();
             _coroutines.Clear(); _invokes.Clear(); _destroys.Clear(); _pending.Clear(); _levels.Clear();
             _defer = false; Frame = 0; PendingLevel = null; QuitRequested = false;
-            Time.Reset(); Input.Reset(); Physics.Reset(); PlayerPrefs.Reset(); Resources.Clear(); Random.Reset();
+            Time.Reset(); Input.Reset(); Physics.Reset(); PlayerPrefs.Reset(); Resources.Clear(); Random.Reset(); Interstitial.Reset();
             _dataDir = null;
             if (dataDir != null) Directory.CreateDirectory(_dataDir = Path.GetFullPath(dataDir));
         }

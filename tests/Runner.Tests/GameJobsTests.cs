@@ -348,8 +348,14 @@ public class GameJobsTests : TestGame
     [Fact]
     public void Job20AdsFollowTheRulesAnalyticsAreLoggedAndNotificationsFollowTheAppPause()
     {
+        // The config's ad rules; no rate prompt or offer takes an end screen's place.
         AdLog.Requests.Clear();
-        StartApp();
+        Config("\"adsPerSession\": 1, \"adsMinimumInterval\": -100, \"disableAdsFirstRun\": false");
+        StartApp(2f, () =>
+        {
+            PlayerPrefs.SetInt("RateMeSaveKey", 1);
+            PlayerPrefs.SetInt("NextOffer", 100);
+        });
         Do("tap");
         PlayToEnd();
         // No interstitial in the first session; the banner on the end screen.
@@ -365,6 +371,12 @@ public class GameJobsTests : TestGame
 
         StartApp();
         Assert.Contains("Interstitial.HasCachedInterstitial home", AdLog.Requests);
+        // The next session's first end shows an interstitial, the second none: one ad a session.
+        Do("tap");
+        PlayToEnd();
+        Do("click RunnerController.ShowStoreResultContinue", "wait 0.5", "click PetUIController.Run");
+        PlayToEnd();
+        Assert.Single(AdLog.Requests, r => r == "Interstitial.ShowInterstitial endgameEnterForeground");
 
         // After a purchase neither interstitials nor banners are asked for.
         RunnerApp.Instance.IAPItemPurchased();
