@@ -307,8 +307,8 @@ public class LevelController : MonoBehaviour
     }
 
     /// <summary>
-    /// Each mystery box of a new chunk shows with the box timer's chance, doubled by the daily
-    /// event for more boxes.
+    /// Each mystery box of a new chunk shows with the config's chance, scaled by the box timer's
+    /// ramp and doubled by the daily event for more boxes.
     /// </summary>
     private void ShowMisteryBoxes(GameObject chunk)
     {
@@ -317,7 +317,7 @@ public class LevelController : MonoBehaviour
             return;
         }
 
-        float chance = MagicBoxTimer.GetMisteryBoxChance();
+        float chance = MagicBoxTimer.GetMisteryBoxChance() * (RunnerApp.Instance != null ? RunnerApp.Instance.MysteryBoxChance : 1f);
         if (DailyEventsManager.Instance != null && DailyEventsManager.Instance.MysteryBoxChanceInceasedEnabled)
         {
             chance *= 2f;

@@ -29,7 +29,7 @@ public class StoreManager : Manager<StoreManager> {
     private int _quantity; // amount of item for consumibles
 
     bool _restoringPurchases;
-    float _restoringPurchasesStartTime;
+    float _restoringPurchasesStartTime = float.NegativeInfinity;
     Action<bool> _restoreResultCallback;
     List<StoreItemData> _pendingPurchase;
 

@@ -228,6 +228,19 @@ public class GameJobsTests : TestGame
     [Fact]
     public void Job13MysteryBoxesCollectedInTheRunOpenAfterItAndGiveTheirPrizes()
     {
+        // With the config's chance 0 no box shows in a minute's run.
+        Config("\"mysteryBoxChance\": 0");
+        StartApp();
+        Do("tap");
+        for (int i = 0; i < 60; i++)
+        {
+            Hero.Invencible = true;
+            Do("wait 1");
+        }
+        Assert.Equal(0, Hero.CollectedMisteryBoxes);
+
+        // With chance 1 the box places show boxes at the box timer's chance.
+        Config("\"mysteryBoxChance\": 1");
         StartApp();
         Do("tap");
         // Kept invincible, as by the power-up, until a box of the level is collected.

@@ -9,22 +9,37 @@ using Xunit;
 [Collection("Engine")]
 public class MenuJobsTests : TestGame
 {
-    // Job 9: restore, a coin purchase, the coin pack offered when coins are short, and the billed pack failing.
+    // Job 9: a pack bought for coins, restore, a coin purchase, the coin pack offered when coins are short, and the billed pack failing.
     [Fact]
     public void StoreSellsForCoinsOffersAPackAndBilledItemsFail()
     {
+        // A pack bought in the first seconds of a start gives its three items.
         Start();
-        Do("click RunnerController.ShowSettings", "click RunnerController.RestorePastPurchases", "wait 0.5");
+        Profile.SoftCurrency = 800;
+        Do("click RunnerController.ShowStore", "wait 0.5", "click StoreListItem.ItemClick Starter pack", "wait 0.2");
+        Assert.Equal(0, Profile.SoftCurrency);
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.ScoreMultiplier));
+        Assert.Equal(1, Profile.ExtralLifes);
+
+        // For 10 s after a restore, a pack gives only what can be equipped.
+        Profile.SoftCurrency = 800;
+        Do("click StoreUIController.Home", "wait 2", "click RunnerController.ShowSettings", "click RunnerController.RestorePastPurchases", "wait 0.5");
         Assert.Contains("Your purchases were restored.", Screen());
+        Do("click PopupController.OnMiddleButtonClick", "click RunnerController.HideSettings", "click RunnerController.ShowStore", "wait 0.5",
+            "click StoreListItem.ItemClick Starter pack", "wait 0.2", "click StoreUIController.Home", "wait 2");
+        Assert.Equal(0, Profile.SoftCurrency);
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+        Assert.Equal(1, Profile.ExtralLifes);
+
         // Each change of coins is reported with the new total and the amount added.
         List<int[]> changes = new List<int[]>();
         Profile.EventSoftCurrencyChanged += (total, added) => changes.Add(new[] { total, added });
         Profile.SoftCurrency = 250;
 
-        Do("click PopupController.OnMiddleButtonClick", "click RunnerController.HideSettings", "click RunnerController.ShowStore", "wait 0.5",
-            "click StoreListItem.ItemClick Head start", "wait 0.2");
+        Do("click RunnerController.ShowStore", "wait 0.5", "click StoreListItem.ItemClick Head start", "wait 0.2");
         Assert.Equal(50, Profile.SoftCurrency);
-        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
+        Assert.Equal(2, Profile.GetPowerUpQuantity(GameContent.HeadStart));
         Assert.Equal(new[] { 250, 250 }, changes[0]);
         Assert.Equal(new[] { 50, -200 }, changes[1]);
 
