@@ -16,29 +16,40 @@ public static class HostCommands
         switch (words.Length > 0 ? words[0] : "")
         {
             case "tap":
-                Engine.Touch(TouchPhase.Began, Centre); Engine.Step();
-                Engine.Touch(TouchPhase.Ended, Centre); Engine.Step();
+                Engine.Touch(TouchPhase.Began, Centre);
+                Engine.Step();
+                Engine.Touch(TouchPhase.Ended, Centre);
+                Engine.Step();
                 Engine.Step();
                 return "";
             case "swipe":
                 return Swipe(arg);
             case "key":
                 KeyCode key;
-                if (!Enum.TryParse(arg, true, out key)) return "unknown key " + arg;
-                Engine.Key(key); Engine.Step(); Engine.Step();
+                if (!Enum.TryParse(arg, true, out key))
+                {
+                    return "unknown key " + arg;
+                }
+                Engine.Key(key);
+                Engine.Step();
+                Engine.Step();
                 return "";
             case "click":
                 return Click(arg, string.Join(" ", words, 2, Math.Max(0, words.Length - 2)));
             case "wait":
                 float seconds;
-                if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "unknown command";
+                if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    return "unknown command";
+                }
                 Engine.Run(seconds);
                 return "";
             case "screen":
                 return Screen();
             case "background":
             case "foreground":
-                Engine.ApplicationPause(words[0] == "background"); Engine.Step();
+                Engine.ApplicationPause(words[0] == "background");
+                Engine.Step();
                 return "";
             default:
                 return "unknown command";
@@ -50,20 +61,32 @@ public static class HostCommands
         Vector2 step;
         switch (direction)
         {
-            case "left": step = new Vector2(-70, 0); break;
-            case "right": step = new Vector2(70, 0); break;
-            case "up": step = new Vector2(0, 70); break;
-            case "down": step = new Vector2(0, -70); break;
-            default: return "unknown command";
+            case "left":
+                step = new Vector2(-70, 0);
+                break;
+            case "right":
+                step = new Vector2(70, 0);
+                break;
+            case "up":
+                step = new Vector2(0, 70);
+                break;
+            case "down":
+                step = new Vector2(0, -70);
+                break;
+            default:
+                return "unknown command";
         }
         Vector2 position = Centre;
-        Engine.Touch(TouchPhase.Began, position); Engine.Step();
+        Engine.Touch(TouchPhase.Began, position);
+        Engine.Step();
         for (int i = 0; i < 3; i++)
         {
             position += step;
-            Engine.Touch(TouchPhase.Moved, position); Engine.Step();
+            Engine.Touch(TouchPhase.Moved, position);
+            Engine.Step();
         }
-        Engine.Touch(TouchPhase.Ended, position); Engine.Step();
+        Engine.Touch(TouchPhase.Ended, position);
+        Engine.Step();
         Engine.Step();
         return "";
     }
@@ -125,35 +148,58 @@ public static class HostCommands
 
     private static string Screen()
     {
-        var lines = new List<string>();
+        List<string> lines = new List<string>();
         foreach (GameObject go in Engine.AllObjects)
         {
             UILabel label = go.GetComponent<UILabel>();
-            if (go.activeInHierarchy && label != null && label.enabled) lines.Add(Path(go) + ": " + label.text);
+            if (go.activeInHierarchy && label != null && label.enabled)
+            {
+                lines.Add(Path(go) + ": " + label.text);
+            }
         }
         foreach (GameObject go in Engine.AllObjects)
-            if (go.activeInHierarchy && go.GetComponent<UIPanel>() != null) lines.Add("[panel] " + Path(go));
+        {
+            if (go.activeInHierarchy && go.GetComponent<UIPanel>() != null)
+            {
+                lines.Add("[panel] " + Path(go));
+            }
+        }
         return string.Join("\n", lines);
     }
 
     private static string Labels(GameObject go)
     {
-        var sb = new StringBuilder();
-        foreach (UILabel label in go.GetComponentsInChildren<UILabel>()) if (label.enabled) sb.Append(label.text).Append('\n');
+        StringBuilder sb = new StringBuilder();
+        foreach (UILabel label in go.GetComponentsInChildren<UILabel>())
+        {
+            if (label.enabled)
+            {
+                sb.Append(label.text).Append('\n');
+            }
+        }
         return sb.ToString();
     }
 
     // Whether the object itself holds a component of the class with this name.
     private static bool Holds(GameObject go, string className)
     {
-        foreach (Component c in go.GetComponentsInChildren<Component>(true)) if (c.gameObject == go && c.GetType().Name == className) return true;
+        foreach (Component c in go.GetComponentsInChildren<Component>(true))
+        {
+            if (c.gameObject == go && c.GetType().Name == className)
+            {
+                return true;
+            }
+        }
         return false;
     }
 
     private static string Path(GameObject go)
     {
-        var sb = new StringBuilder(go.name);
-        for (Transform t = go.transform.parent; t != null; t = t.parent) sb.Insert(0, t.name + "/");
+        StringBuilder sb = new StringBuilder(go.name);
+        for (Transform t = go.transform.parent; t != null; t = t.parent)
+        {
+            sb.Insert(0, t.name + "/");
+        }
         return sb.ToString();
     }
 }

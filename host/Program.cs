@@ -14,10 +14,19 @@ internal static class Program
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             line = line.Trim();
-            if (line.Length == 0) continue;
-            if (line == "quit") break;
+            if (line.Length == 0)
+            {
+                continue;
+            }
+            if (line == "quit")
+            {
+                break;
+            }
             string output = HostCommands.Execute(line);
-            if (output.Length > 0) Console.WriteLine(output);
+            if (output.Length > 0)
+            {
+                Console.WriteLine(output);
+            }
         }
         PlayerPrefs.Save();
         return 0;

@@ -12,5 +12,10 @@ public static class GfxQualitySettings
         Fantastic
     }
 
-    public static GfxQuality Quality { get; } = GfxQuality.Fantastic;
+    private static readonly GfxQuality _quality = GfxQuality.Fantastic;
+
+    public static GfxQuality Quality
+    {
+        get { return _quality; }
+    }
 }

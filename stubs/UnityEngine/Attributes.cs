@@ -19,7 +19,11 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         internal readonly Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+
+        public RequireComponent(Type requiredComponent)
+        {
+            m_Type0 = requiredComponent;
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -15,17 +15,62 @@ namespace UnityEngine
         private bool _playing;
         private double _startTime;
 
-        public AudioClip clip { get { return _clip; } set { _clip = value; } }
-        public bool loop { get { return _loop; } set { _loop = value; } }
-        public bool playOnAwake { get { return _playOnAwake; } set { _playOnAwake = value; } }
-        public float volume { get { return _volume; } set { _volume = Mathf.Clamp01(value); } }
-        public float pitch { get { return _pitch; } set { _pitch = value; } }
-        public int priority { get { return _priority; } set { _priority = value; } }
-        // A clip that does not loop plays for its length in game time.
-        public bool isPlaying { get { return _playing && _clip != null && (_loop || Time._time - _startTime < _clip._length); } }
+        public AudioClip clip
+        {
+            get { return _clip; }
+            set { _clip = value; }
+        }
 
-        public void Play() { _playing = true; _startTime = Time._time; }
-        public void Stop() { _playing = false; }
-        public void Pause() { _playing = false; }
+        public bool loop
+        {
+            get { return _loop; }
+            set { _loop = value; }
+        }
+
+        public bool playOnAwake
+        {
+            get { return _playOnAwake; }
+            set { _playOnAwake = value; }
+        }
+
+        public float volume
+        {
+            get { return _volume; }
+            set { _volume = Mathf.Clamp01(value); }
+        }
+
+        public float pitch
+        {
+            get { return _pitch; }
+            set { _pitch = value; }
+        }
+
+        public int priority
+        {
+            get { return _priority; }
+            set { _priority = value; }
+        }
+
+        // A clip that does not loop plays for its length in game time.
+        public bool isPlaying
+        {
+            get { return _playing && _clip != null && (_loop || Time._time - _startTime < _clip._length); }
+        }
+
+        public void Play()
+        {
+            _playing = true;
+            _startTime = Time._time;
+        }
+
+        public void Stop()
+        {
+            _playing = false;
+        }
+
+        public void Pause()
+        {
+            _playing = false;
+        }
     }
 }

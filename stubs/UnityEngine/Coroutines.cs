@@ -31,19 +31,58 @@ namespace UnityEngine
         {
             while (!_done)
             {
-                if (_stack.Count == 0) { _done = true; return; }
+                if (_stack.Count == 0)
+                {
+                    _done = true;
+                    return;
+                }
                 IEnumerator top = _stack.Peek();
                 bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e); _done = true; return; }
-                if (_done) return;
-                if (!more) { _stack.Pop(); continue; }
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    _done = true;
+                    return;
+                }
+                if (_done)
+                {
+                    return;
+                }
+                if (!more)
+                {
+                    _stack.Pop();
+                    continue;
+                }
                 object y = top.Current;
-                _frame = Engine.Frame + 1; _time = 0; _www = null; _inner = null;
-                if (y is IEnumerator nested) { _stack.Push(nested); continue; }
-                if (y is WaitForSeconds w) _time = Time._time + w._seconds;
-                else if (y is WWW www) _www = www;
-                else if (y is Coroutine c) _inner = c;
+                _frame = Engine.Frame + 1;
+                _time = 0;
+                _www = null;
+                _inner = null;
+                IEnumerator nested = y as IEnumerator;
+                if (nested != null)
+                {
+                    _stack.Push(nested);
+                    continue;
+                }
+                WaitForSeconds w = y as WaitForSeconds;
+                WWW www = y as WWW;
+                Coroutine c = y as Coroutine;
+                if (w != null)
+                {
+                    _time = Time._time + w._seconds;
+                }
+                else if (www != null)
+                {
+                    _www = www;
+                }
+                else if (c != null)
+                {
+                    _inner = c;
+                }
                 return;
             }
         }
@@ -52,7 +91,11 @@ namespace UnityEngine
     public sealed class WaitForSeconds
     {
         internal readonly float _seconds;
-        public WaitForSeconds(float seconds) { _seconds = seconds; }
+
+        public WaitForSeconds(float seconds)
+        {
+            _seconds = seconds;
+        }
     }
 
     // Local files are read at once; http(s) from a loopback server runs in the background. Addresses go through Engine.FilesUrl.
@@ -70,18 +113,34 @@ namespace UnityEngine
                 if (mapped.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || mapped.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
                     // Runs never leave this machine: only loopback servers are asked.
-                    if (new Uri(mapped).IsLoopback) { Task.Run(() => Fetch(mapped)); return; }
+                    if (new Uri(mapped).IsLoopback)
+                    {
+                        Task.Run(() => Fetch(mapped));
+                        return;
+                    }
                     error = "Cannot connect to " + new Uri(mapped).Host + " (only this machine is reachable)";
                 }
                 else
                 {
                     string path = mapped.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(mapped).LocalPath : mapped;
-                    if (!Path.IsPathRooted(path)) error = "Unsupported URL " + url;
-                    else if (!File.Exists(path)) error = "Couldn't open file " + path;
-                    else _bytes = File.ReadAllBytes(path);
+                    if (!Path.IsPathRooted(path))
+                    {
+                        error = "Unsupported URL " + url;
+                    }
+                    else if (!File.Exists(path))
+                    {
+                        error = "Couldn't open file " + path;
+                    }
+                    else
+                    {
+                        _bytes = File.ReadAllBytes(path);
+                    }
                 }
             }
-            catch (Exception e) { error = e.Message; }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
             _done = true;
         }
 
@@ -92,25 +151,44 @@ namespace UnityEngine
                 using (HttpResponseMessage r = await _http.GetAsync(address))
                 {
                     _bytes = await r.Content.ReadAsByteArrayAsync();
-                    if (!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;
+                    if (!r.IsSuccessStatusCode)
+                    {
+                        error = (int)r.StatusCode + " " + r.ReasonPhrase;
+                    }
                 }
             }
-            catch (Exception e) { error = e.Message; }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
             _done = true;
         }
 
-        internal bool isDone { get { return _done; } }
+        internal bool isDone
+        {
+            get { return _done; }
+        }
+
         public string error { get; private set; }
+
         public string text
         {
             get
             {
-                if (!_done) return "";
+                if (!_done)
+                {
+                    return "";
+                }
                 string s = Encoding.UTF8.GetString(_bytes);
                 return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
             }
         }
-        public Texture2D texture { get { return new Texture2D(0, 0); } }
+
+        public Texture2D texture
+        {
+            get { return new Texture2D(0, 0); }
+        }
+
         public void Dispose() { }
     }
 }

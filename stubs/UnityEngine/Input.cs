@@ -3,12 +3,29 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Ended, Canceled }
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Ended,
+        Canceled
+    }
 
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, X = 120,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+        None = 0,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        A = 97,
+        D = 100,
+        S = 115,
+        W = 119,
+        X = 120,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276
     }
 
     public struct Touch
@@ -26,17 +43,52 @@ namespace UnityEngine
         private static List<KeyCode> _down = new List<KeyCode>(), _up = new List<KeyCode>();
         private static bool _mouseDown;
 
-        public static int touchCount { get { return _touches.Length; } }
-        public static Touch GetTouch(int index) { return _touches[index]; }
-        public static Vector3 mousePosition { get; private set; }
-        public static bool GetMouseButton(int button) { return button == 0 && _mouseDown; }
-        public static bool GetButton(string buttonName) { return buttonName == "Fire1" && _mouseDown; }
-        public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
-        public static float GetAxis(string axisName) { return 0f; }
+        public static int touchCount
+        {
+            get { return _touches.Length; }
+        }
 
-        internal static void AddTouch(TouchPhase phase, Vector2 position) { _touchQueue.Enqueue(new Touch { fingerId = 0, position = position, phase = phase }); }
-        internal static void AddKey(KeyCode key) { _keyQueue.Add(key); }
+        public static Touch GetTouch(int index)
+        {
+            return _touches[index];
+        }
+
+        public static Vector3 mousePosition { get; private set; }
+
+        public static bool GetMouseButton(int button)
+        {
+            return button == 0 && _mouseDown;
+        }
+
+        public static bool GetButton(string buttonName)
+        {
+            return buttonName == "Fire1" && _mouseDown;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return _down.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return _up.Contains(key);
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            return 0f;
+        }
+
+        internal static void AddTouch(TouchPhase phase, Vector2 position)
+        {
+            _touchQueue.Enqueue(new Touch { fingerId = 0, position = position, phase = phase });
+        }
+
+        internal static void AddKey(KeyCode key)
+        {
+            _keyQueue.Add(key);
+        }
 
         // One queued touch per frame; queued keys are down this frame and up the next.
         internal static void NextFrame()
@@ -54,8 +106,13 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            _touchQueue.Clear(); _keyQueue.Clear(); _touches = new Touch[0];
-            _down = new List<KeyCode>(); _up = new List<KeyCode>(); _mouseDown = false; mousePosition = Vector3.zero;
+            _touchQueue.Clear();
+            _keyQueue.Clear();
+            _touches = new Touch[0];
+            _down = new List<KeyCode>();
+            _up = new List<KeyCode>();
+            _mouseDown = false;
+            mousePosition = Vector3.zero;
         }
     }
 }

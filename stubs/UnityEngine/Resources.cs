@@ -7,10 +7,29 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
 
-        public static Object Load(string path) { return _assets.TryGetValue(path, out Object asset) && asset ? asset : null; }
-        public static void Add(string path, Object asset) { _assets[path] = asset; }
+        public static Object Load(string path)
+        {
+            Object asset;
+            if (_assets.TryGetValue(path, out asset) && asset)
+            {
+                return asset;
+            }
+            return null;
+        }
 
-        internal static bool Contains(Object asset) { return _assets.ContainsValue(asset); }
-        internal static void Clear() { _assets.Clear(); }
+        public static void Add(string path, Object asset)
+        {
+            _assets[path] = asset;
+        }
+
+        internal static bool Contains(Object asset)
+        {
+            return _assets.ContainsValue(asset);
+        }
+
+        internal static void Clear()
+        {
+            _assets.Clear();
+        }
     }
 }
