@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The hero: runs forward (+z) on three lanes, strafes, jumps, slides and throws from gestures and
-/// arrow keys, counts score, coins and lives, and decides how each obstacle touched is taken.
+/// taps, counts score, coins and lives, and decides how each obstacle touched is taken.
 /// Needs a trigger collider and a Rigidbody on its object to receive the trigger messages.
 /// </summary>
 public class MovementController : MonoBehaviour
@@ -88,12 +88,25 @@ public class MovementController : MonoBehaviour
     private float _playAgainEndZ;
     private int _scoreMultiplier = 1;
     private float _scoreMultiplierSum;
+    private int _maxJumps = 1;
+    private float _maxSpeedMultiplier = 1f;
     // Obstacles entered while passing above or below them, checked again while they overlap.
     private readonly List<Collider> _contacts = new List<Collider>();
 
     public bool AutoMaxSpeed { get; set; }
-    public int MaxJumps { get; set; } = 1;
-    public float MaxSpeedMultiplier { get; set; } = 1f;
+
+    public int MaxJumps
+    {
+        get { return _maxJumps; }
+        set { _maxJumps = value; }
+    }
+
+    public float MaxSpeedMultiplier
+    {
+        get { return _maxSpeedMultiplier; }
+        set { _maxSpeedMultiplier = value; }
+    }
+
     public int ExtraJumpSpeed { get; set; }
     public bool Invencible { get; set; }
     public int CollectedMisteryBoxes { get; set; }
@@ -233,7 +246,6 @@ public class MovementController : MonoBehaviour
             return;
         }
 
-        ReadKeys();
         UpdateSpeed(deltaTime);
 
         Vector3 position = transform.position;
@@ -332,35 +344,6 @@ public class MovementController : MonoBehaviour
             Landed();
         }
         return y;
-    }
-
-    private void ReadKeys()
-    {
-        if (!CanControl)
-        {
-            return;
-        }
-
-        if (Input.GetKeyDown(KeyCode.LeftArrow))
-        {
-            Strafe(-1);
-        }
-        if (Input.GetKeyDown(KeyCode.RightArrow))
-        {
-            Strafe(1);
-        }
-        if (Input.GetKeyDown(KeyCode.UpArrow))
-        {
-            Jump();
-        }
-        if (Input.GetKeyDown(KeyCode.DownArrow))
-        {
-            Slide();
-        }
-        if (Input.GetKeyDown(KeyCode.Space))
-        {
-            OnTap(Vector2.zero);
-        }
     }
 
     private void OnGesture(Gesture.GestureData data)

@@ -21,56 +21,6 @@ public class GameJobsTests : TestGame
         base.Dispose();
     }
 
-    // Starts the program past the tutorial and waits on the home screen.
-    private void StartApp(float wait = 2f, Action prefs = null)
-    {
-        Start(prefs, 0f);
-        Profile.TutorialDone = true;
-        Engine.Run(wait);
-    }
-
-    // Runs without input until the hero crashes, declines the revive and taps on to the end screen.
-    private static void PlayToEnd()
-    {
-        Until(() => Active("Revive") || Active("ReviveTimed"));
-        Do("click ReviveUIController.OnReviveContinueButton", "wait 0.5");
-        if (Active("NewHighScore"))
-        {
-            Do("click HighScoreUIController.ScreenTap");
-        }
-        Until(() => Active("End"));
-        Do("wait 1");
-    }
-
-    // The active object at the path under the UI root.
-    private static GameObject Find(string path)
-    {
-        foreach (GameObject go in Engine.AllObjects)
-        {
-            string name = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent)
-            {
-                name = t.name + "/" + name;
-            }
-            if (go.activeInHierarchy && name == "UI/" + path)
-            {
-                return go;
-            }
-        }
-        return null;
-    }
-
-    private static bool Active(string path)
-    {
-        return Find(path) != null;
-    }
-
-    private static string Text(string path)
-    {
-        GameObject go = Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
     [Fact]
     public void Job1MainCountsTheSessionAndHomeShowsTheHighScoreAndTapsStartOnlyAfterOneAndAHalfSeconds()
     {

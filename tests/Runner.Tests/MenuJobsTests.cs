@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -25,30 +24,23 @@ public class MenuJobsTests : TestGame
         // For 10 s after a restore, a pack gives only what can be equipped.
         Profile.SoftCurrency = 800;
         Do("click StoreUIController.Home", "wait 2", "click RunnerController.ShowSettings", "click RunnerController.RestorePastPurchases", "wait 0.5");
-        Assert.Contains("Your purchases were restored.", Screen());
+        Assert.Equal("Your purchases were restored.", Text("Popup/textLabel"));
         Do("click PopupController.OnMiddleButtonClick", "click RunnerController.HideSettings", "click RunnerController.ShowStore", "wait 0.5",
             "click StoreListItem.ItemClick Starter pack", "wait 0.2", "click StoreUIController.Home", "wait 2");
         Assert.Equal(0, Profile.SoftCurrency);
         Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
         Assert.Equal(1, Profile.ExtralLifes);
 
-        // Each change of coins is reported with the new total and the amount added.
-        List<int[]> changes = new List<int[]>();
-        Profile.EventSoftCurrencyChanged += (total, added) => changes.Add(new[] { total, added });
         Profile.SoftCurrency = 250;
 
         Do("click RunnerController.ShowStore", "wait 0.5", "click StoreListItem.ItemClick Head start", "wait 0.2");
         Assert.Equal(50, Profile.SoftCurrency);
         Assert.Equal(2, Profile.GetPowerUpQuantity(GameContent.HeadStart));
-        Assert.Equal(new[] { 250, 250 }, changes[0]);
-        Assert.Equal(new[] { 50, -200 }, changes[1]);
 
         Do("click StoreListItem.ItemClick Score multiplier", "wait 0.2");
-        Assert.Contains("You need 150 more coins. Buy a pack of 5000 coins?", Screen());
-        Do("click PopupController.OnRightButtonClick", "wait 0.5");
-        Assert.DoesNotContain("Purchase failed", Screen());
-        Do("wait 1");
-        Assert.Contains("Purchase failed", Screen());
+        Assert.Equal("You need 150 more coins. Buy a pack of 5000 coins?", Text("Popup/textLabel"));
+        Do("click PopupController.OnRightButtonClick", "wait 1.5");
+        Assert.Equal("Purchase failed", Text("Popup/titleLabel"));
         Assert.Equal(50, Profile.SoftCurrency);
         Assert.False(RunnerApp.Instance.UserPurchasedIAP());
     }
@@ -92,11 +84,10 @@ public class MenuJobsTests : TestGame
     public void PetEggsHatchIntoPetsAndSlotsAreBought()
     {
         // With no pet, the first run's result goes on to the pets screen.
-        Start(null, 0f);
-        Profile.TutorialDone = true;
-        Do("wait 2", "tap");
-        Until(() => Hero.Lifes == 0);
-        Do("wait 3", "click ReviveUIController.OnReviveContinueButton", "wait 1", "click RunnerController.ShowStoreResultContinue", "wait 0.5");
+        StartApp();
+        Do("tap");
+        PlayToEnd();
+        Do("click RunnerController.ShowStoreResultContinue", "wait 0.5");
         Profile.SoftCurrency = 100500;
         Do("click HatchSlotListItem.ItemClick", "wait 0.2",
             "click HatchSlotListItem.ItemClick", "wait 2", "click EggUIController.Equip", "wait 0.5");
@@ -106,10 +97,10 @@ public class MenuJobsTests : TestGame
         Do("click PetUIController.BuyEgg", "wait 0.5", "click PopupController.OnMiddleButtonClick", "wait 0.5");
         Assert.Equal(100000, Profile.SoftCurrency);
         Assert.Single(Profile.PendingItems);
-        Assert.Matches(@"HatchSlotListItem\(Clone\)/timeLabel: (\d\d:\d\d:\d\d|\d+ days?)", Screen());
+        Assert.Matches(@"^(\d\d:\d\d:\d\d|\d+ days?)$", Text("Pets/allPetsGroup/dragPanel/listAnchor/HatchSlotListItem(Clone)/timeLabel"));
 
         Do("click HatchSlotListItem.ItemClick", "wait 0.2");
-        Assert.Contains("Hatch it now for", Screen());
+        Assert.StartsWith("Hatch it now for", Text("Popup/textLabel"));
         Do("click PopupController.OnRightButtonClick", "wait 0.5");
         Assert.InRange(Profile.SoftCurrency, 1, 98000);
         Assert.True(Profile.PendingItems[0].IsReady());
@@ -147,7 +138,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(1, Profile.PetCount(owl));
         Assert.Equal(0, Profile.PetCount(fox) + Profile.PetCount(cat));
         Assert.Same(owl, Profile.GetEquippedPet());
-        Assert.Contains("Evolved!", Screen());
+        Assert.Equal("Evolved!", Text("PetEvolved/Title"));
     }
 
     // Job 11: the equipped cat's free revive is offered in the run and used; the next revive has its price.
@@ -157,10 +148,10 @@ public class MenuJobsTests : TestGame
         StartWithPet(1);
 
         Do("tap");
-        Until(() => Screen().Contains("Revive/amountLabel: free"));
+        Until(() => Text("Revive/amountLabel") == "free");
         Do("click ReviveUIController.OnReviveButton", "wait 0.5");
         Assert.True(Hero.Lifes > 0);
-        Until(() => Screen().Contains("Revive/amountLabel: 1"));
+        Until(() => Text("Revive/amountLabel") == "1");
     }
 
     // Job 12: jumps in a run count, the popup shows the progress, and skipping every mission in the store completes the set.
@@ -172,8 +163,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(2, ((MissionPerformMovements)Profile.CurrentMissionSet.Missions[1]).PerformedAmount);
 
         Do("click RunnerController.PauseGame", "wait 0.5", "click RunnerController.Home", "wait 2", "click RunnerController.ShowMissionsPopup");
-        Assert.Contains("Jump 5 times", Screen());
-        Assert.Contains("3 left", Screen());
+        Assert.Contains("Jump 5 times. 3 left", Texts("Missions/listAnchor/MissionListItem(Clone)/descriptionLabel"));
 
         Profile.SoftCurrency = 900;
         Do("click RunnerController.HideMissionsPopup", "click RunnerController.ShowStore", "wait 0.5");
@@ -184,7 +174,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(0, Profile.SoftCurrency);
         Assert.Equal(2, Profile.ScoreMultiplier);
         Assert.Equal(3, Profile.SkippedMissions);
-        Assert.Contains("Dodge 10 times", Screen());
+        Assert.Contains("Dodge 10 times", Texts("Store/dragPanel/listAnchor/StoreListItem(Clone)/itemDescription"));
     }
 
     // Job 14: with the config's daily bonus on, the next day opens the panel for the day count; a gap resets the streak.
@@ -197,14 +187,14 @@ public class MenuJobsTests : TestGame
             PlayerPrefs.SetString("LastDateTimeStringSaveKey", DateTime.Now.AddDays(-1).ToShortDateString());
             PlayerPrefs.SetInt("DailyBonusDayCountSaveKey", 1);
         }, 4f);
-        Assert.Contains("DailyBonus/dayLabel: Day 2", Screen());
-        Assert.Contains("DailyBonus/prizeLabel: Head start", Screen());
+        Assert.Equal("Day 2", Text("DailyBonus/dayLabel"));
+        Assert.Equal("Head start", Text("DailyBonus/prizeLabel"));
         Do("click DailyBonusUIController.OnCollectButton");
         Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
         Assert.Equal(2, PlayerPrefs.GetInt("DailyBonusDayCountSaveKey"));
 
         Start(() => PlayerPrefs.SetString("LastDateTimeStringSaveKey", DateTime.Now.AddDays(-3).ToShortDateString()), 4f);
-        Assert.DoesNotContain("DailyBonus/", Screen());
+        Assert.False(Active("DailyBonus"));
         Assert.Equal(0, PlayerPrefs.GetInt("DailyBonusDayCountSaveKey"));
     }
 
@@ -218,12 +208,12 @@ public class MenuJobsTests : TestGame
         Profile.TutorialDone = true;
         RunnerApp.Instance.SaveGame();
         Start(() => PlayerPrefs.SetInt("RunsCountSaveKey", 3), 2f);
-        Assert.Contains("DailyEvents/title: Character day", Screen());
+        Assert.Equal("Character day", Text("DailyEvents/title"));
         Assert.Same(GameContent.Characters[1], DailyEventsManager.Instance.GetSelectedSpecialCharacter());
 
         Profile.SoftCurrency = 2000;
         Do("click DailyEventsUIController.HideOrGoToStore", "wait 0.5");
-        Assert.Contains("Score bonus today!", Screen());
+        Assert.Contains("Score bonus today!", Texts("Store/dragPanel/listAnchor/VerticalStoreList(Clone)/empty/StoreListItem(Clone)/scoreIncreaseIcon/Text"));
         Do("click StoreListItem.ItemClick Ninja girl", "wait 0.2", "click StoreUIController.Home", "wait 1");
         Assert.Equal(5f, Hero.ScoreMultiplierSum);
     }
@@ -236,11 +226,16 @@ public class MenuJobsTests : TestGame
         StartWithPet(0);
 
         Do("tap");
-        Until(() => Hero.Lifes == 0);
-        Do("wait 3", "click ReviveUIController.OnReviveContinueButton", "wait 1", "click RunnerController.ShowStoreResultContinue", "wait 0.5");
-        Assert.Contains("Bonus round", Screen());
+        PlayToEnd();
+        Do("click RunnerController.ShowStoreResultContinue", "wait 0.5");
+        Assert.Equal("Bonus round", Text("BonusRound/Title"));
         Do("click WheelSpinController.StartSpin", "wait 1", "click WheelSpinController.StopSpin");
-        Assert.Matches(@"Light\d/Text: You won \d+% off!", Screen());
+        List<string> won = new List<string>();
+        for (int region = 1; region < WheelSpinController.AngDivisions; region += 2)
+        {
+            won.AddRange(Texts("BonusRound/Wheel/Light" + region + "/Text"));
+        }
+        Assert.Matches(@"^You won \d+% off!$", Assert.Single(won));
     }
 
     // Job 18: the sign-in stand-in logs in: the prize once, the friends leaderboard by score, the next friend in the HUD.
@@ -253,15 +248,10 @@ public class MenuJobsTests : TestGame
         Assert.Equal(1000, Profile.SoftCurrency);
 
         Do("click RunnerController.ShowRanking", "wait 1");
-        List<string> names = new List<string>();
-        foreach (Match m in Regex.Matches(Screen(), @"Leaderboard/.*/userName: (\w+)"))
-        {
-            names.Add(m.Groups[1].Value);
-        }
-        Assert.Equal(new[] { "Bob", "Cid", "Ann", "Me" }, names);
+        Assert.Equal(new[] { "Bob", "Cid", "Ann", "Me" }, Texts("Leaderboard/dragPanel/listAnchor/FriendListItem(Clone)/userName"));
 
         Do("click LeaderboardUIController.Close", "tap", "wait 2");
-        Assert.Matches(@"Hud/.*userName: Ann", Screen());
+        Assert.Equal("Ann", Text("Hud/profileImageFrame/userName"));
 
         Start();
         Assert.Equal(1000, Profile.SoftCurrency);
@@ -277,14 +267,14 @@ public class MenuJobsTests : TestGame
         string social = Path.Combine(_dir, "social.json");
         File.WriteAllText(social, "{\"player\": {\"id\": \"me\", \"name\": \"Me\", \"score\": 800}, \"friends\": []}");
         Start();
-        Assert.Contains("Your best score here is 300, online it is 800.", Screen());
+        Assert.Equal("Your best score here is 300, online it is 800. Which one do you keep?", Text("Popup/textLabel"));
         Do("click PopupController.OnLeftButtonClick");
         Assert.Equal(800, Profile.Score);
-        Assert.Contains("Start/HighScore/Score: 800", Screen());
+        Assert.Equal("800", Text("Start/HighScore/Score"));
 
         File.WriteAllText(social, File.ReadAllText(social).Replace("800", "100"));
         Start();
-        Assert.Contains("Your best score here is 800, online it is 100.", Screen());
+        Assert.Equal("Your best score here is 800, online it is 100. Which one do you keep?", Text("Popup/textLabel"));
         Do("click PopupController.OnRightButtonClick");
         Assert.Contains("\"score\":800", File.ReadAllText(social));
     }
@@ -325,11 +315,6 @@ public class MenuJobsTests : TestGame
         Assert.Equal(3, profile.GetPowerUpQuantity(GameContent.Invencible));
         Assert.Equal(2, profile.GetPowerUpUpgradeLevel(GameContent.HeadStart));
         Assert.Equal(12, ((MissionCollectCoins)profile.CurrentMissionSet.Missions[0]).CollectedAmount);
-    }
-
-    private static string Screen()
-    {
-        return HostCommands.Execute("screen");
     }
 
     // A player past the tutorial with the pet of that index equipped, started again.

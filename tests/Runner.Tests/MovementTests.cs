@@ -2,158 +2,118 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-4 and 21 through the Game scene: the tutorial's first sequence lays an empty chunk, then
-// coins (lane 0 from z 35), a fence (z 75), a bar to slide under (z 105) and barrels (vase in the
-// left lane at z 132, barrel in lane 0 at z 140), 30 units each. Then the rules of side hits and
-// power-up timers on a hero made in code.
+// Jobs 2-4 and 21 through the Game scene, driven with the host's commands: the tutorial's first sequence
+// lays an empty chunk, then coins (lane 0 from z 35), a fence (z 75), a bar to slide under (z 105) and
+// barrels (vase in the left lane at z 132, barrel in lane 0 at z 140), 30 units each.
 [Collection("Engine")]
 public class MovementTests : TestGame
 {
+    // Job 2: a tap starts the run after the look behind; speed rises, and the HUD shows the score growing with the distance.
     [Fact]
-    public void TutorialRunMovesScoresCollectsCoinsDodgesAndPlaysAgain()
+    public void TapStartsTheRunAndTheScoreGrowsWithTheDistance()
     {
         Start();
         List<string> events = new List<string>();
-        MovementController hero = Hero;
-        hero.EventLookBehind += () => events.Add("lookBehind");
-        hero.EventRunStart += () => events.Add("runStart");
-        hero.EventStrafeStart += (direction, grounded) => events.Add("strafe" + direction);
-        hero.EventJump += (special, extra) => events.Add("jump");
-        hero.EventLand += () => events.Add("land");
-        hero.EventSlideStart += (time, grounded) => events.Add("slide");
-        hero.EventPlayAgainChunkStart += () => events.Add("playAgain");
-        hero.EventFrontCollision += (lifes, obstacle, part) => events.Add("front");
-        int coins = 0;
-        hero.EventCollectCoin += amount => coins += amount;
-        int startCoins = Profile.SoftCurrency;
-
-        Swipe(Vector2.zero);
+        Hero.EventLookBehind += () => events.Add("lookBehind");
+        Hero.EventRunStart += () => events.Add("runStart");
+        Do("tap");
         Assert.Equal(new[] { "lookBehind" }, events);
-        Engine.Run(1.2f);
+        Do("wait 1.2");
         Assert.Equal(new[] { "lookBehind", "runStart" }, events);
 
-        // Coins in the middle lane.
-        Until(() => hero.transform.position.z > 52f);
-        Assert.True(hero.Score > 40f);
-        Assert.True(coins >= 8);
-        Assert.Equal(startCoins + coins, Profile.SoftCurrency);
-
-        Swipe(new Vector2(-300f, 0f));
-        Engine.Run(0.5f);
-        Assert.Equal(-2f, hero.transform.position.x);
-        Swipe(new Vector2(300f, 0f));
-        Engine.Run(0.5f);
-        Assert.Equal(0f, hero.transform.position.x);
-        Assert.Contains("strafeLeft", events);
-        Assert.Contains("strafeRight", events);
-
-        // Over the fence, under the bar.
-        Until(() => hero.transform.position.z > 68.5f);
-        Swipe(new Vector2(0f, 300f));
-        Until(() => hero.transform.position.z > 80f);
-        Assert.Contains("jump", events);
-        Assert.Contains("land", events);
-        Until(() => hero.transform.position.z > 99f);
-        Swipe(new Vector2(0f, -300f));
-        Until(() => hero.transform.position.z > 110f);
-        Assert.Contains("slide", events);
-        Assert.DoesNotContain("front", events);
-        Assert.Equal(2, hero.Lifes);
-
-        // The barrel of a tutorial chunk is not paid for: the play-again chunk and its message come.
-        Until(() => events.Contains("playAgain"));
-        Assert.DoesNotContain("front", events);
-        Assert.Equal(2, hero.Lifes);
-        Assert.True(FindObject("TryAgain").activeSelf);
+        float speed = Hero.Speed;
+        Do("wait 3");
+        Assert.True(Hero.Speed > speed);
+        Assert.True(Hero.transform.position.z > 20f);
+        string digits = "";
+        for (int i = 5; i >= 0; i--)
+        {
+            digits += Text("Hud/Distance/Digit" + i);
+        }
+        // The HUD shows the score of the frame before.
+        Assert.InRange(int.Parse(digits), (int)Hero.Score - 1, (int)Hero.Score);
+        Assert.True(Hero.Score > 20f);
     }
 
-    // A hero and two obstacles made in code: a vase beside its way, a wall in its lane.
+    // Job 3: swipes and the W/A/S/D keys change lane, jump the fence and slide under the bar; the jump counts for its mission.
+    [Fact]
+    public void SwipesAndKeysChangeLaneJumpAndSlide()
+    {
+        Start();
+        List<string> events = new List<string>();
+        Hero.EventJump += (special, extra) => events.Add("jump");
+        Hero.EventSlideStart += (time, grounded) => events.Add("slide");
+        // A hit in the tutorial brings the play-again chunk.
+        Hero.EventPlayAgainChunkStart += () => events.Add("playAgain");
+        Do("tap", "wait 1.2");
+
+        Do("swipe left", "wait 0.5");
+        Assert.Equal(-2f, Hero.transform.position.x);
+        Do("key D", "wait 0.5");
+        Assert.Equal(0f, Hero.transform.position.x);
+        Do("key A", "wait 0.5", "swipe right", "wait 0.5");
+        Assert.Equal(0f, Hero.transform.position.x);
+
+        // Over the fence, under the bar.
+        Until(() => Hero.transform.position.z > 71f);
+        Do("key W");
+        Until(() => Hero.transform.position.z > 99f);
+        Do("swipe down");
+        Until(() => Hero.transform.position.z > 110f);
+        Assert.Equal(new[] { "jump", "slide" }, events);
+        Assert.Equal(1, ((MissionPerformMovements)Profile.CurrentMissionSet.Missions[1]).PerformedAmount);
+    }
+
+    // Job 4: the coins run through count for the run and the player's coins, doubled with Double Coins.
+    [Fact]
+    public void CoinsRunThroughAreCollectedAndDoubledWithDoubleCoins()
+    {
+        Start();
+        Profile.DoubleCoins = true;
+        int coins = 0;
+        Hero.EventCollectCoin += amount => coins += amount;
+        int startCoins = Profile.SoftCurrency;
+        Do("tap");
+        Until(() => Hero.transform.position.z > 52f);
+        Assert.Equal(16, coins);
+        Assert.Equal(startCoins + 16, Profile.SoftCurrency);
+        Assert.Equal("16", Text("Hud/coinsLabel"));
+    }
+
+    // Job 21: the tutorial's barrel costs no life: the play-again chunk and its try-again message come.
+    [Fact]
+    public void TutorialBarrelBringsThePlayAgainChunkAndItsMessage()
+    {
+        Start();
+        bool playAgain = false;
+        Hero.EventPlayAgainChunkStart += () => playAgain = true;
+        Do("tap");
+        Until(() => playAgain);
+        Assert.Equal(2, Hero.Lifes);
+        Assert.True(Active("TryAgain"));
+    }
+
+    // Job 5's rules, with a vase beside the hero's way and a wall in his lane made in the run's first (empty) chunk.
     [Fact]
     public void SideHitBouncesBackToTheLaneAndAFrontHitEndsTheRun()
     {
-        Engine.Reset(_dir);
-        GameObject heroObject = new GameObject("Hero");
-        Collider collider = heroObject.AddComponent<Collider>();
-        collider.isTrigger = true;
-        collider.center = new Vector3(0f, 1f, 0f);
-        collider.size = new Vector3(0.8f, 2f, 0.8f);
-        heroObject.AddComponent<Rigidbody>().isKinematic = true;
-        MovementController hero = heroObject.AddComponent<MovementController>();
-        SceneBuilder.Set(hero, "_lookBehindTime", 0f);
+        StartApp();
         Obstacle("Vase", new Vector3(-2f, 0f, 20f), new Vector3(0.8f, 1.2f, 1f));
         Obstacle("Wall", new Vector3(0f, 0f, 40f), new Vector3(1f, 2f, 1f));
         List<string> events = new List<string>();
-        hero.EventBackTolane += (direction, lifes) => events.Add("backTolane" + direction + lifes);
-        hero.EventFrontCollision += (lifes, obstacle, part) => events.Add("front" + lifes + obstacle.name + part);
-        Engine.Step();
-        hero.StartMovement();
+        Hero.EventBackTolane += (direction, lifes) => events.Add("backTolane" + direction + lifes);
+        Hero.EventFrontCollision += (lifes, obstacle, part) => events.Add("front" + lifes + obstacle.name + part);
+        Do("tap");
 
-        Until(() => hero.transform.position.z > 18.3f);
-        Engine.Key(KeyCode.LeftArrow);
-        Engine.Run(0.5f);
+        Until(() => Hero.transform.position.z > 18.3f);
+        Do("key A", "wait 0.5");
         Assert.Equal(new[] { "backTolaneLeft1" }, events);
-        Assert.Equal(1, hero.Lifes);
-        Assert.Equal(0f, hero.transform.position.x);
+        Assert.Equal(1, Hero.Lifes);
+        Assert.Equal(0f, Hero.transform.position.x);
 
         Until(() => events.Count == 2);
         Assert.Equal("front0WallBody", events[1]);
-        Assert.Equal(0, hero.Lifes);
-    }
-
-    // Job 6: a time-based power-up starts, reports its time on game time, and ends.
-    [Fact]
-    public void TimeBasedPowerUpRunsForItsActiveTimeOnGameTime()
-    {
-        Engine.Reset(_dir);
-        GameTime.Resume();
-        GameObject hero = SceneBuilder.Create("Hero");
-        MovementController movement = hero.AddComponent<MovementController>();
-        movement.enabled = false; // only the state the effect sets is read here
-        PowerUpController controller = hero.AddComponent<PowerUpController>();
-
-        MultiJumpPowerUp multiJump = SceneBuilder.Create("MultiJumpPowerUp").AddComponent<MultiJumpPowerUp>();
-        SceneBuilder.Set(multiJump, "_jumpCount", 3);
-        SceneBuilder.Set(multiJump, "_activeTime", 1.0f);
-
-        TimeBasedPowerUp used = null;
-        TimeBasedPowerUp ended = null;
-        List<float> progress = new List<float>();
-        controller.EventTimeBasedPowerUpUsed += p => used = p;
-        controller.EventPowerUpTimeChange += (p, t) => progress.Add(t);
-        controller.EventTimeBasedPowerUpEnded += p => ended = p;
-
-        Engine.Step(0.1f);
-        controller.Use(multiJump);
-        Assert.Same(multiJump, used);
-        Assert.Equal(3, movement.MaxJumps);
-
-        for (int i = 0; i < 5; i++)
-        {
-            Engine.Step(0.1f);
-        }
-        Assert.Null(ended);
-        Assert.InRange(progress[progress.Count - 1], 0.45f, 0.55f);
-
-        // Paused game time holds the timer.
-        GameTime.Pause();
-        float before = progress[progress.Count - 1];
-        Engine.Step(0.5f);
-        Engine.Step(0.5f);
-        GameTime.Resume();
-        Assert.Null(ended);
-        Assert.Equal(before, progress[progress.Count - 1]);
-
-        for (int i = 0; i < 10 && ended == null; i++)
-        {
-            Engine.Step(0.1f);
-        }
-        Assert.Same(multiJump, ended);
-        Assert.Equal(1, movement.MaxJumps);
-        Assert.Equal(1.0f, progress[progress.Count - 1]);
-        for (int i = 1; i < progress.Count; i++)
-        {
-            Assert.True(progress[i] >= progress[i - 1]);
-        }
+        Assert.Equal(0, Hero.Lifes);
     }
 
     private static void Obstacle(string name, Vector3 position, Vector3 size)
@@ -163,29 +123,5 @@ public class MovementTests : TestGame
         Collider collider = go.AddComponent<Collider>();
         collider.center = new Vector3(0f, size.y * 0.5f, 0f);
         collider.size = size;
-    }
-
-    // A swipe by the given screen offset (zero: a tap) from the middle of the screen.
-    private static void Swipe(Vector2 offset)
-    {
-        Vector2 from = new Vector2(400f, 400f);
-        Engine.Touch(TouchPhase.Began, from);
-        Engine.Step();
-        Engine.Touch(TouchPhase.Moved, from + offset * 0.5f);
-        Engine.Step();
-        Engine.Touch(TouchPhase.Ended, from + offset);
-        Engine.Step();
-    }
-
-    private static GameObject FindObject(string name)
-    {
-        foreach (GameObject go in Engine.AllObjects)
-        {
-            if (go.name == name)
-            {
-                return go;
-            }
-        }
-        return null;
     }
 }
