@@ -130,6 +130,7 @@ public class CharacterFollower : MonoBehaviour
     {
         _approachingDeath = false;
         ApproachEnd();
+        _animTime = 0f;
         _currentDistance = _distanceFar;
         CalculateFollowTarget();
         transform.position = _targetPosition;

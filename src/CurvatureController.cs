@@ -34,16 +34,24 @@ public class CurvatureController : Singleton<CurvatureController>
 
 	void OnEnable()
 	{
-		_lastSourcePosition = _curveSourceTransform.position;
+		if (_curveSourceTransform != null) {
+			_lastSourcePosition = _curveSourceTransform.position;
+		}
 	}
 
 	void Update ()
 	{
+		if (_curveSourceTransform == null) {
+			return;
+		}
 		var pos = _curveSourceTransform.position;
 		var deltaZ = Mathf.Abs(pos.z - _lastSourcePosition.z);
 		// Speed scale from how far the curve source moved along z this frame; moving at the base
-		// speed per second gives 1, e.g. 0.5 units in 0.025 s with base 10 gives 2.
-		_animSpeed = deltaZ / (Time.deltaTime) / _animationBaseSpeed;
+		// speed per second gives 1, e.g. 0.5 units in 0.025 s with base 10 gives 2. A frame with
+		// no time passed keeps the last speed.
+		if (Time.deltaTime > 0f) {
+			_animSpeed = deltaZ / (Time.deltaTime) / _animationBaseSpeed;
+		}
 		
 		// Only playing states are rescaled, so a clip started later keeps its own speed until the
 		// next frame.

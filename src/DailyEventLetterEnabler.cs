@@ -35,8 +35,8 @@ public class DailyEventLetterEnabler : MonoBehaviour, IPoolable
 
     public void PoolReset(GameObject original)
     {
-		// Pooled instances come back hidden; visibility is decided only in Start.
-		SetChildrenActive(false);
+		// A reused instance decides again, as Start does for a new one.
+		Start();
     }
 
     #endregion

@@ -279,14 +279,13 @@ public class DailyEventsManager : Manager<DailyEventsManager> {
         foreach (object e in events) {
             Dictionary<string, object> ev = e as Dictionary<string, object>;
 
-            // One malformed entry stops processing of every later entry, not just that one.
+            // A malformed entry is skipped; the entries after it are still read.
             if (!IsEventValid(ev)) {
-                return;
+                continue;
             }
 
             int weekDay = int.Parse(ev["weekDay"].ToString());
-            // Parsing is case-insensitive; an unknown name throws, and so does a missing "type"
-            // key, because IsEventValid does not check for it.
+            // Parsing is case-insensitive; an unknown name throws.
             EventType type = (EventType)Enum.Parse(typeof(EventType), ev["type"].ToString(), true);
 
             if (type != EventType.None) {
@@ -359,6 +358,7 @@ public class DailyEventsManager : Manager<DailyEventsManager> {
     private bool IsEventValid(Dictionary<string, object> ev) {
         return ev != null &&
                ev.ContainsKey("weekDay") &&
+               ev.ContainsKey("type") &&
                ev.ContainsKey("title") &&
                ev.ContainsKey("description") &&
                ev.ContainsKey("param");

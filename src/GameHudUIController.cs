@@ -94,6 +94,7 @@ public class GameHudUIController : MonoBehaviour
     /// Set when a friend lookup is requested while the HUD is inactive; OnEnable performs it later.
     /// </summary>
     private bool _showNextFriend = false;
+    private int _showNextFriendScore;
 
     void Start()
     {
@@ -149,9 +150,8 @@ public class GameHudUIController : MonoBehaviour
     {
         if (_showNextFriend)
         {
-            // The score passed to ShowNextFriendScore is dropped while inactive, so the deferred
-            // lookup always starts from 0.
-            ShowNextFriendScoreInternal(0);
+            // The deferred lookup starts from the score given with the request.
+            ShowNextFriendScoreInternal(_showNextFriendScore);
             _showNextFriend = false;
         }
     }
@@ -162,6 +162,7 @@ public class GameHudUIController : MonoBehaviour
         if (!gameObject.activeInHierarchy)
         {
             _showNextFriend = true;
+            _showNextFriendScore = score;
             return;
         }
              
@@ -220,15 +221,16 @@ public class GameHudUIController : MonoBehaviour
             }
         }
 
-        // Crossing the current friend's score looks up the next friend first. The reported score
-        // is therefore the new threshold, not the friend just passed.
+        // Crossing the current friend's score looks up the next friend; the missions are told the
+        // score of the friend just passed.
         if (Singleton<RunnerApp>.Instance != null && score > _currentFriendScore)
         {
+            long beatenFriendScore = _currentFriendScore;
             ShowNextFriendScoreInternal(score);
-            // Skipped when the threshold is still 0, that is when the lookup could not run.
-            if (Singleton<MissionsController>.Instance != null && _currentFriendScore != 0)
+            // Skipped while the threshold was still 0, that is when no friend was looked up.
+            if (Singleton<MissionsController>.Instance != null && beatenFriendScore != 0)
             {
-                Singleton<MissionsController>.Instance.OnFriendBeaten((int)_currentFriendScore);
+                Singleton<MissionsController>.Instance.OnFriendBeaten((int)beatenFriendScore);
             }
         }
     }

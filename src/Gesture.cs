@@ -23,7 +23,8 @@ public class Gesture
     // Used when the screen does not report its density.
     private const float DefaultDpi = 160f;
 
-    // Sector order of DirectionRange: each direction is a pair of start and end angles.
+    // Sector order of DirectionRange: each direction is a pair of start and end angles; an
+    // eight-way table has a diagonal pair after each, which no direction takes.
     private static readonly RunnerEnums.Direction[] SectorDirections =
     {
         RunnerEnums.Direction.Up, RunnerEnums.Direction.Right, RunnerEnums.Direction.Down, RunnerEnums.Direction.Left
@@ -34,7 +35,8 @@ public class Gesture
 
     /// <summary>
     /// Start/end angle pairs in degrees, clockwise from up (right is 90, left -90, down ±180), in
-    /// the order up, right, down, left. A pair whose start is above its end wraps through ±180.
+    /// the order up, right, down, left, with the diagonals between them when TotalDirections is
+    /// Eight. A pair whose start is above its end wraps through ±180.
     /// </summary>
     public static float[] DirectionRange;
 
@@ -95,10 +97,11 @@ public class Gesture
         Vector2 delta = position - _startPosition;
         float angle = Mathf.Atan2(delta.x, delta.y) * Mathf.Rad2Deg;
 
-        for (int i = 0; DirectionRange != null && i < SectorDirections.Length && 2 * i + 1 < DirectionRange.Length; ++i)
+        int step = TotalDirections == GestureTotalDirections.Eight ? 4 : 2;
+        for (int i = 0; DirectionRange != null && i < SectorDirections.Length && step * i + 1 < DirectionRange.Length; ++i)
         {
-            float start = DirectionRange[2 * i];
-            float end = DirectionRange[2 * i + 1];
+            float start = DirectionRange[step * i];
+            float end = DirectionRange[step * i + 1];
             bool inside = start <= end ? angle >= start && angle <= end : angle >= start || angle <= end;
             if (inside)
             {

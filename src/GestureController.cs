@@ -93,22 +93,22 @@ public class GestureController : MonoBehaviour {
 		directionRanges[0] = -halfVerticalValue;
 		directionRanges[1] = 0 + halfVerticalValue;
 		
-		directionRanges[1] = 45 - diagonalValue;
-		directionRanges[2] = 45 + diagonalValue;
-		directionRanges[2] = 90 - halfHorizontalValue;
-		directionRanges[3] = 90 + halfHorizontalValue;
-		directionRanges[3] = 135 - diagonalValue;
-		directionRanges[4] = 135 + diagonalValue;
+		directionRanges[2] = 45 - diagonalValue;
+		directionRanges[3] = 45 + diagonalValue;
+		directionRanges[4] = 90 - halfHorizontalValue;
+		directionRanges[5] = 90 + halfHorizontalValue;
+		directionRanges[6] = 135 - diagonalValue;
+		directionRanges[7] = 135 + diagonalValue;
 		
-		directionRanges[4] = 180 - halfVerticalValue;
-		directionRanges[5] = -180 + halfVerticalValue;
+		directionRanges[8] = 180 - halfVerticalValue;
+		directionRanges[9] = -180 + halfVerticalValue;
 		
-		directionRanges[5] = -135 - diagonalValue;
-		directionRanges[6] = -135 + diagonalValue;
-		directionRanges[6] = -90 - halfHorizontalValue;
-		directionRanges[7] = -90 + halfHorizontalValue;
-		directionRanges[7] = -45 - diagonalValue;
-		directionRanges[8] = -45 + diagonalValue;
+		directionRanges[10] = -135 - diagonalValue;
+		directionRanges[11] = -135 + diagonalValue;
+		directionRanges[12] = -90 - halfHorizontalValue;
+		directionRanges[13] = -90 + halfHorizontalValue;
+		directionRanges[14] = -45 - diagonalValue;
+		directionRanges[15] = -45 + diagonalValue;
 		
 		Gesture.DirectionRange = directionRanges;
 	}

@@ -66,8 +66,7 @@ public class MissionGetScore : IMission
 
 	public void Load(SaveObject saveObject, SaveDocument document)
 	{
-		// The saved score is read back as an int, so any fraction is not restored.
-		ScoreAmount = (int) saveObject[SaveTagScoreAmount];
+		ScoreAmount = (float) saveObject[SaveTagScoreAmount];
 	}
 
 	public void Register(IMissionGameEvents events)

@@ -10,7 +10,7 @@ public class ObjectStateTimeAction : ATimeAction {
     private bool _initialState;
 
     public override void Execute() {
-        _initialState = _object.activeInHierarchy;
+        _initialState = _object.activeSelf;
         _object.SetActive(_state);
     }
 

@@ -14,8 +14,12 @@ public class PositionShake : MonoBehaviour
 
 	public void Shake()
 	{
+		// A shake already running keeps its centre.
+		if (!_active)
+		{
+			_pos = transform.position;
+		}
 		_active = true;
-		_pos = transform.position;
 	}
 
 	/// <summary>

@@ -59,8 +59,8 @@ public class PowerUpHudButton : MonoBehaviour
 			_icon = Instantiate(icon.gameObject) as GameObject;
 			_icon.transform.parent = _iconAnchor;
 			_icon.transform.localPosition = Vector3.zero;
-			// Doubles the anchor scale on every icon set, so repeated Setup calls keep growing it.
-			_icon.transform.parent.localScale *= 2;
+			// Each new icon is drawn at twice its size; the anchor keeps its own scale.
+			_icon.transform.localScale *= 2;
 		}
 	}
 

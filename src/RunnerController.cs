@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Prime31;
 using UnityEngine;
 
@@ -161,6 +162,7 @@ public class RunnerController : Singleton<RunnerController>
     private bool _processingIAP;
     private int _freeRevivesAmount;
     private bool _petAbilityHeadStart;
+    private bool _powerUpOneFromPetTimer;
     private ReviveUIController _reviveUIController;
     private string _abTestGroup;
 
@@ -696,46 +698,45 @@ public class RunnerController : Singleton<RunnerController>
 
             if (serverRateItConfig.ContainsKey("rateItTitle"))
             {
-                // The title and button texts below are looked up with the language chosen for the
-                // message. If rateItMessage was absent or the build too new, that is the current
-                // language with no fallback.
-                string rateItTitle = (string)((Dictionary<string, object>)(serverRateItConfig["rateItTitle"]))[language];
+                // The title and button texts below fall back from the language as the message
+                // does, also when rateItMessage was absent or the build too new.
+                string rateItTitle = ServerText(serverRateItConfig, "rateItTitle", language);
                 PlayerPrefs.SetString("rateAppServerTitle", rateItTitle);
             }
 
             if (serverRateItConfig.ContainsKey("rateItButtonYes"))
             {
-                string rateItButtonYes = (string)((Dictionary<string, object>)(serverRateItConfig["rateItButtonYes"]))[language];
+                string rateItButtonYes = ServerText(serverRateItConfig, "rateItButtonYes", language);
                 PlayerPrefs.SetString("rateAppServerButtonYes", rateItButtonYes);
             }
 
             if (serverRateItConfig.ContainsKey("rateItButtonNo"))
             {
-                string rateItButtonNo = (string)((Dictionary<string, object>)(serverRateItConfig["rateItButtonNo"]))[language];
+                string rateItButtonNo = ServerText(serverRateItConfig, "rateItButtonNo", language);
                 PlayerPrefs.SetString("rateAppServerButtonNo", rateItButtonNo);
             }
 
             if (serverRateItConfig.ContainsKey("likeGameTitle"))
             {
-                string likeGameTitle = (string)((Dictionary<string, object>)(serverRateItConfig["likeGameTitle"]))[language];
+                string likeGameTitle = ServerText(serverRateItConfig, "likeGameTitle", language);
                 PlayerPrefs.SetString("likeAppServerTitle", likeGameTitle);
             }
 
             if (serverRateItConfig.ContainsKey("likeGameMessage"))
             {
-                string likeGameMessage = (string)((Dictionary<string, object>)(serverRateItConfig["likeGameMessage"]))[language];
+                string likeGameMessage = ServerText(serverRateItConfig, "likeGameMessage", language);
                 PlayerPrefs.SetString("likeAppServerMessage", likeGameMessage);
             }
 
             if (serverRateItConfig.ContainsKey("likeGameButtonYes"))
             {
-                string likeGameButtonYes = (string)((Dictionary<string, object>)(serverRateItConfig["likeGameButtonYes"]))[language];
+                string likeGameButtonYes = ServerText(serverRateItConfig, "likeGameButtonYes", language);
                 PlayerPrefs.SetString("likeAppServerButtonYes", likeGameButtonYes);
             }
 
             if (serverRateItConfig.ContainsKey("likeGameButtonNo"))
             {
-                string likeGameButtonNo = (string)((Dictionary<string, object>)(serverRateItConfig["likeGameButtonNo"]))[language];
+                string likeGameButtonNo = ServerText(serverRateItConfig, "likeGameButtonNo", language);
                 PlayerPrefs.SetString("likeAppServerButtonNo", likeGameButtonNo);
             }
 
@@ -899,6 +900,17 @@ public class RunnerController : Singleton<RunnerController>
         }
     }
 
+    // The text of the table in the language, else in "English", else in "en".
+    private string ServerText(Dictionary<string, object> config, string key, string language)
+    {
+        Dictionary<string, object> texts = (Dictionary<string, object>)config[key];
+        if (!texts.ContainsKey(language))
+        {
+            language = texts.ContainsKey("English") ? "English" : "en";
+        }
+        return (string)texts[language];
+    }
+
     private string GetAbTestGroup(string currentGroup, string forcedGroup, string groupChance)
     {
         string newGroup = currentGroup;
@@ -918,7 +930,7 @@ public class RunnerController : Singleton<RunnerController>
 
             // Random.value lies in [0, 1]. With a chance of 0.5, about half of players land in "a"
             // and the rest in "b"; with 0.8, about 80 % land in "a".
-            if (UnityEngine.Random.value > float.Parse(groupChance))
+            if (UnityEngine.Random.value > float.Parse(groupChance, CultureInfo.InvariantCulture))
             {
                 newGroup = "b";
             }
@@ -927,8 +939,10 @@ public class RunnerController : Singleton<RunnerController>
                 newGroup = "a";
             }
 
-            // This call assumes the analytics manager exists; it is not null-checked here.
-            NinjaAnalyticsManager.Instance.ABTestGroup(newGroup);
+            if (NinjaAnalyticsManager.Instance != null)
+            {
+                NinjaAnalyticsManager.Instance.ABTestGroup(newGroup);
+            }
         }
 
         return newGroup;
@@ -977,7 +991,7 @@ public class RunnerController : Singleton<RunnerController>
         object value;
         if (dictionary != null && dictionary.TryGetValue(key, out value))
         {
-            result = value.ToString();
+            result = Convert.ToString(value, CultureInfo.InvariantCulture);
         }
         return result;
     }
@@ -1656,6 +1670,7 @@ public class RunnerController : Singleton<RunnerController>
                 if (_petAbilityPowerUpElapsedTime > _petAbilityPowerUpTime)
                 {
                     _petAbilityPowerUpElapsedTime = 0;
+                    _powerUpOneFromPetTimer = true;
                     EnablePowerUpButtonOneNoDelay(_petAbilityPowerUp, 1);
                 }
             }
@@ -2363,6 +2378,7 @@ public class RunnerController : Singleton<RunnerController>
         if (powerUp != null)
         {
             _currentPowerUpOne = powerUp;
+            _powerUpOneFromPetTimer = false;
             _hudUIController.ShowPowerUpButtonOne(powerUp, count);
             // Buttons one and two are enabled only for the configured window (5 s by default). The
             // fixed button and the pet button have no such limit.
@@ -2407,9 +2423,10 @@ public class RunnerController : Singleton<RunnerController>
             
             int qty;
             
-            // The pet head start unit is included before subtracting the used one. Example: 2
-            // owned with the pet bonus stores 2 + 1 - 1 = 2; 0 owned stores 0.
-            qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpOne) + (_petAbilityHeadStart ? 1 : 0) - 1;
+            // The pet head start unit, or the unit the pet timer gave, is included before
+            // subtracting the used one. Example: 2 owned with the pet bonus stores 2 + 1 - 1 = 2; 0
+            // owned stores 0.
+            qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpOne) + (_petAbilityHeadStart || _powerUpOneFromPetTimer ? 1 : 0) - 1;
             
             RunnerApp.Instance.PlayerProfile.SetPowerUpQuantity(_currentPowerUpOne, qty);
             RunnerApp.Instance.SaveGame();
@@ -2624,7 +2641,7 @@ public class RunnerController : Singleton<RunnerController>
         }
 
         // pet
-        PetData pet = RunnerApp.Instance.PlayerProfile.GetEquippedPet();
+        PetData pet = RunnerApp.Instance != null ? RunnerApp.Instance.PlayerProfile.GetEquippedPet() : null;
         if (pet != null)
         {
             Destroy(_pet);

@@ -70,8 +70,8 @@ public static class GameScene
         SceneBuilder.Add<CharacterLight>(null, "Light", true,
             "_interpolationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
 
-        // Game-wide helpers beside RunnerController. A reused chunk keeps its letter hidden (DailyEventLetterEnabler
-        // decides in Start), so every new letter chunk shows its letter.
+        // Game-wide helpers beside RunnerController. A chance of 1, so every letter chunk, new or reused, shows its
+        // letter (DailyEventLetterEnabler).
         CurveChanceController curveChance = SceneBuilder.Add<CurveChanceController>(game.transform, "CurveChance", true,
             "_chanceCurve", new AnimationCurve(new Keyframe(0f, 1f)));
         ServerFileLoader serverFileLoader = SceneBuilder.Add<ServerFileLoader>(game.transform, "ServerFileLoader", true);

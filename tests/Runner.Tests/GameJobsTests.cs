@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -80,7 +81,7 @@ public class GameJobsTests : TestGame
     {
         StartApp();
         Profile.SetPowerUpQuantity(GameContent.HeadStart, 2);
-        Profile.SetPowerUpQuantity(GameContent.Invencible, 1);
+        Profile.SetPowerUpQuantity(GameContent.Invencible, 2);
         bool flying = false;
         Hero.EventFlyStart += () => flying = true;
         Do("tap", "wait 1.2");
@@ -93,9 +94,12 @@ public class GameJobsTests : TestGame
         Assert.Equal("Head start!", Text("Hud/infoTextLabel"));
         Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.HeadStart));
         Assert.False(Active("Hud/PowerUpButtonOne"));
+        // The fixed button stays for the stock left, its icon the size it was.
+        Vector3 iconScale = Find("Hud/PowerUpButtonFixed/iconAnchor").transform.localScale;
         Do("click RunnerController.PowerUpButtonFixedPressed");
         Assert.True(Hero.Invencible);
-        Assert.Equal(0, Profile.GetPowerUpQuantity(GameContent.Invencible));
+        Assert.Equal(1, Profile.GetPowerUpQuantity(GameContent.Invencible));
+        Assert.Equal(iconScale, Find("Hud/PowerUpButtonFixed/iconAnchor").transform.localScale);
     }
 
     [Fact]
@@ -227,8 +231,8 @@ public class GameJobsTests : TestGame
         });
         Assert.Equal("Collect NINJA!", Text("DailyEvents/collectLettersGroup/descriptionLetters"));
         Do("click DailyEventsUIController.HideOrGoToStore", "tap");
-        // Four letters were taken in earlier runs; kept invincible until the level's letter is taken.
-        DailyEventsManager.Instance.CollectedLetters = 4;
+        // Two letters were taken in earlier runs; kept invincible until the level's letter chunks, new and reused, give the rest.
+        DailyEventsManager.Instance.CollectedLetters = 2;
         Until(() =>
         {
             Hero.Invencible = DailyEventsManager.Instance.CollectedLetters < 5;
@@ -246,10 +250,22 @@ public class GameJobsTests : TestGame
     [Fact]
     public void Job17ServerConfigIsFetchedAtStartAndOnResumeAndKeptWhenTheFetchFails()
     {
-        Config("\"socialLoginPrize\": 500, \"adsPerSession\": 3");
-        StartApp();
+        // A newer build with a rate title only in "en", and a chance written with a dot on a device that writes decimals with a comma.
+        Config("\"socialLoginPrize\": 500, \"rateItTitle\": {\"en\": \"Rate us\"}, \"adsPerSession\": 3, \"abTestGroupChance\": \"0.000001\"");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            StartApp();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Equal("Log in and get 500 coins!", Text("Start/LoginPrize/Prize"));
+        Assert.Equal("Rate us", PlayerPrefs.GetString("rateAppServerTitle"));
         Assert.Equal(3, PlayerPrefs.GetInt("AdsPerSessionSaveKey"));
+        Assert.Equal("b", PlayerPrefs.GetString("AbTestGroupSaveKey"));
 
         Environment.SetEnvironmentVariable("RUNNER_FILES_URL", null);
         StartApp();

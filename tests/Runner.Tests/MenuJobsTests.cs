@@ -152,6 +152,17 @@ public class MenuJobsTests : TestGame
         Do("click ReviveUIController.OnReviveButton", "wait 0.5");
         Assert.True(Hero.Lifes > 0);
         Until(() => Text("Revive/amountLabel") == "1");
+
+        // The phoenix's timer gives an invincibility on button one; using it takes none of the stock.
+        StartWithPet(4);
+        Do("tap");
+        Until(() =>
+        {
+            Hero.Invencible = true;
+            return Active("Hud/PowerUpButtonOne");
+        });
+        Do("click RunnerController.PowerUpButtonOnePressed");
+        Assert.Equal(0, Profile.GetPowerUpQuantity(GameContent.Invencible));
     }
 
     // Job 12: jumps in a run count, the popup shows the progress, and skipping every mission in the store completes the set.
@@ -202,8 +213,9 @@ public class MenuJobsTests : TestGame
     [Fact]
     public void DailyEventCharacterDayIsShownAndApplied()
     {
-        Config("\"dailyEvents\": {\"Enabled\": true, \"Events\": [{\"weekDay\": " + (int)DateTime.UtcNow.DayOfWeek +
-            ", \"type\": \"CharacterDay\", \"title\": \"Character day\", \"description\": \"Run with her!\", \"param\": \"\"}]}");
+        // An entry with no type before it is passed over.
+        string day = "{\"weekDay\": " + (int)DateTime.UtcNow.DayOfWeek + ", \"title\": \"Character day\", \"description\": \"Run with her!\", \"param\": \"\"";
+        Config("\"dailyEvents\": {\"Enabled\": true, \"Events\": [" + day + "}, " + day + ", \"type\": \"CharacterDay\"}]}");
         Start();
         Profile.TutorialDone = true;
         RunnerApp.Instance.SaveGame();
@@ -252,6 +264,17 @@ public class MenuJobsTests : TestGame
 
         Do("click LeaderboardUIController.Close", "tap", "wait 2");
         Assert.Equal("Ann", Text("Hud/profileImageFrame/userName"));
+        // Passing Ann tells the missions her score, and the HUD shows the next friend.
+        List<int> beaten = new List<int>();
+        MissionsController.Instance.FriendBeaten += beaten.Add;
+        Until(() =>
+        {
+            Hero.Invencible = true;
+            return beaten.Count > 0;
+        });
+        Assert.Equal(200, beaten[0]);
+        Do("wait 1");
+        Assert.Equal("Cid", Text("Hud/profileImageFrame/userName"));
 
         Start();
         Assert.Equal(1000, Profile.SoftCurrency);
