@@ -233,8 +233,8 @@ public class EggUIController : MonoBehaviour
     
     private IEnumerator PlaySoundDelay(SFXData sound, float pitch, float delay)
     {
-        SoundManager.Instance.PlaySoundEffect(sound, pitch);
         yield return new WaitForSeconds(delay);
+        SoundManager.Instance.PlaySoundEffect(sound, pitch);
     }
     
     

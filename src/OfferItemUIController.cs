@@ -77,6 +77,8 @@ public class OfferItemUIController : MonoBehaviour
         }
         else if (_storeItem.NeedFriends)
         {
+            if (_priceLabel != null) _priceLabel.gameObject.SetActive(false);
+            if (_coinSprite != null) _coinSprite.gameObject.SetActive(false);
             _buyButton.gameObject.SetActive(false);
             _freeButton.gameObject.SetActive(true);
         }
@@ -130,6 +132,8 @@ public class OfferItemUIController : MonoBehaviour
     {
         if (RunnerSocialManager.Instance != null)
             RunnerSocialManager.Instance.EventAuthenticated -= OnAuthenticated;
+        // A login still pending when the popup hides opens no invite later.
+        _invitePending = false;
     }
 
     #endregion

@@ -105,7 +105,7 @@ public class PendingItem : ISaveable
         }
         else
         {
-            ReadyTime = DateTime.UtcNow.AddDays(1);
+            ReadyTime = DateTime.Now.AddDays(1);
 
             Item = string.Empty;
 

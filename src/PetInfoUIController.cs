@@ -58,13 +58,10 @@ public class PetInfoUIController : MonoBehaviour
         gameObject.SetActive(true);
 	}
 
-    /// <summary>
-    /// The sound plays immediately; the wait follows it and delays nothing.
-    /// </summary>
     private IEnumerator PlaySoundDelay(SFXData sound, float pitch, float delay)
     {
-        SoundManager.Instance.PlaySoundEffect(sound, pitch);
         yield return new WaitForSeconds(delay);
+        SoundManager.Instance.PlaySoundEffect(sound, pitch);
     }
 
     void OnEnable()

@@ -532,7 +532,10 @@ public class PetUIController : MonoBehaviour
 
     private void BuyOfferedCurrencyPack()
     {
-        NinjaAnalyticsManager.Instance.PressedYesOfferedPack(_offeredCurrencyPack);
+        if (NinjaAnalyticsManager.Instance != null)
+        {
+            NinjaAnalyticsManager.Instance.PressedYesOfferedPack(_offeredCurrencyPack);
+        }
         OnBuyItem(_offeredCurrencyPack, null);
         _popupController.EventLeftButtonClick -= OnCancelPopup;
         _popupController.EventRightButtonClick -= BuyOfferedCurrencyPack;
@@ -601,6 +604,8 @@ public class PetUIController : MonoBehaviour
             {
                 Destroy(child.gameObject);
             }
+            // Destroyed rows stay until the frame ends; detached, they are left out of the list's bounds.
+            _listAnchor.DetachChildren();
             float posX = 0;
             BuildHorizontalList(RunnerApp.Instance.Pets, ref posX);
         }
@@ -614,6 +619,8 @@ public class PetUIController : MonoBehaviour
             {
                 Destroy(child.gameObject);
             }
+            // Destroyed rows stay until the frame ends; detached, they are left out of the list's bounds.
+            _listAnchorEvolve.DetachChildren();
             float posX = 0;
             var similar = PetManager.Instance.PossibleCombinations(_pet1);
             // Sorts descending by owned count, so the pets most available for fusion come first.
@@ -945,9 +952,9 @@ public class PetUIController : MonoBehaviour
         }
         RunnerApp.Instance.PlayerProfile.SoftCurrency += _sellPetPrize;
         RunnerApp.Instance.PlayerProfile.CollectPet(petData, -1);
-        // If the sold copy was the equipped one, equips the first pet still owned in RunnerApp's
-        // pet order.
-        if (petData == RunnerApp.Instance.PlayerProfile.GetEquippedPet())
+        // If the last copy of the equipped pet was sold, equips the first pet still owned in
+        // RunnerApp's pet order.
+        if (petData == RunnerApp.Instance.PlayerProfile.GetEquippedPet() && RunnerApp.Instance.PlayerProfile.PetCount(petData) == 0)
         {
             foreach (PetData pet in RunnerApp.Instance.Pets)
             {
@@ -1049,7 +1056,7 @@ public class PetUIController : MonoBehaviour
             _petEvolveUIController.Hide();
             _petEvolveSuccessUIController.Show(newPet, _petEgg, false);
             SetupAllPetsUI();
-            RefreshItems();
+            ListItems();
             ScrollToPet(newPet);
             if (NinjaAnalyticsManager.Instance != null)
             {

@@ -54,13 +54,15 @@ public class StoreItemEgg : StoreItemData
 
 	public PendingItem CreateEggPendingItem()
 	{
-		// Counted before the hatch time is chosen, so the first egg sees a count of 1, not 0.
+		PetData.PetTier tier = Singleton<PetManager>.Instance.SelectTier(Rare);
+		// The hatch time is chosen before the egg is counted, so the first egg sees a count of 0.
+		float hatchTime = HatchTime(Rare, tier);
+
 		int totalCollectedEggs = PlayerPrefs.GetInt("TotalCollectedEggs", 0);
 		PlayerPrefs.SetInt("TotalCollectedEggs", totalCollectedEggs + 1);
 		PlayerPrefs.Save();
 		
-		PetData.PetTier tier = Singleton<PetManager>.Instance.SelectTier(Rare);
-		return new PendingItem(DateTime.Now.AddSeconds(HatchTime(Rare, tier)), Rare ? "rareEgg" : "commomEgg", tier.ToString());
+		return new PendingItem(DateTime.Now.AddSeconds(hatchTime), Rare ? "rareEgg" : "commomEgg", tier.ToString());
 	}
 
 	private float HatchTime(bool rare, PetData.PetTier tier)

@@ -23,9 +23,9 @@ public class StoreItemPowerUpUpgrade : StoreItemData, IUpgradableStoreItem
 
 	public override int GetSoftCurrencyCost(PlayerProfile profile)
 	{
-		// Throws ArgumentOutOfRangeException once the level reaches the list length, so the list
-		// needs one entry per purchasable level.
-		return _costPerLevel[GetUpgradeLevel(profile)];
+		// One entry per purchasable level; past the last one (fully upgraded) nothing is left to buy.
+		int level = GetUpgradeLevel(profile);
+		return level < _costPerLevel.Count ? _costPerLevel[level] : 0;
 	}
 	
 	public override bool Apply(PlayerProfile profile)

@@ -76,5 +76,9 @@ public class StoreListItemPet : MonoBehaviour
 				_model.transform.localRotation = Quaternion.identity;
 			}
 		}
+		else if (_model != null)
+		{
+			Destroy(_model);
+		}
 	}
 }

@@ -148,7 +148,7 @@ public class StoreManager : Manager<StoreManager> {
             }            
 
             var softCurrencyCost = itemData.GetSoftCurrencyCost(_playerProfile);
-            if (_playerProfile.SoftCurrency < softCurrencyCost)
+            if (_playerProfile.SoftCurrency < softCurrencyCost * quantity)
             {
                 if (Singleton<NinjaAnalyticsManager>.Instance != null)
                 {
@@ -322,7 +322,7 @@ public class StoreManager : Manager<StoreManager> {
 
                 if (!_productInfos.ContainsKey(itemData)) {
                     if (_currentItemData == itemData || _pendingPurchase.Contains(itemData)) {
-                        IAPPurchase(itemData, 1);
+                        IAPPurchase(itemData, _currentItemData == itemData ? _quantity : 1);
                     }
                 }
                 _productInfos[itemData] = productInfo;
@@ -419,6 +419,10 @@ public class StoreManager : Manager<StoreManager> {
         if (paused) {
             CancelInvoke("TimeOut");
         } else {
+            // A purchase still waiting for its result gets its time-out again.
+            if (IsProcessing()) {
+                Invoke("TimeOut", TIMEOUT);
+            }
             if (IsProductInfoExpired()) {
                 RequestProductsData();
             }

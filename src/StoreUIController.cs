@@ -579,7 +579,9 @@ public class StoreUIController : MonoBehaviour
 	
 	private void BuyOfferedCurrencyPack(){
 		
-		NinjaAnalyticsManager.Instance.PressedYesOfferedPack(_offeredCurrencyPack);
+		if (NinjaAnalyticsManager.Instance != null) {
+			NinjaAnalyticsManager.Instance.PressedYesOfferedPack(_offeredCurrencyPack);
+		}
 		
 		// Buy the offered pack through the normal purchase path. A null row means there is no list
 		// item to refresh or animate.
@@ -629,6 +631,8 @@ public class StoreUIController : MonoBehaviour
 			foreach (Transform child in _listAnchor) {
                 Destroy(child.gameObject);                
             }	
+			// Destroyed rows stay until the frame ends; detached, they are left out of the list's bounds.
+			_listAnchor.DetachChildren();
 			
 			float itemPos = 0.0f;
 			
@@ -666,7 +670,7 @@ public class StoreUIController : MonoBehaviour
 				}
 				else {
 					// Still map the category scroll position so we can scroll as if there was a category.
-					_categoryScrollPos[category.Name] = itemPos;
+					_categoryScrollPos[category.Name] = Mathf.Abs(itemPos);
 				}
 					
 				// Should lists be placed horizontally?

@@ -94,8 +94,8 @@ public class WheelSpinController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the first valid region at or after the given one; past the last valid one it returns
-    /// the input unchanged.
+    /// Returns the first valid region at or after the given one; past the last valid one it wraps
+    /// to the first.
     /// </summary>
     private int NextValidRegion(int region)
     {
@@ -106,7 +106,7 @@ public class WheelSpinController : MonoBehaviour {
                 return valid;
             }
         }
-        return region;
+        return _sortedValidRegions[0];
     }
 
     private float AngleInsideRegion(int region)
@@ -158,8 +158,6 @@ public class WheelSpinController : MonoBehaviour {
             }
             Singleton<SoundManager>.Instance.PlaySoundEffect(_stopSound, 1f);
 
-            // Assumes the landed region is in the valid list; otherwise this is null and the next
-            // line throws.
             var selectedRegion = SelectedRegion(next);
             selectedRegion.Light.SetActive(true);
             if (SpinStopped != null)

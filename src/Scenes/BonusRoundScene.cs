@@ -11,8 +11,8 @@ public static class BonusRoundScene
         Transform ui = SceneBuilder.Create("UI").transform;
         GameObject wheel = SceneBuilder.Create("Wheel", ui);
         List<WheelSpinController.WheelRegion> regions = new List<WheelSpinController.WheelRegion>();
-        // Odd regions, so the last region (9) is valid too and every stop lands on a prize.
-        for (int region = 1; region < WheelSpinController.AngDivisions; region += 2)
+        // Even regions: a stop on region 9, past the last of them, turns on to region 0.
+        for (int region = 0; region < WheelSpinController.AngDivisions; region += 2)
         {
             WheelSpinController.WheelRegion prize = new WheelSpinController.WheelRegion();
             prize.Region = region;

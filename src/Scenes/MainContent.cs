@@ -230,7 +230,7 @@ public static class MainContent
     // One cost per level below the top; the entry for the top level is never charged.
     private static StoreItemPowerUpUpgrade Upgrade(PowerUp powerUp)
     {
-        return GameContent.StoreItem<StoreItemPowerUpUpgrade>("Upgrade" + powerUp.name.Replace("PowerUp", string.Empty), 0, null, "_powerUp", powerUp, "_costPerLevel", new List<int> { 200, 400, 800, 1600, 3200, 0 });
+        return GameContent.StoreItem<StoreItemPowerUpUpgrade>("Upgrade" + powerUp.name.Replace("PowerUp", string.Empty), 0, null, "_powerUp", powerUp, "_costPerLevel", new List<int> { 200, 400, 800, 1600, 3200 });
     }
 
     private static BGMData Music(string label)

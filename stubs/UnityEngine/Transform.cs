@@ -162,6 +162,14 @@ namespace UnityEngine
             }
         }
 
+        public void DetachChildren()
+        {
+            foreach (Transform child in _children.ToArray())
+            {
+                child.parent = null;
+            }
+        }
+
         public Transform Find(string name)
         {
             Transform t = this;

@@ -32,8 +32,12 @@ public class MenuJobsTests : TestGame
         Assert.Equal(1, Profile.ExtralLifes);
 
         Profile.SoftCurrency = 250;
+        // A fully upgraded power-up's row, and the rows after it, are listed.
+        Profile.SetPowerUpUpgradeLevel(GameContent.Invencible, PlayerProfile.MaxPowerUpUpgradeLevel);
 
-        Do("click RunnerController.ShowStore", "wait 0.5", "click StoreListItem.ItemClick Head start", "wait 0.2");
+        Do("click RunnerController.ShowStore", "wait 0.5");
+        Assert.Contains("5000 coins", Texts("Store/dragPanel/listAnchor/StoreListItem(Clone)/itemTitle"));
+        Do("click StoreListItem.ItemClick Head start", "wait 0.2");
         Assert.Equal(50, Profile.SoftCurrency);
         Assert.Equal(2, Profile.GetPowerUpQuantity(GameContent.HeadStart));
 
@@ -79,7 +83,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(2, Hero.MaxJumps);
     }
 
-    // Job 11: the first egg hatches free, a bought egg waits with a timer and hatches at once for coins, a slot is added.
+    // Job 11: the first egg is ready at once, a bought egg waits with a timer and hatches at once for coins, a slot is added.
     [Fact]
     public void PetEggsHatchIntoPetsAndSlotsAreBought()
     {
@@ -88,9 +92,9 @@ public class MenuJobsTests : TestGame
         Do("tap");
         PlayToEnd();
         Do("click RunnerController.ShowStoreResultContinue", "wait 0.5");
+        Assert.True(Profile.PendingItems[0].IsReady());
         Profile.SoftCurrency = 100500;
-        Do("click HatchSlotListItem.ItemClick", "wait 0.2",
-            "click HatchSlotListItem.ItemClick", "wait 2", "click EggUIController.Equip", "wait 0.5");
+        Do("click HatchSlotListItem.ItemClick", "wait 2", "click EggUIController.Equip", "wait 0.5");
         Assert.NotNull(Profile.GetEquippedPet());
         Assert.Empty(Profile.PendingItems);
 
@@ -139,6 +143,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(0, Profile.PetCount(fox) + Profile.PetCount(cat));
         Assert.Same(owl, Profile.GetEquippedPet());
         Assert.Equal("Evolved!", Text("PetEvolved/Title"));
+        Assert.Equal(new[] { "Owl" }, Texts("Pets/allPetsGroup/dragPanel/listAnchor/PetListItem(Clone)/itemTitle"));
     }
 
     // Job 11: the equipped cat's free revive is offered in the run and used; the next revive has its price.
@@ -241,13 +246,17 @@ public class MenuJobsTests : TestGame
         PlayToEnd();
         Do("click RunnerController.ShowStoreResultContinue", "wait 0.5");
         Assert.Equal("Bonus round", Text("BonusRound/Title"));
-        Do("click WheelSpinController.StartSpin", "wait 1", "click WheelSpinController.StopSpin");
+        // Stopped on region 9, past the last prize region, it turns on to the first.
+        Do("click WheelSpinController.StartSpin");
+        Transform wheel = Find("BonusRound/Wheel").transform;
+        Until(() => Mathf.RoundToInt(wheel.rotation.eulerAngles.z / WheelSpinController.AreaAng) == 9);
+        Do("click WheelSpinController.StopSpin");
         List<string> won = new List<string>();
-        for (int region = 1; region < WheelSpinController.AngDivisions; region += 2)
+        for (int region = 0; region < WheelSpinController.AngDivisions; region += 2)
         {
             won.AddRange(Texts("BonusRound/Wheel/Light" + region + "/Text"));
         }
-        Assert.Matches(@"^You won \d+% off!$", Assert.Single(won));
+        Assert.Equal("You won 5% off!", Assert.Single(won));
     }
 
     // Job 18: the sign-in stand-in logs in: the prize once, the friends leaderboard by score, the next friend in the HUD.
