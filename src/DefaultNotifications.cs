@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Schedules local notifications each time the app pauses and clears them each time the app
@@ -263,14 +264,13 @@ public class DefaultNotifications : Manager<DefaultNotifications>
     /// <param name="date">Date.</param>
     private DateTime StringToDate(string date)
     {
-        // Parses with the current culture, matching the format written by DateToString.
-        return DateTime.Parse(date);
+        // Parses with the invariant culture, matching the format written by DateToString.
+        return DateTime.Parse(date, CultureInfo.InvariantCulture);
     }
 
     private string DateToString(DateTime date)
     {
-        // The format depends on the current culture. If the device culture changes between writing
-        // and reading, the value may parse differently.
-        return date.ToShortDateString() + " " + date.ToLongTimeString();
+        // The invariant culture's format, so a change of the device culture reads it the same.
+        return date.ToString("d", CultureInfo.InvariantCulture) + " " + date.ToString("T", CultureInfo.InvariantCulture);
     }
 }

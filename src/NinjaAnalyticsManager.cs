@@ -565,11 +565,13 @@ public class NinjaAnalyticsManager : AbstractAnalyticsManager<NinjaAnalyticsMana
                 // calculate temporal variables for parsing
                 float amount = 0f;
 
-                // remove all currency symbols from the price
-                string price = System.Text.RegularExpressions.Regex.Replace(info.Price, @"[^0-9.]", "");
+                // remove all currency symbols from the price; the last dot or comma followed by one
+                // or two digits is the decimal mark, the others group the thousands
+                string price = System.Text.RegularExpressions.Regex.Replace(info.Price, @"[^0-9.,]", "");
+                price = System.Text.RegularExpressions.Regex.Replace(price, @"[.,](?=\d{1,2}$)", "|").Replace(".", "").Replace(",", "").Replace("|", ".");
 
                 // convert price to float
-                if (float.TryParse(price, out amount))
+                if (float.TryParse(price, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
                 {
                     // send event to server
                     CommonAppEvents.PurchaseItemWithValue(nameValue, amount, info.CurrencyCode);

@@ -38,6 +38,8 @@ public class PopupController : MonoBehaviour
 		_rightButton.gameObject.SetActive(true);
 		_middleButton.gameObject.SetActive(false);
 
+		// A hide still pending from the last popup would close this one.
+		StopAllCoroutines();
 		gameObject.SetActive(true);
 	}
 
@@ -56,13 +58,13 @@ public class PopupController : MonoBehaviour
 		_rightButton.gameObject.SetActive(false);
 		_middleButton.gameObject.SetActive(true);
 
+		StopAllCoroutines();
 		gameObject.SetActive(true);
 	}
 
 	public void HidePopup()
 	{
-		// Hiding waits 0.1 seconds through a coroutine; calling ShowPopup inside that window shows
-		// the popup, then the pending coroutine hides it again.
+		// Hiding waits 0.1 seconds through a coroutine; ShowPopup inside that window cancels it.
 		SetActiveDelay(gameObject, false, 0.1f);
 	}
 
@@ -72,37 +74,34 @@ public class PopupController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The callback runs before the hide is scheduled, so a handler that calls ShowPopup is still
-	/// hidden 0.1 seconds later.
+	/// The hide is scheduled before the callback runs, so a handler that calls ShowPopup keeps its
+	/// popup.
 	/// </summary>
 	private void OnLeftButtonClick()
 	{
+		HidePopup();
 		if (EventLeftButtonClick != null)
 		{
 			EventLeftButtonClick();
 		}
-
-		HidePopup();
 	}
 
 	private void OnRightButtonClick()
 	{
+		HidePopup();
 		if (EventRightButtonClick != null)
 		{
 			EventRightButtonClick();
 		}
-
-		HidePopup();
 	}
 
 	private void OnMiddleButtonClick()
 	{
+		HidePopup();
 		if (EventMiddleButtonClick != null)
 		{
 			EventMiddleButtonClick();
 		}
-
-		HidePopup();
 	}
 
 	private void SetActiveDelay(GameObject gameObject, bool active, float delay)

@@ -523,7 +523,7 @@ public class RunnerController : Singleton<RunnerController>
 
         // The date is cut to its date part, so the difference below counts calendar days
         // regardless of the time of day.
-        date = StringToDate(date).ToShortDateString();
+        date = StringToDate(date).ToString("d", CultureInfo.InvariantCulture);
 
         // On first use, today becomes the reference date, so the first launch never gives a bonus.
         if (!PlayerPrefs.HasKey(LastDateTimeStringSaveKey))
@@ -611,16 +611,16 @@ public class RunnerController : Singleton<RunnerController>
 
     private string DateToString(DateTime date)
     {
-        // Both directions use the current culture, so a stored string only parses back reliably
-        // under the culture it was written with.
-        string str = date.ToShortDateString();
-        str += " " + date.ToLongTimeString();
+        // Both directions use the invariant culture, so a change of the device culture reads a
+        // stored string the same.
+        string str = date.ToString("d", CultureInfo.InvariantCulture);
+        str += " " + date.ToString("T", CultureInfo.InvariantCulture);
         return str;
     }
 
     private DateTime StringToDate(string date)
     {
-        return DateTime.Parse(date);
+        return DateTime.Parse(date, CultureInfo.InvariantCulture);
     }
 
     private IEnumerator OpenDailyBonus(int day)

@@ -192,6 +192,7 @@ public class SoundManager : Manager<SoundManager>
 				if(_enableBGM)
 				{
 					_bgmSource.Play();
+					_state = BGMState.Playing;
 				}
 			}
 			else
@@ -204,15 +205,16 @@ public class SoundManager : Manager<SoundManager>
 	public void PreloadBGM(string clipName)
 	{
 		// Throws KeyNotFoundException for an unknown label; the near-silent Play then Stop loads
-		// the clip into the current source ahead of use.
+		// the clip into the other source ahead of use, so the music playing now goes on.
 		AudioClip clip = _dictionary[clipName].BackgroundMusic;
+		AudioSource source = _bgmSources[(bgmSourceIndex + 1) % _bgmChannelsNumber];
 		
-		_bgmSource.clip = clip;
-		_bgmSource.loop = true;
-		_bgmSource.volume = 0.001f;
+		source.clip = clip;
+		source.loop = true;
+		source.volume = 0.001f;
 		
-		_bgmSource.Play();
-		_bgmSource.Stop();
+		source.Play();
+		source.Stop();
 	}
 	
 	public void PlayBGM(string clipName, float fadeTime, bool loop = true)
@@ -330,8 +332,7 @@ public class SoundManager : Manager<SoundManager>
 	{
 		AudioClip audio = audioData.Clip;
 		
-		// Answers for the first channel holding the clip only; a later channel playing the same
-		// clip is not checked.
+		// Any channel holding the clip may be the one playing it.
 		for (int i = 0; i < _sfxChannelsNumber; i++)
 		{
 			if (_sfxChannel[i].clip == audio)
@@ -339,10 +340,6 @@ public class SoundManager : Manager<SoundManager>
 				if(_sfxChannel[i].isPlaying)
 				{
 					return true;
-				}
-				else
-				{
-					return false;
 				}
 			}
 		}

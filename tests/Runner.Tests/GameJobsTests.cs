@@ -296,6 +296,19 @@ public class GameJobsTests : TestGame
         Assert.Equal("1 day", Text("Start/specialPackGroup/specialPackTimeLabel"));
         Do("click OfferItemUIController.Close", "click RunnerController.ShowSpecialPackOffer");
         Assert.Equal("Special pack: coins, revives and a head start!", Text("SpecialOffer/description"));
+        // The pack's notification is scheduled on a pause, also after the device's culture has changed.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Engine.ApplicationPause(true);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Contains(GameNotificationServices.Scheduled, n => n.alertBody == "The special pack is on sale now.");
+        Engine.ApplicationPause(false);
         Do("click OfferItemUIController.Close", "key Escape");
         Assert.Equal("Exit", Text("Popup/titleLabel"));
         Do("click PopupController.OnLeftButtonClick");

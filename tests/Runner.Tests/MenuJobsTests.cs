@@ -116,6 +116,14 @@ public class MenuJobsTests : TestGame
         Do("click AddSlotListItem.ItemClick", "wait 0.5");
         Assert.Equal(5, Profile.PetSlots);
         Assert.Equal(coins - 1000, Profile.SoftCurrency);
+
+        // A ready egg with every slot taken asks for a slot; too few coins for it bring the pack offer, which stays up.
+        Profile.PetSlots = Profile.GetTotalPetsCount();
+        Profile.PendingItems.Add(new PendingItem(DateTime.Now, "commomEgg", "Common"));
+        Profile.SoftCurrency = 0;
+        Do("click PetUIController.Home", "wait 2", "click GameStartUIController.OnMorePets", "wait 0.5",
+            "click HatchSlotListItem.ItemClick", "click PopupController.OnRightButtonClick", "wait 0.5");
+        Assert.Equal("You need 1000 more coins. Buy a pack of 5000 coins?", Text("Popup/textLabel"));
     }
 
     // Job 11: equip, sell and evolve (fox and cat always fuse into an owl) from the pet info screen.
