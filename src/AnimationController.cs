@@ -29,8 +29,8 @@ public class AnimationController : MonoBehaviour
     private readonly static int SlideParam = Animator.StringToHash("Slide");
     private readonly static int DirectionParam = Animator.StringToHash("Dir");
     private readonly static int FallingParam = Animator.StringToHash("Falling");
-    private readonly static int Death1Param = Animator.StringToHash("DeathWallHit");
-    private readonly static int Death2Param = Animator.StringToHash("DeathSlide");
+    private readonly static int DeathWallHitParam = Animator.StringToHash("DeathWallHit");
+    private readonly static int DeathSlideParam = Animator.StringToHash("DeathSlide");
     private readonly static int DeathLeftParam = Animator.StringToHash("DeathLeft");
     private readonly static int DeathRightParam = Animator.StringToHash("DeathRight");
     private readonly static int DamageParam = Animator.StringToHash("Damage");
@@ -40,8 +40,8 @@ public class AnimationController : MonoBehaviour
     private readonly static int ReviveParam = Animator.StringToHash("Revive");
 
     //animations State
-    private readonly static int Death1State = Animator.StringToHash("Base Layer.DeathWallhit");
-    private readonly static int Death2State = Animator.StringToHash("Base Layer.DeathSlide");
+    private readonly static int DeathWallHitState = Animator.StringToHash("Base Layer.DeathWallhit");
+    private readonly static int DeathSlideState = Animator.StringToHash("Base Layer.DeathSlide");
     private readonly static int DeathLeftState = Animator.StringToHash("Base Layer.DeathLeft");
     private readonly static int DeathRightState = Animator.StringToHash("Base Layer.DeathRight");
     private readonly static int Jump2State = Animator.StringToHash("Base Layer.Jump2");
@@ -126,14 +126,14 @@ public class AnimationController : MonoBehaviour
         // transition has already been taken and the bool cannot retrigger it.
         var currentAnimation = _animator.GetCurrentAnimatorStateInfo(0);
         var nextAnimation = _animator.GetNextAnimatorStateInfo(0);
-        if (nextAnimation.nameHash == Death1State ||
-            nextAnimation.nameHash == Death2State ||
+        if (nextAnimation.nameHash == DeathWallHitState ||
+            nextAnimation.nameHash == DeathSlideState ||
             nextAnimation.nameHash == DeathLeftState ||
             nextAnimation.nameHash == DeathRightState ||
             nextAnimation.nameHash == TrumbleFrontState)
         {
-            _animator.SetBool(Death1Param, false);
-            _animator.SetBool(Death2Param, false);
+            _animator.SetBool(DeathWallHitParam, false);
+            _animator.SetBool(DeathSlideParam, false);
             _animator.SetBool(DeathLeftParam, false);
             _animator.SetBool(DeathRightParam, false);
             _animator.SetBool(TumbleParam, false);
@@ -255,11 +255,11 @@ public class AnimationController : MonoBehaviour
             _death = true;
             if (bodyPart == RunnerEnums.BodyPart.Head)
             {
-                _animator.SetBool(Death2Param, true);
+                _animator.SetBool(DeathSlideParam, true);
             }
             else
             {
-                _animator.SetBool(Death1Param, true);
+                _animator.SetBool(DeathWallHitParam, true);
             }
         }
     }
