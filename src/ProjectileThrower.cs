@@ -31,7 +31,7 @@ public class ProjectileThrower : MonoBehaviour {
             
             // Spawns 3 units ahead of the origin, but range is still measured from the origin
             // itself.
-            GameObject go = SceneGameObjectPool.Manager.Instantiate(_projectileController.gameObject, (_origin.position + (_origin.forward * 3f)), _origin.rotation) as GameObject;
+            GameObject go = SceneGameObjectPool.Manager.Instantiate(_projectileController.gameObject, (_origin.position + (_origin.forward * 3f)), _origin.rotation);
             
             ProjectileController projectile = go.GetComponent<ProjectileController>();
             projectile.Setup(_origin.position, _maxDistance, initialSpeed);
