@@ -59,9 +59,6 @@ public class AnimationController : MonoBehaviour
     private readonly static int FlyLeftState = Animator.StringToHash("Base Layer.Flyleft");
     private readonly static int RunState = Animator.StringToHash("Base Layer.Runforward");
 
-    /// <summary>
-    /// Never read or written in the shown code.
-    /// </summary>
     private float _lastJumpTime;
     private float _throwingWeight;
     /// <summary>

@@ -126,7 +126,7 @@ public class Coin : MonoBehaviour, IInteractable, IPoolable {
             Singleton<RunnerApp>.Instance.PlayerProfile.SoftCurrency += Amount;
         }
 
-        // This must be read before CollectCoin, which probably updates the timestamp.
+        // This must be read before CollectCoin, which updates the timestamp.
         float diffTime = Time.time - movementController.GetCoinCollectTimeStamp();
 
         movementController.CollectCoin(this);

@@ -38,8 +38,7 @@ public class EyeAnimator : MonoBehaviour
                 _stateOpened = false;
                 _timeClosed = Random.Range(_timeClosedMin, _timeClosedMax);
                 _currentTime = 0;
-                // A shader value of 1 means closed and 0 means open, going by the branch that sets
-                // each one.
+                // A shader value of 1 means closed and 0 means open.
                 renderer.material.SetFloat("_EyeState", 1);
             }
         }
