@@ -5,7 +5,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 5-8, 13, 15, 17, 19 and 20 through the Game scene, driven with the host's commands.
+// Start, end of run, power-ups, pause, settings, mystery boxes, daily events, server config, offers and ads through the Game scene, driven with the host's commands.
 [Collection("Engine")]
 public class GameJobsTests : TestGame
 {
@@ -23,7 +23,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job1MainCountsTheSessionAndHomeShowsTheHighScoreAndTapsStartOnlyAfterOneAndAHalfSeconds()
+    public void MainCountsTheSessionAndHomeShowsTheHighScoreAndTapsStartOnlyAfterOneAndAHalfSeconds()
     {
         StartApp();
         Assert.Equal(1, RunnerApp.Instance.GetSessionCount());
@@ -43,7 +43,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job5CrashOpensReviveThenTheNewHighScoreAndEndScreensAndSavesTheBestScore()
+    public void CrashOpensReviveThenTheNewHighScoreAndEndScreensAndSavesTheBestScore()
     {
         StartApp();
         Profile.Score = 30;
@@ -77,7 +77,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job6HudButtonsOfferOwnedPowerUpsAndSpendTheStock()
+    public void HudButtonsOfferOwnedPowerUpsAndSpendTheStock()
     {
         StartApp();
         Profile.SetPowerUpQuantity(GameContent.HeadStart, 2);
@@ -103,7 +103,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job6APickUpOfTheLevelRunsWithItsTimerBoxOnTheHud()
+    public void PickUpOfTheLevelRunsWithItsTimerBoxOnTheHud()
     {
         StartApp();
         PowerUpController powerUps = Hero.GetComponent<PowerUpController>();
@@ -133,7 +133,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job7PauseStopsTheRunResumeCountsDownAndHomeAndRestartReload()
+    public void PauseStopsTheRunResumeCountsDownAndHomeAndRestartReload()
     {
         StartApp();
         Do("tap", "wait 2", "click RunnerController.PauseGame", "wait 0.5");
@@ -162,7 +162,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job8MusicAndSoundTogglesPersist()
+    public void MusicAndSoundTogglesPersist()
     {
         StartApp();
         Do("click RunnerController.ShowSettings", "click UICheckbox.OnClick Music");
@@ -180,7 +180,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job13MysteryBoxesCollectedInTheRunOpenAfterItAndGiveTheirPrizes()
+    public void MysteryBoxesCollectedInTheRunOpenAfterItAndGiveTheirPrizes()
     {
         // With the config's chance 0 no box shows in a minute's run.
         Config("\"mysteryBoxChance\": 0");
@@ -219,7 +219,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job15TheLastLetterOfTheWordInTheLevelGivesThePrize()
+    public void TheLastLetterOfTheWordInTheLevelGivesThePrize()
     {
         Config("\"dailyEvents\": {\"Enabled\": true, \"Events\": [{\"weekDay\": " + (int)DateTime.UtcNow.DayOfWeek +
             ", \"type\": \"CollectWord\", \"title\": \"Collect the word\", \"description\": \"Collect NINJA!\", \"param\": \"NINJA\"}]}");
@@ -248,7 +248,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job17ServerConfigIsFetchedAtStartAndOnResumeAndKeptWhenTheFetchFails()
+    public void ServerConfigIsFetchedAtStartAndOnResumeAndKeptWhenTheFetchFails()
     {
         // A newer build with a rate title only in "en", and a chance written with a dot on a device that writes decimals with a comma.
         Config("\"socialLoginPrize\": 500, \"rateItTitle\": {\"en\": \"Rate us\"}, \"adsPerSession\": 3, \"abTestGroupChance\": \"0.000001\"");
@@ -282,7 +282,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job19HomeOfferSpecialPackExitPopupReviewAndOffersEveryFewRuns()
+    public void HomeOfferSpecialPackExitPopupReviewAndOffersEveryFewRuns()
     {
         // The special pack window as the config and the first app pause leave it: open since an hour ago.
         DateTime opened = DateTime.Now.AddHours(-1);
@@ -338,7 +338,7 @@ public class GameJobsTests : TestGame
     }
 
     [Fact]
-    public void Job20AdsFollowTheRulesAnalyticsAreLoggedAndNotificationsFollowTheAppPause()
+    public void AdsFollowTheRulesAnalyticsAreLoggedAndNotificationsFollowTheAppPause()
     {
         // The config's ad rules; no rate prompt or offer takes an end screen's place.
         AdLog.Requests.Clear();

@@ -4,11 +4,11 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9-12, 14-16, 18 and 22 through the menu scenes, driven as the host drives them.
+// Store, characters, pets, missions, daily bonus and events, bonus round, social and saving through the menu scenes, driven as the host drives them.
 [Collection("Engine")]
 public class MenuJobsTests : TestGame
 {
-    // Job 9: a pack bought for coins, restore, a coin purchase, the coin pack offered when coins are short, and the billed pack failing.
+    // A pack bought for coins, restore, a coin purchase, the coin pack offered when coins are short, and the billed pack failing.
     [Fact]
     public void StoreSellsForCoinsOffersAPackAndBilledItemsFail()
     {
@@ -64,7 +64,7 @@ public class MenuJobsTests : TestGame
         Assert.False(RunnerApp.Instance.UserPurchasedIAP());
     }
 
-    // Job 10: a bought character is equipped and the next run uses its double jump.
+    // A bought character is equipped and the next run uses its double jump.
     [Fact]
     public void BoughtAndEquippedCharacterRunsNext()
     {
@@ -83,7 +83,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(2, Hero.MaxJumps);
     }
 
-    // Job 11: the first egg is ready at once, a bought egg waits with a timer and hatches at once for coins, a slot is added.
+    // The first egg is ready at once, a bought egg waits with a timer and hatches at once for coins, a slot is added.
     [Fact]
     public void PetEggsHatchIntoPetsAndSlotsAreBought()
     {
@@ -126,7 +126,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal("You need 1000 more coins. Buy a pack of 5000 coins?", Text("Popup/textLabel"));
     }
 
-    // Job 11: equip, sell and evolve (fox and cat always fuse into an owl) from the pet info screen.
+    // Equip, sell and evolve (fox and cat always fuse into an owl) from the pet info screen.
     [Fact]
     public void PetsAreEquippedSoldAndEvolved()
     {
@@ -154,7 +154,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(new[] { "Owl" }, Texts("Pets/allPetsGroup/dragPanel/listAnchor/PetListItem(Clone)/itemTitle"));
     }
 
-    // Job 11: the equipped cat's free revive is offered in the run and used; the next revive has its price.
+    // The equipped cat's free revive is offered in the run and used; the next revive has its price.
     [Fact]
     public void EquippedPetGivesAFreeReviveInTheRun()
     {
@@ -178,7 +178,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(0, Profile.GetPowerUpQuantity(GameContent.Invencible));
     }
 
-    // Job 12: jumps in a run count, the popup shows the progress, and skipping every mission in the store completes the set.
+    // Jumps in a run count, the popup shows the progress, and skipping every mission in the store completes the set.
     [Fact]
     public void MissionsCountInARunAndSkippedSetRaisesTheMultiplier()
     {
@@ -201,7 +201,7 @@ public class MenuJobsTests : TestGame
         Assert.Contains("Dodge 10 times", Texts("Store/dragPanel/listAnchor/StoreListItem(Clone)/itemDescription"));
     }
 
-    // Job 14: with the config's daily bonus on, the next day opens the panel for the day count; a gap resets the streak.
+    // With the config's daily bonus on, the next day opens the panel for the day count; a gap resets the streak.
     [Fact]
     public void DailyBonusOpensNextDayGrantsItsPrizeAndResetsAfterAGap()
     {
@@ -222,7 +222,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(0, PlayerPrefs.GetInt("DailyBonusDayCountSaveKey"));
     }
 
-    // Job 15: today's character-day event is shown, leads to the store, marks its character and adds its score bonus.
+    // Today's character-day event is shown, leads to the store, marks its character and adds its score bonus.
     [Fact]
     public void DailyEventCharacterDayIsShownAndApplied()
     {
@@ -243,7 +243,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(5f, Hero.ScoreMultiplierSum);
     }
 
-    // Job 16: on a configured run the continue from the result goes to the wheel, which stops on a prize.
+    // On a configured run the continue from the result goes to the wheel, which stops on a prize.
     [Fact]
     public void BonusRoundWheelFollowsAConfiguredRun()
     {
@@ -267,7 +267,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal("You won 5% off!", Assert.Single(won));
     }
 
-    // Job 18: the sign-in stand-in logs in: the prize once, the friends leaderboard by score, the next friend in the HUD.
+    // The sign-in stand-in logs in: the prize once, the friends leaderboard by score, the next friend in the HUD.
     [Fact]
     public void SocialLoginGivesThePrizeOnceAndRanksFriends()
     {
@@ -297,7 +297,7 @@ public class MenuJobsTests : TestGame
         Assert.Equal(1000, Profile.SoftCurrency);
     }
 
-    // Job 18: a service score unlike the local best asks which to keep: online sets the local best, this device reports it.
+    // A service score unlike the local best asks which to keep: online sets the local best, this device reports it.
     [Fact]
     public void ScoreConflictPopupKeepsTheChosenScore()
     {
@@ -319,7 +319,7 @@ public class MenuJobsTests : TestGame
         Assert.Contains("\"score\":800", File.ReadAllText(social));
     }
 
-    // Job 22: coins, best score, owned items, power-up stock and upgrades, characters, pets and slots, missions and pending eggs survive a restart.
+    // Coins, best score, owned items, power-up stock and upgrades, characters, pets and slots, missions and pending eggs survive a restart.
     [Fact]
     public void ProfileSurvivesRestart()
     {

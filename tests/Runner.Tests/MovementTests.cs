@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-4 and 21 through the Game scene, driven with the host's commands: the tutorial's first sequence
+// The run, moves, coins and the tutorial through the Game scene, driven with the host's commands: the tutorial's first sequence
 // lays an empty chunk, then coins (lane 0 from z 35), a fence (z 75), a bar to slide under (z 105) and
 // barrels (vase in the left lane at z 132, barrel in lane 0 at z 140), 30 units each.
 [Collection("Engine")]
 public class MovementTests : TestGame
 {
-    // Job 2: a tap starts the run after the look behind; speed rises, and the HUD shows the score growing with the distance.
+    // A tap starts the run after the look behind; speed rises, and the HUD shows the score growing with the distance.
     [Fact]
     public void TapStartsTheRunAndTheScoreGrowsWithTheDistance()
     {
@@ -35,7 +35,7 @@ public class MovementTests : TestGame
         Assert.True(Hero.Score > 20f);
     }
 
-    // Job 3: swipes and the W/A/S/D keys change lane, jump the fence and slide under the bar; the jump counts for its mission.
+    // Swipes and the W/A/S/D keys change lane, jump the fence and slide under the bar; the jump counts for its mission.
     [Fact]
     public void SwipesAndKeysChangeLaneJumpAndSlide()
     {
@@ -64,7 +64,7 @@ public class MovementTests : TestGame
         Assert.Equal(1, ((MissionPerformMovements)Profile.CurrentMissionSet.Missions[1]).PerformedAmount);
     }
 
-    // Job 4: the coins run through count for the run and the player's coins, doubled with Double Coins.
+    // The coins run through count for the run and the player's coins, doubled with Double Coins.
     [Fact]
     public void CoinsRunThroughAreCollectedAndDoubledWithDoubleCoins()
     {
@@ -80,7 +80,7 @@ public class MovementTests : TestGame
         Assert.Equal("16", Text("Hud/coinsLabel"));
     }
 
-    // Job 21: the tutorial's barrel costs no life: the play-again chunk and its try-again message come.
+    // The tutorial's barrel costs no life: the play-again chunk and its try-again message come.
     [Fact]
     public void TutorialBarrelBringsThePlayAgainChunkAndItsMessage()
     {
@@ -93,7 +93,7 @@ public class MovementTests : TestGame
         Assert.True(Active("TryAgain"));
     }
 
-    // Job 5's rules, with a vase beside the hero's way and a wall in his lane made in the run's first (empty) chunk.
+    // Side and front hits, with a vase beside the hero's way and a wall in his lane made in the run's first (empty) chunk.
     [Fact]
     public void SideHitBouncesBackToTheLaneAndAFrontHitEndsTheRun()
     {
