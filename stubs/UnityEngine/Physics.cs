@@ -245,8 +245,8 @@ namespace UnityEngine
                     continue;
                 }
                 Vector3 v = rb.velocity * Time.deltaTime;
-                int c = (int)rb.constraints;
-                rb.transform.position += new Vector3((c & 2) != 0 ? 0 : v.x, (c & 4) != 0 ? 0 : v.y, (c & 8) != 0 ? 0 : v.z);
+                RigidbodyConstraints c = rb.constraints;
+                rb.transform.position += new Vector3((c & RigidbodyConstraints.FreezePositionX) != 0 ? 0 : v.x, (c & RigidbodyConstraints.FreezePositionY) != 0 ? 0 : v.y, (c & RigidbodyConstraints.FreezePositionZ) != 0 ? 0 : v.z);
             }
             var live = new List<Collider>();
             var boxes = new List<Bounds>();
