@@ -191,13 +191,13 @@ namespace UnityEngine
         }
 
         // Slab test against each box; a ray starting inside a box does not hit it.
-        private static List<RaycastHit> Cast(Vector3 o, Vector3 d, float maxDistance, int layerMask)
+        private static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             var hits = new List<RaycastHit>();
             foreach (Collider c in Live(layerMask))
             {
                 Bounds b = c.bounds;
-                float[] org = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z }, lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
+                float[] org = { origin.x, origin.y, origin.z }, dir = { direction.x, direction.y, direction.z }, lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
                 float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
                 int axis = -1;
                 bool miss = false;
@@ -229,7 +229,7 @@ namespace UnityEngine
                 }
                 var n = new float[3];
                 n[axis] = dir[axis] > 0 ? -1 : 1;
-                hits.Add(new RaycastHit { collider = c, distance = tmin, point = o + d * tmin, normal = new Vector3(n[0], n[1], n[2]) });
+                hits.Add(new RaycastHit { collider = c, distance = tmin, point = origin + direction * tmin, normal = new Vector3(n[0], n[1], n[2]) });
             }
             return hits;
         }
