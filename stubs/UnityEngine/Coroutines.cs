@@ -57,20 +57,20 @@ namespace UnityEngine
                     _stack.Pop();
                     continue;
                 }
-                object y = top.Current;
+                object yielded = top.Current;
                 _frame = Engine.Frame + 1;
                 _time = 0;
                 _www = null;
                 _inner = null;
-                IEnumerator nested = y as IEnumerator;
+                IEnumerator nested = yielded as IEnumerator;
                 if (nested != null)
                 {
                     _stack.Push(nested);
                     continue;
                 }
-                WaitForSeconds w = y as WaitForSeconds;
-                WWW www = y as WWW;
-                Coroutine c = y as Coroutine;
+                WaitForSeconds w = yielded as WaitForSeconds;
+                WWW www = yielded as WWW;
+                Coroutine c = yielded as Coroutine;
                 if (w != null)
                 {
                     _time = Time._time + w._seconds;
