@@ -181,7 +181,7 @@ public class GameHudUIController : MonoBehaviour
             UserProfile nextFriend = Singleton<RunnerSocialManager>.Instance.FindNextRankedFriend(score);
             if (nextFriend != null)
             {
-                _currentFriendScore = (long)nextFriend.Score.value;
+                _currentFriendScore = nextFriend.Score.value;
                 _profileImageFrame.ShowFriend(nextFriend);
             }
             else
@@ -241,16 +241,16 @@ public class GameHudUIController : MonoBehaviour
     /// </summary>
     private void SetDistanceLabel(int score)
     {
-        int p = 0;
+        int slot = 0;
         while (score > 0)
         {
             int remainder = score % 10;
             score /= 10;
-            _splitDigitLabel.Set(p++, remainder);
+            _splitDigitLabel.Set(slot++, remainder);
         }
-        while (p < _splitDigitLabel.DigitLength)
+        while (slot < _splitDigitLabel.DigitLength)
         {
-            _splitDigitLabel.Set(p++, 0);
+            _splitDigitLabel.Set(slot++, 0);
         }
     }
 
@@ -380,9 +380,8 @@ public class GameHudUIController : MonoBehaviour
 
     public void OnScoreMultiplierChanged(float baseMultiplier, float multiplier)
     {
-        float sumedUp = (baseMultiplier * multiplier);
         // The combined value is truncated, so 1.5 times 3 = 4.5 shows as x4.
-        _multiplierTextLabel.text = "x" + (int)sumedUp;
+        _multiplierTextLabel.text = "x" + (int)(baseMultiplier * multiplier);
 
         // If any multiplier were used, show the text.
         if (multiplier>1.0f)
