@@ -56,15 +56,15 @@ public class GamePauseUIController : MonoBehaviour
             && Singleton<RunnerApp>.Instance.PlayerProfile.CurrentMissionSet != null)
         {
             int pos = 0;
-            GameObject li;
+            GameObject item;
 
             _missionSetRewardLabel.text = "x" + Singleton<RunnerApp>.Instance.PlayerProfile.CurrentMissionSet.Data.MultiplierReward;
 
             foreach (IMission mission in Singleton<RunnerApp>.Instance.PlayerProfile.CurrentMissionSet.Missions)
             {
-                li = InstantiateListItem(pos++);
-                var mli = li.GetComponent<MissionListItem>();
-                mli.SetMission(mission);
+                item = InstantiateListItem(pos++);
+                var missionItem = item.GetComponent<MissionListItem>();
+                missionItem.SetMission(mission);
             }
         }
     }
@@ -73,7 +73,7 @@ public class GamePauseUIController : MonoBehaviour
     {
         GameObject listItem = Instantiate(_missionListItem) as GameObject;      
         listItem.transform.parent = _listAnchor;
-        listItem.transform.localPosition = new Vector3(0,0,0);
+        listItem.transform.localPosition = Vector3.zero;
         // Rows stack downwards by the scaled collider height. The prefab must have a collider.
         listItem.transform.Translate(new Vector3(0, -(listItem.collider.bounds.size.y * listItem.transform.localScale.y) * pos, 0));
         return listItem;

@@ -45,8 +45,8 @@ public class MissionsPopupController : MonoBehaviour {
 
 			foreach( IMission mission in RunnerApp.Instance.PlayerProfile.CurrentMissionSet.Missions ) {
 				item = InstantiateListItem( pos++ );
-				MissionListItem frame = item.GetComponent< MissionListItem >();
-				frame.SetMission( mission );
+				MissionListItem missionItem = item.GetComponent< MissionListItem >();
+				missionItem.SetMission( mission );
 			}
 		}
 	}
