@@ -26,7 +26,7 @@ public class MissionListItem : MonoBehaviour {
 				_iconComplete.gameObject.SetActive( false );
 				_iconNotComplete.gameObject.SetActive( true );
 
-				_descriptionLabel.text = mission.MissionData.Text + ". " + mission.ProgressText + string.Empty;
+				_descriptionLabel.text = mission.MissionData.Text + ". " + mission.ProgressText;
 			}
 		}
 	}
