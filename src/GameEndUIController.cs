@@ -181,7 +181,7 @@ public class GameEndUIController : MonoBehaviour
            RunnerSocialManager.Instance.PlayerProfile != null &&
            RunnerSocialManager.Instance.PlayerProfile.Score != null)
         {
-        	int c = 0;
+        	int row = 0;
 			
 			float playerScore = RunnerSocialManager.Instance.PlayerProfile.Score.value;
 			bool placed = false;
@@ -190,7 +190,7 @@ public class GameEndUIController : MonoBehaviour
 			{
 				if(friend.Score.value > playerScore)
 				{
-					listItem = InstatiateListItem(c++);
+					listItem = InstatiateListItem(row++);
 					ProfileImageFrame profileImageFrame = listItem.GetComponent<ProfileImageFrame>();
 					profileImageFrame.ShowFriend(friend);
 				}
@@ -200,14 +200,14 @@ public class GameEndUIController : MonoBehaviour
 					
 					if(!placed)
 					{
-						listItem = InstatiateListItem(c++);
+						listItem = InstatiateListItem(row++);
 						profileImageFrame = listItem.GetComponent<ProfileImageFrame>();
 						profileImageFrame.ShowFriend(RunnerSocialManager.Instance.PlayerProfile);
 						profileImageFrame.SetBgColor(new Color(1f, 0.9f, 0.3f, 1f));
 						placed = true;
 					}
 					
-					listItem = InstatiateListItem(c++);
+					listItem = InstatiateListItem(row++);
 					profileImageFrame = listItem.GetComponent<ProfileImageFrame>();
 					profileImageFrame.ShowFriend(friend);
 				}
@@ -216,7 +216,7 @@ public class GameEndUIController : MonoBehaviour
 			// Every friend scored higher, so the player goes last.
 			if(!placed)
 			{
-				listItem = InstatiateListItem(c++);
+				listItem = InstatiateListItem(row++);
 				ProfileImageFrame profileImageFrame = listItem.GetComponent<ProfileImageFrame>();
 				profileImageFrame.ShowFriend(RunnerSocialManager.Instance.PlayerProfile);
 				profileImageFrame.SetBgColor(new Color(1f, 0.9f, 0.3f, 1f));
