@@ -125,9 +125,9 @@ public class ReviveUIController : MonoBehaviour {
 
 			// Fill runs 1 to 0 over _timeoutTime; at 0 the ratio becomes infinite or NaN, which
 			// Clamp01 can't fix.
-			float time = Mathf.Clamp01(_elapsedTime / _timeoutTime);
+			float progress = Mathf.Clamp01(_elapsedTime / _timeoutTime);
 
-			_timeSprite.fillAmount = 1.0f - time;
+			_timeSprite.fillAmount = 1.0f - progress;
 
 			if (_elapsedTime > _timeoutTime)
 			{
