@@ -7,13 +7,13 @@ public class DailyEventLetterEnabler : MonoBehaviour, IPoolable
 	{
 		// RequestChildEnable is checked last so the chance clock is reset only when every other
 		// condition already allows a letter.
-		bool should = Singleton<DailyEventsManager>.Instance.CurrentEvent != null
+		bool showLetter = Singleton<DailyEventsManager>.Instance.CurrentEvent != null
 			&& Singleton<DailyEventsManager>.Instance.CurrentEvent.Type == DailyEventsManager.EventType.CollectWord
 			&& Singleton<DailyEventsManager>.Instance.CollectedLetters < 5
 			&& !Singleton<DailyEventsManager>.Instance.IsLettersPrizeGiven()
 			&& Singleton<CurveChanceController>.Instance.RequestChildEnable();
 
-		SetChildrenActive(should);
+		SetChildrenActive(showLetter);
 	}
 
 	void SetChildrenActive(bool active)
