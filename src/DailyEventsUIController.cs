@@ -69,9 +69,9 @@ public class DailyEventsUIController : MonoBehaviour
 
 			foreach(var letter in data.Param.ToCharArray())
 			{
-				var l = DailyEventsManager.Instance.Letters.Find(p => p.name.EndsWith(letter.ToString(), StringComparison.InvariantCultureIgnoreCase));
+				var texture = DailyEventsManager.Instance.Letters.Find(p => p.name.EndsWith(letter.ToString(), StringComparison.InvariantCultureIgnoreCase));
 				
-				_letters[index].mainTexture = l;
+				_letters[index].mainTexture = texture;
 				index++;
 			}
 		}
