@@ -20,10 +20,10 @@ public class LetterItem : MonoBehaviour, IInteractable, IPoolable
 	private void OnEnable()
 	{
 		// The next letter to show is the one at the index of letters already collected.
-		var letter = Singleton<DailyEventsManager>.Instance.CollectedLetters;
-		if (letter < Singleton<DailyEventsManager>.Instance.CurrentEvent.Param.Length)
+		var letterIndex = Singleton<DailyEventsManager>.Instance.CollectedLetters;
+		if (letterIndex < Singleton<DailyEventsManager>.Instance.CurrentEvent.Param.Length)
 		{
-			char letterChar = Singleton<DailyEventsManager>.Instance.CurrentEvent.Param[letter];
+			char letterChar = Singleton<DailyEventsManager>.Instance.CurrentEvent.Param[letterIndex];
 			// The texture is picked by the last characters of its name, ignoring case; if none
 			// matches the material gets null.
 			var tex = Singleton<DailyEventsManager>.Instance.Letters.Find(p => p.name.EndsWith(letterChar.ToString(), StringComparison.OrdinalIgnoreCase));
