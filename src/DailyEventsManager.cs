@@ -510,11 +510,10 @@ public class DailyEventsManager : Manager<DailyEventsManager> {
         string key = string.Format("Char{0:00}{1:00}{2:00}", today.Day, today.Month, today.Year);
 
         if (PlayerPrefs.HasKey(key)) {
-            string name = PlayerPrefs.GetString(key);
+            string characterName = PlayerPrefs.GetString(key);
             
             // When the stored name no longer matches any entry, this sets null.
-            SpecialCharacter ch = _specialCharacters.Find(p => p.Character.name == name);
-            _specialCharacter = ch;
+            _specialCharacter = _specialCharacters.Find(p => p.Character.name == characterName);
         }
         else {
             // Unowned characters come first; if all are owned, it uses any that are not equipped.
