@@ -17,18 +17,18 @@ public class TipSystemManager : Manager<TipSystemManager> {
 	}
 
 	public void ShowTip(string nameId, float time = 0) {
-		foreach (var l in _listeners) {
-			if (l.NameId == nameId) {
-				if (l.IsTipDone()) {
+		foreach (var tip in _listeners) {
+			if (tip.NameId == nameId) {
+				if (tip.IsTipDone()) {
 					return;
 				}
 
-				_active.Add(l);
+				_active.Add(tip);
 
 				if (time > 0.001f) {
-					l.ShowTip(time);
+					tip.ShowTip(time);
 				} else {
-					l.ShowTip();
+					tip.ShowTip();
 				}
 
 				return;
@@ -37,19 +37,19 @@ public class TipSystemManager : Manager<TipSystemManager> {
 	}
 
 	public void Hide(string nameId) {
-		foreach (var l in _active) {
-			if (l.NameId == nameId) {
-				_active.Remove(l);
-				l.HideTip();
+		foreach (var tip in _active) {
+			if (tip.NameId == nameId) {
+				_active.Remove(tip);
+				tip.HideTip();
 				return;
 			}
 		}
 	}
 
 	public void HideAll() {
-		foreach (var l in _active.ToArray()) {
-			_active.Remove(l);
-			l.HideTip();
+		foreach (var tip in _active.ToArray()) {
+			_active.Remove(tip);
+			tip.HideTip();
 		}
 	}
 }
