@@ -28,7 +28,7 @@ public class MissionSpendCoins : IMission, ISaveable
     {
         // A Total of zero would divide by zero here; an overspend is not clamped, although
         // completion pins the value at 1.
-        get { return (float) SpentAmount/(float) _missionData.Total; }
+        get { return (float) SpentAmount/_missionData.Total; }
     }
 
     public bool IsCompleted

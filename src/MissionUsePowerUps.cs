@@ -56,7 +56,7 @@ public class MissionUsePowerUps : IMission, ISaveable
     public float Progress
     {
         // A Total of zero would divide by zero here.
-        get { return (float) UsedAmount/(float) _missionData.Total; }
+        get { return (float) UsedAmount/_missionData.Total; }
     }
 
     public bool IsCompleted
@@ -83,15 +83,15 @@ public class MissionUsePowerUps : IMission, ISaveable
 
     public void Register(IMissionGameEvents events)
     {
-        events.UsedPowerUp += OnGrabbedPowerUp;
+        events.UsedPowerUp += OnUsedPowerUp;
     }
 
     public void Unregister(IMissionGameEvents events)
     {
-        events.UsedPowerUp -= OnGrabbedPowerUp;
+        events.UsedPowerUp -= OnUsedPowerUp;
     }
 
-    private void OnGrabbedPowerUp(PowerUp powerUp)
+    private void OnUsedPowerUp(PowerUp powerUp)
     {
         // A mission with no PowerUp set counts every kind of power-up; otherwise only the matching
         // one counts. Once completed it stops counting.
