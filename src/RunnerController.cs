@@ -2421,12 +2421,10 @@ public class RunnerController : Singleton<RunnerController>
             _powerUpController.Use(_currentPowerUpOne);
             _hudUIController.HidePowerUpButtonOne();
             
-            int qty;
-            
             // The pet head start unit, or the unit the pet timer gave, is included before
             // subtracting the used one. Example: 2 owned with the pet bonus stores 2 + 1 - 1 = 2; 0
             // owned stores 0.
-            qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpOne) + (_petAbilityHeadStart || _powerUpOneFromPetTimer ? 1 : 0) - 1;
+            int qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpOne) + (_petAbilityHeadStart || _powerUpOneFromPetTimer ? 1 : 0) - 1;
             
             RunnerApp.Instance.PlayerProfile.SetPowerUpQuantity(_currentPowerUpOne, qty);
             RunnerApp.Instance.SaveGame();
@@ -2440,9 +2438,7 @@ public class RunnerController : Singleton<RunnerController>
             _powerUpController.Use(_currentPowerUpTwo);
             _hudUIController.HidePowerUpButtonTwo();
             
-            int qty;
-            
-            qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpTwo) - 1;
+            int qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpTwo) - 1;
 
             RunnerApp.Instance.PlayerProfile.SetPowerUpQuantity(_currentPowerUpTwo, qty);
             RunnerApp.Instance.SaveGame();
@@ -2455,8 +2451,7 @@ public class RunnerController : Singleton<RunnerController>
         {
             _powerUpController.Use(_currentPowerUpFixed);
 
-            int qty;
-            qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpFixed) - 1;
+            int qty = RunnerApp.Instance.PlayerProfile.GetPowerUpQuantity(_currentPowerUpFixed) - 1;
 
             RunnerApp.Instance.PlayerProfile.SetPowerUpQuantity(_currentPowerUpFixed, qty);
             // The fixed button hides once the stock reaches 0. Otherwise it stays, with a
