@@ -588,9 +588,9 @@ public class RunnerController : Singleton<RunnerController>
             DateTime firstEndTime = StringToDate(PlayerPrefs.GetString(DefaultNotifications.SpecialPackFirstSessionEndTimeSaveKey));
             // The start offset and duration are hours from the end of the first session. With the
             // defaults 24 and 48, the pack is offered from 24 h to 72 h after that moment.
-            DateTime initial = firstEndTime.AddSeconds(specialPackStartAfter * 3600);
+            DateTime initial = firstEndTime.AddSeconds(specialPackStartAfter * DefaultNotifications.Hour2seg);
             _specialPackInitialTime = initial;
-            _specialPackEndTime = initial.AddSeconds(specialPackDuration * 3600);
+            _specialPackEndTime = initial.AddSeconds(specialPackDuration * DefaultNotifications.Hour2seg);
         }
     }
 
