@@ -532,9 +532,9 @@ public class RunnerController : Singleton<RunnerController>
             PlayerPrefs.Save();
         }
 
-        DateTime currentStringTime = StringToDate(date);
-        DateTime lastStringTime = StringToDate(PlayerPrefs.GetString(LastDateTimeStringSaveKey));
-        TimeSpan timeSpan = currentStringTime - lastStringTime;
+        DateTime currentDate = StringToDate(date);
+        DateTime lastDate = StringToDate(PlayerPrefs.GetString(LastDateTimeStringSaveKey));
+        TimeSpan timeSpan = currentDate - lastDate;
 
         // Exactly one day later continues the streak and opens the bonus for the stored day count
         // before it is incremented. On a gap of two or more days the streak resets. On the same
@@ -757,8 +757,8 @@ public class RunnerController : Singleton<RunnerController>
                 }
                 if (!urlFound)
                 {
-                    string urlSufix = (string)((Dictionary<string, object>)(serverRateItConfig["rateItUrl"]))["default"];
-                    PlayerPrefs.SetString("rateAppServerUrl", urlSufix);
+                    string defaultUrl = (string)((Dictionary<string, object>)(serverRateItConfig["rateItUrl"]))["default"];
+                    PlayerPrefs.SetString("rateAppServerUrl", defaultUrl);
                 }
             }
 
@@ -779,8 +779,8 @@ public class RunnerController : Singleton<RunnerController>
                 }
                 if (!urlFound)
                 {
-                    string urlSufix = (string)((Dictionary<string, object>)(serverRateItConfig["otherGameModeAppUrl"]))["default"];
-                    PlayerPrefs.SetString("otherGameModeAppUrl", urlSufix);
+                    string defaultUrl = (string)((Dictionary<string, object>)(serverRateItConfig["otherGameModeAppUrl"]))["default"];
+                    PlayerPrefs.SetString("otherGameModeAppUrl", defaultUrl);
                 }
             }
 
@@ -1250,8 +1250,8 @@ public class RunnerController : Singleton<RunnerController>
     private OfferItemData CheckShowOffer()
     {
         int runsCount = PlayerPrefs.GetInt(RunsCountSaveKey, 0);
-        int nextOfferIndex = PlayerPrefs.GetInt(NextOfferSaveKey, 0);
-        bool itsTime = runsCount >= nextOfferIndex;
+        int nextOfferRun = PlayerPrefs.GetInt(NextOfferSaveKey, 0);
+        bool itsTime = runsCount >= nextOfferRun;
         if (itsTime)
         {
             SetupNextOffer();
@@ -1816,7 +1816,7 @@ public class RunnerController : Singleton<RunnerController>
         TimeSpan timeSpanSincePreviousAd = DateTime.Now - RunnerApp.Instance.LastAdDisplayedTime;
         // The gap must exceed the configured interval plus a 30 second margin. With the default
         // 3600, more than 3630 seconds must have passed since the last interstitial.
-        bool minimumSessionTimePassed = timeSpanSincePreviousAd.TotalSeconds > (_adsMinimumInterval + 30);
+        bool minimumIntervalPassed = timeSpanSincePreviousAd.TotalSeconds > (_adsMinimumInterval + 30);
         bool didNotExceedNumberOfAdsPerSession = RunnerApp.Instance.DisplayedAdsThisSession < _adsPerSession;
 
         bool conditionForFirstSession = true;
@@ -1842,7 +1842,7 @@ public class RunnerController : Singleton<RunnerController>
             conditionShowAdsAfterXRuns = false;
         }
 
-        return conditionForFirstSession && minimumSessionTimePassed && conditionForFirstRun && didNotExceedNumberOfAdsPerSession && conditionShowAdsAfterXRuns;
+        return conditionForFirstSession && minimumIntervalPassed && conditionForFirstRun && didNotExceedNumberOfAdsPerSession && conditionShowAdsAfterXRuns;
     }
 
     private void CheckFacebookLoggedIn()
@@ -2229,13 +2229,13 @@ public class RunnerController : Singleton<RunnerController>
         if (RunnerApp.Instance != null)
         {
             // first check in the prefernces then the player profile field cause it is lost if the user re-install de app
-            bool givenWhilePrefens = PlayerPrefs.GetInt(PrizeGivenLoginSaveKey, 0) == 1;
+            bool givenInPrefs = PlayerPrefs.GetInt(PrizeGivenLoginSaveKey, 0) == 1;
 
             bool givenPlayerProfile = RunnerApp.Instance.PlayerProfile.SocialLoginPrizeGiven;
             
             // The prize is given only once. The flag is kept in both prefs and the player profile,
             // and either one being set blocks another payout.
-            bool alreadyGiven = givenWhilePrefens || givenPlayerProfile;
+            bool alreadyGiven = givenInPrefs || givenPlayerProfile;
             if (!alreadyGiven)
             {
                 PlayerPrefs.SetInt(PrizeGivenLoginSaveKey, 1);
@@ -2523,14 +2523,14 @@ public class RunnerController : Singleton<RunnerController>
         string url = PlayerPrefs.GetString("otherGameModeAppUrl", "http://itunes.apple.com/app/id000000000");
         // The other app is opened through its URL scheme if installed. Otherwise the store URL is
         // opened, unless it is empty.
-        AppRater.IsAppInstalled(ninjaUrlScheme, r =>
+        AppRater.IsAppInstalled(ninjaUrlScheme, installed =>
         {
             if (NinjaAnalyticsManager.Instance != null)
             {
-                NinjaAnalyticsManager.Instance.OtherGameModeSelected(r);
+                NinjaAnalyticsManager.Instance.OtherGameModeSelected(installed);
             }
 
-            if (r)
+            if (installed)
             {
                 Application.OpenURL(ninjaUrlScheme);
             }
