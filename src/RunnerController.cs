@@ -594,7 +594,7 @@ public class RunnerController : Singleton<RunnerController>
         }
     }
 
-    private bool SpecialPackElapsedTime(out TimeSpan timeSpan)
+    private bool SpecialPackRemainingTime(out TimeSpan timeSpan)
     {
         timeSpan = TimeSpan.Zero;
         if (_canDisplaySpecialPack)
@@ -1689,7 +1689,7 @@ public class RunnerController : Singleton<RunnerController>
         if (CurrentScreen == ScreenState.Home)
         {
             TimeSpan span;
-            bool displaySpecial = SpecialPackElapsedTime(out span);
+            bool displaySpecial = SpecialPackRemainingTime(out span);
 
             _gameStartUIController.ShowSpecialPack(displaySpecial);
             if (displaySpecial)
@@ -1701,7 +1701,7 @@ public class RunnerController : Singleton<RunnerController>
         else if (CurrentScreen == ScreenState.Result)
         {
             TimeSpan span;
-            bool displaySpecial = SpecialPackElapsedTime(out span);
+            bool displaySpecial = SpecialPackRemainingTime(out span);
 
             _endGameUIController.ShowSpecialPack(displaySpecial);
             if (displaySpecial)
