@@ -7,8 +7,7 @@ public class StoreItemDoubleCoins : StoreItemData, INonConsumableStoreItem
 
 	public bool Owned(PlayerProfile profile)
 	{
-		bool needComparison = true;
-		return profile.DoubleCoins == needComparison;
+		return profile.DoubleCoins;
 	}
 
 	#endregion
