@@ -91,7 +91,7 @@ public class PendingItem : ISaveable
     public void Load(SaveObject saveObject, SaveDocument document)
     {
         // check if save object is not empty
-        string readyTime = (string)saveObject[SaveTagReadyTime];
+        string readyTime = saveObject[SaveTagReadyTime];
 
         // A missing or empty ready time resets the item. It becomes ready one day from now, with
         // an empty item and empty data.
@@ -99,9 +99,9 @@ public class PendingItem : ISaveable
         {
             ReadyTime = DateTime.Parse(readyTime);
 
-            Item = (string)saveObject[SaveTagItem];
+            Item = saveObject[SaveTagItem];
 
-            Data = (string)saveObject[SaveTagData];
+            Data = saveObject[SaveTagData];
         }
         else
         {
