@@ -15,7 +15,7 @@ public class MisteryBoxUIController : MonoBehaviour {
 		/// Relative weight of this prize; the weights need not sum to 1 because selection draws
 		/// within their total.
 		/// </summary>
-		public float Change { get { return _chance; } set { _chance = value; } }
+		public float Chance { get { return _chance; } set { _chance = value; } }
 	}
 
 	private enum BoxState {
@@ -253,7 +253,7 @@ public class MisteryBoxUIController : MonoBehaviour {
 				delta = 0.0f;
 			}
 
-			factor += _prizes[ i ].Change + delta;
+			factor += _prizes[ i ].Chance + delta;
 		}
 
 		// Get radom number
@@ -269,7 +269,7 @@ public class MisteryBoxUIController : MonoBehaviour {
 				delta = 0.0f;
 			}
 
-			if( selectedFactor < _prizes[ i ].Change + delta ) {
+			if( selectedFactor < _prizes[ i ].Chance + delta ) {
 				// Special case for the egg when there is no pet
 				if( _prizes[ i ].Item is StoreItemEgg && 
 				    RunnerApp.Instance.PlayerProfile.GetEquippedPet() == null ) {
@@ -279,7 +279,7 @@ public class MisteryBoxUIController : MonoBehaviour {
 				return _prizes[ i ];
 			}
 
-			selectedFactor -= _prizes[ i ].Change + delta;
+			selectedFactor -= _prizes[ i ].Chance + delta;
 		}
 		
 		// Reached only if the subtraction leaves a value not below any weight, for example from
@@ -291,11 +291,11 @@ public class MisteryBoxUIController : MonoBehaviour {
 	public void NormalizeSums() {
 		float factor = 0.0f;
 		for( int i = 0; i < _prizes.Length; ++i ) {
-			factor += _prizes[ i ].Change;
+			factor += _prizes[ i ].Chance;
 		}
 
 		foreach( MisteryBoxPrize prize in _prizes ) {
-			prize.Change /= factor;
+			prize.Chance /= factor;
 		}
 	}
 

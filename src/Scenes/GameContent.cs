@@ -323,7 +323,7 @@ public static class GameContent
         MisteryBoxUIController.MisteryBoxPrize prize = new MisteryBoxUIController.MisteryBoxPrize();
         SceneBuilder.Set(prize, "_item", item);
         SceneBuilder.Set(prize, "_itemVisual", visual);
-        prize.Change = chance;
+        prize.Chance = chance;
         return prize;
     }
 
