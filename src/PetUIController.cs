@@ -102,8 +102,8 @@ public class PetUIController : MonoBehaviour
 
     private bool _showContinueButton;
     private bool _selectPetToEvolve;
-    private PetData _pet1;
-    private PetData _pet2;
+    private PetData _petToEvolve;
+    private PetData _petToConsume;
     private GameObject _evolveModel;
 
     private bool _scrollToPet;
@@ -517,8 +517,8 @@ public class PetUIController : MonoBehaviour
     {
         // Remembered so the Yes handler buys the same pack that was described in the message.
         _offeredCurrencyPack = FindMinimalPack(coinsDiff);
-        var msgType =   _offeredCurrencyPack.GetDescription(RunnerApp.Instance.PlayerProfile);
-        var message = string.Format(Localization.Localize(storeNoEnoughCoinsMessageTextId), coinsDiff, Localization.Localize(msgType));
+        var descriptionKey = _offeredCurrencyPack.GetDescription(RunnerApp.Instance.PlayerProfile);
+        var message = string.Format(Localization.Localize(storeNoEnoughCoinsMessageTextId), coinsDiff, Localization.Localize(descriptionKey));
         _popupController.ShowPopup(storeNoEnoughCoinsTitleTextId, message, _popupController.PopupNoTextId, _popupController.PopupYesTextId);
         _popupController.EventLeftButtonClick += OnCancelPopup;
         _popupController.EventRightButtonClick += BuyOfferedCurrencyPack;
@@ -622,7 +622,7 @@ public class PetUIController : MonoBehaviour
             // Destroyed rows stay until the frame ends; detached, they are left out of the list's bounds.
             _listAnchorEvolve.DetachChildren();
             float posX = 0;
-            var similar = PetManager.Instance.PossibleCombinations(_pet1);
+            var similar = PetManager.Instance.PossibleCombinations(_petToEvolve);
             // Sorts descending by owned count, so the pets most available for fusion come first.
             similar.Sort((PetData x, PetData y) => {
 				var xcount = RunnerApp.Instance.PlayerProfile.PetCount(x);
@@ -643,14 +643,14 @@ public class PetUIController : MonoBehaviour
         {
             GameObject slotObj = InstantiateListItemSingle(ref posX, _listItem, _listAnchorEvolve);
             PetListItem itemListItem = slotObj.GetComponent<PetListItem>();
-            itemListItem.Setup(items[i], _pet1 == items[i]);
+            itemListItem.Setup(items[i], _petToEvolve == items[i]);
             itemListItem.PetDetailEvent += OnTargetEvolveSelected;
         }
     }
 
     /// <summary>
     /// Lays pending eggs, owned pets, empty slots and the add-slot button out in two rows. Even
-    /// padding indices go on the top row and advance posX by one item width; odd indices go on the
+    /// slot indices go on the top row and advance posX by one item width; odd indices go on the
     /// bottom row at the same x as the item above, so every column holds two cards. For example,
     /// with 1 egg, 2 pets and petSlots 4, indices 0..3 fill two columns and the add-slot button
     /// starts a third column on top.
@@ -663,14 +663,14 @@ public class PetUIController : MonoBehaviour
 
         //include empty slots
         int petSlots = RunnerApp.Instance.PlayerProfile.PetSlots + RunnerApp.Instance.PlayerProfile.PendingItems.Count;
-        int padding = 0;
+        int slot = 0;
 
         //add eggs to hatch
         foreach (PendingItem itemPending in RunnerApp.Instance.PlayerProfile.PendingItems)
         {
 
             //show one item up, one down, always starting upside
-            if (padding % 2 == 0)
+            if (slot % 2 == 0)
             {
                 vposXdown = posX;
                 listItemObj = InstantiateListItem(ref posX, _hatchEggListItem, _listAnchor, false);
@@ -684,21 +684,21 @@ public class PetUIController : MonoBehaviour
             listItem.TapCardEvent += HatchEgg;
             listItem.ScrollStartedEvent += StopAutoScroll;
 
-            padding++;
+            slot++;
         }
 
         for (int i = 0; i < items.Count; i++)
         {
-            if (padding <= petSlots)
+            if (slot <= petSlots)
             {
                 //for every unique pet
                 var petCount = RunnerApp.Instance.PlayerProfile.PetCount(items[i]);
                 //do not add more pets than slots
-                for (int j = 0; j < petCount && padding < petSlots; j++, padding++)
+                for (int j = 0; j < petCount && slot < petSlots; j++, slot++)
                 {
 
                     //show one item up, one down, always starting upside
-                    if (padding % 2 == 0)
+                    if (slot % 2 == 0)
                     {
                         vposXdown = posX;
                         listItemObj = InstantiateListItem(ref posX, _listItem, _listAnchor, false);
@@ -721,12 +721,12 @@ public class PetUIController : MonoBehaviour
         }
 
         //all remaining slots are empty
-        while (padding < petSlots)
+        while (slot < petSlots)
         {
-            for (int i = 0; i < 2 && padding < petSlots; i++, padding++)
+            for (int i = 0; i < 2 && slot < petSlots; i++, slot++)
             {
                 //show one item up, one down, always starting upside
-                if (padding % 2 == 0)
+                if (slot % 2 == 0)
                 {
                     vposXdown = posX;
                     listItemObj = InstantiateListItem(ref posX, _emptySlotListItem, _listAnchor, false);
@@ -1035,19 +1035,19 @@ public class PetUIController : MonoBehaviour
     [SerializeField]
     private float _autoScrollSpeed = 4f;
     /// <summary>
-    /// The second pet is always used up. On success the first pet is also used up and the result is
-    /// added, and equipping carries over to the result. On failure only the second pet is lost, and
-    /// equipping falls back to the first.
+    /// The pet to consume is always used up. On success the pet to evolve is also used up and the
+    /// result is added, and equipping carries over to the result. On failure only the pet to consume
+    /// is lost, and equipping falls back to the pet to evolve.
     /// </summary>
     private void EvolveAnimFinished()
     {
-        var newPet = PetManager.Instance.Evolve(_pet1, _pet2);
-        RunnerApp.Instance.PlayerProfile.CollectPet(_pet2, -1);
+        var newPet = PetManager.Instance.Evolve(_petToEvolve, _petToConsume);
+        RunnerApp.Instance.PlayerProfile.CollectPet(_petToConsume, -1);
         if (newPet != null)
         {
-            RunnerApp.Instance.PlayerProfile.CollectPet(_pet1, -1);
+            RunnerApp.Instance.PlayerProfile.CollectPet(_petToEvolve, -1);
             RunnerApp.Instance.PlayerProfile.CollectPet(newPet, 1);
-            if (RunnerApp.Instance.PlayerProfile.GetEquippedPet() == _pet2 || RunnerApp.Instance.PlayerProfile.GetEquippedPet() == _pet1)
+            if (RunnerApp.Instance.PlayerProfile.GetEquippedPet() == _petToConsume || RunnerApp.Instance.PlayerProfile.GetEquippedPet() == _petToEvolve)
             {
                 RunnerApp.Instance.PlayerProfile.SetPetEquipped(newPet, true);
             }
@@ -1065,9 +1065,9 @@ public class PetUIController : MonoBehaviour
         }
         else
         {
-            if (RunnerApp.Instance.PlayerProfile.GetEquippedPet() == _pet2)
+            if (RunnerApp.Instance.PlayerProfile.GetEquippedPet() == _petToConsume)
             {
-                RunnerApp.Instance.PlayerProfile.SetPetEquipped(_pet1, true);
+                RunnerApp.Instance.PlayerProfile.SetPetEquipped(_petToEvolve, true);
             }
             _petEvolveUIController.Hide();
             ShowItemsEvolve();
@@ -1082,15 +1082,15 @@ public class PetUIController : MonoBehaviour
 
     private void OnEvolveSelected(PetData petData)
     {
-        _pet1 = petData;
+        _petToEvolve = petData;
         _selectPetToEvolve = true;
         _petInfoUIController.Hide();
         Destroy(_evolveModel);
-        _evolveModel = Instantiate(_pet1.PetPreviewPrefab) as GameObject;
+        _evolveModel = Instantiate(_petToEvolve.PetPreviewPrefab) as GameObject;
         _evolveModel.transform.parent = _evolveItemAnchor;
         _evolveModel.transform.localPosition = Vector3.zero;
-        _evolvePetName.text = _pet1.Name;
-        _evolveColorBG.color = PetManager.Instance.TierColor(_pet1.Tier);
+        _evolvePetName.text = _petToEvolve.Name;
+        _evolveColorBG.color = PetManager.Instance.TierColor(_petToEvolve.Tier);
         SetupEvolvePetUI();
         ListItemsEvolve();
         Invoke("ShowEvolveTip", 1);
@@ -1104,12 +1104,12 @@ public class PetUIController : MonoBehaviour
             // Picking the same pet as the base needs a second copy. A different pet only needs to
             // be owned at all; otherwise its info panel is shown instead.
             var petCount = RunnerApp.Instance.PlayerProfile.PetCount(petData);
-            if (_pet1 == petData)
+            if (_petToEvolve == petData)
             {
                 if (petCount > 1)
                 {
-                    _pet2 = petData;
-                    _petEvolveUIController.Show(_pet2, _pet1, _petEvolveStoreItem);
+                    _petToConsume = petData;
+                    _petEvolveUIController.Show(_petToConsume, _petToEvolve, _petEvolveStoreItem);
                 }
                 else
                 {
@@ -1118,8 +1118,8 @@ public class PetUIController : MonoBehaviour
             }
             else if (petCount > 0)
             {
-                _pet2 = petData;
-                _petEvolveUIController.Show(_pet2, _pet1, _petEvolveStoreItem);
+                _petToConsume = petData;
+                _petEvolveUIController.Show(_petToConsume, _petToEvolve, _petEvolveStoreItem);
             }
             else
             {
