@@ -126,7 +126,7 @@ public class StoreUIController : MonoBehaviour
 		}
 		
 		if(RunnerApp.Instance != null){
-			RunnerApp.Instance.PlayerProfile.EventPetEquiped -= RefresPetItem;
+			RunnerApp.Instance.PlayerProfile.EventPetEquiped -= RefreshPetItem;
 			RunnerApp.Instance.PlayerProfile.EventSoftCurrencyChanged -= OnCoinsChanged;
 		}
 	}
@@ -145,7 +145,7 @@ public class StoreUIController : MonoBehaviour
 			RunnerSocialManager.Instance.EventAuthenticated += OnAuthenticated;
 		}	
 		
-		RunnerApp.Instance.PlayerProfile.EventPetEquiped += RefresPetItem;
+		RunnerApp.Instance.PlayerProfile.EventPetEquiped += RefreshPetItem;
 	
 		ListItems();
 		
@@ -599,10 +599,10 @@ public class StoreUIController : MonoBehaviour
 			listItem.Refresh();
 		}
 		
-		RefresPetItem(null);
+		RefreshPetItem(null);
 	}
 	
-	private void RefresPetItem(PetData pet)
+	private void RefreshPetItem(PetData pet)
 	{
 		PetData currentPet = RunnerApp.Instance.PlayerProfile.GetEquippedPet();
 		if(currentPet != null){
@@ -656,9 +656,9 @@ public class StoreUIController : MonoBehaviour
 				if((!category.HideCategoryName && !isEggs) || isCharacters){
 					// Add category list item
 					GameObject listItemButton = InstantiateListItem(ref itemPos, _listItemCategory, _listAnchor);
-					StoreListCategory itemList = listItemButton.GetComponent<StoreListCategory>();					
-					itemList.Setup(category.Name);
-					itemList.ScrollStartedEvent += this.StopAutoScroll;
+					StoreListCategory categoryItem = listItemButton.GetComponent<StoreListCategory>();					
+					categoryItem.Setup(category.Name);
+					categoryItem.ScrollStartedEvent += this.StopAutoScroll;
 					
 					// The collider size is divided by lossyScale to bring it back into local
 					// units, matching localPosition.
@@ -689,14 +689,14 @@ public class StoreUIController : MonoBehaviour
 						
 						// Add description
 						GameObject listItemButton = InstantiateListItem(ref itemPos, _listItemSingleDescription, _listAnchor);
-						StoreListItem itemList = listItemButton.GetComponent<StoreListItem>();
+						StoreListItem listItem = listItemButton.GetComponent<StoreListItem>();
 						// The shared description row starts with the first item. Focus changes in
 						// the strip re-set it through VListItemFocus.
-						itemList.Setup(category.Items[0], false);						
-						itemList.BuyItemEvent += OnBuyItem;
-						itemList.ScrollStartedEvent += this.StopAutoScroll;
-						itemList.ShowItemDescriptionEvent +=OnShowItemDescription;						
-						itemList.EquipItemEvent += OnEquipItemEvent;
+						listItem.Setup(category.Items[0], false);						
+						listItem.BuyItemEvent += OnBuyItem;
+						listItem.ScrollStartedEvent += this.StopAutoScroll;
+						listItem.ShowItemDescriptionEvent +=OnShowItemDescription;						
+						listItem.EquipItemEvent += OnEquipItemEvent;
 						
 						vList.SetListData(new VerticalStoreList.VerticalListData(listItemButton,category.Items));
 						vList.EventItemFocus +=VListItemFocus;
@@ -725,23 +725,23 @@ public class StoreUIController : MonoBehaviour
 			
 		// Items inside the strip use their own horizontal cursor starting at 0, separate from the
 		// vertical cursor.
-		float pos2 = 0f;
+		float stripPos = 0f;
 		foreach (StoreItemData itemData in items) {							
 			if(itemData.GetVisible(RunnerApp.Instance.PlayerProfile)){
-				GameObject listItemButton = InstantiateListItem(ref pos2, previewOnly ? _listItemPreviewOnlyList : _listItemPreviewList, vList.ListTransform, false);
-				StoreListItem itemList = listItemButton.GetComponent<StoreListItem>();
+				GameObject listItemButton = InstantiateListItem(ref stripPos, previewOnly ? _listItemPreviewOnlyList : _listItemPreviewList, vList.ListTransform, false);
+				StoreListItem listItem = listItemButton.GetComponent<StoreListItem>();
 				
 				if(previewOnly){
-					itemList.SetupPreviewOnly(itemData);
+					listItem.SetupPreviewOnly(itemData);
 				}
 				else{
-					itemList.Setup(itemData, true);
+					listItem.Setup(itemData, true);
 				}
 									
-				itemList.BuyItemEvent += OnBuyItem;
-				itemList.ScrollStartedEvent += this.StopAutoScroll;
-				itemList.ShowItemDescriptionEvent +=OnShowItemDescription;
-				itemList.EquipItemEvent += OnEquipItemEvent;
+				listItem.BuyItemEvent += OnBuyItem;
+				listItem.ScrollStartedEvent += this.StopAutoScroll;
+				listItem.ShowItemDescriptionEvent +=OnShowItemDescription;
+				listItem.EquipItemEvent += OnEquipItemEvent;
 				
 				// Record each item's x in unscaled units so the strip can scroll to and focus a
 				// given item.
@@ -768,12 +768,12 @@ public class StoreUIController : MonoBehaviour
 			
 			if(itemData.GetVisible(RunnerApp.Instance.PlayerProfile)){
 				listItemButton = InstantiateListItem(ref pos,  _listItem, _listAnchor);
-				StoreListItem itemList = listItemButton.GetComponent<StoreListItem>();
-				itemList.Setup(itemData, false);						
-				itemList.BuyItemEvent += OnBuyItem;
-				itemList.ScrollStartedEvent += this.StopAutoScroll;
-				itemList.ShowItemDescriptionEvent +=OnShowItemDescription;
-				itemList.EquipItemEvent += OnEquipItemEvent;
+				StoreListItem listItem = listItemButton.GetComponent<StoreListItem>();
+				listItem.Setup(itemData, false);						
+				listItem.BuyItemEvent += OnBuyItem;
+				listItem.ScrollStartedEvent += this.StopAutoScroll;
+				listItem.ShowItemDescriptionEvent +=OnShowItemDescription;
+				listItem.EquipItemEvent += OnEquipItemEvent;
 			}
 		}
 	}
@@ -809,13 +809,13 @@ public class StoreUIController : MonoBehaviour
 	
 	private void VListItemFocus(VerticalStoreList.VerticalListData data, int index){
 		if(data != null){
-			StoreListItem itemList = data.GameObjectData.GetComponent<StoreListItem>();
-			itemList.Setup(data.ListData[index] as StoreItemData, false);
-			itemList.ShowBuyFeedback();
+			StoreListItem listItem = data.GameObjectData.GetComponent<StoreListItem>();
+			listItem.Setup(data.ListData[index] as StoreItemData, false);
+			listItem.ShowBuyFeedback();
 		}
 	}
 
-	void OnShowItemDescription( StoreItemData itemData, StoreListItem itemList ) {
+	void OnShowItemDescription( StoreItemData itemData, StoreListItem listItem ) {
 		
 		if(itemData.Preview){
 			_storeItemPreviewUIController.Show(itemData);
