@@ -206,14 +206,14 @@ public class VerticalStoreList : MonoBehaviour {
     int FindClosestPositionIndex(float listPos)
     {
         var closestIndex = 0;
-        var posDif = float.MaxValue;
+        var closestDif = float.MaxValue;
         for (int i = 0; i < _scrollPositions.Count; i++)
         {
             var scrollPos = _scrollPositions[i];
             var positionDif = Mathf.Abs(listPos - scrollPos);
-            if(positionDif < posDif)
+            if(positionDif < closestDif)
             {
-                posDif = positionDif;
+                closestDif = positionDif;
                 closestIndex = i;
             }
         }
