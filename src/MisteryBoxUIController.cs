@@ -188,36 +188,36 @@ public class MisteryBoxUIController : MonoBehaviour {
 	/// </summary>
 	private void SelectPrize() {
 		// Choose the item prize
-		MisteryBoxPrize item = RandomizePrize();
+		MisteryBoxPrize prize = RandomizePrize();
 		
 		// Reset scale
 		_itemPopAnchor.transform.localScale = Vector3.one;
 
 		// Instantiate
-		GameObject itemGO = Instantiate( item.Visual ) as GameObject;
+		GameObject itemGO = Instantiate( prize.Visual ) as GameObject;
 		itemGO.transform.parent = _itemPopAnchor.transform;
 		itemGO.transform.localPosition = Vector3.zero;
 
 		if( RunnerApp.Instance != null ) {
 			// show the item name
-			_itemNameLabel.text = Localization.Localize( item.Item.GetTitle( RunnerApp.Instance.PlayerProfile ) );
+			_itemNameLabel.text = Localization.Localize( prize.Item.GetTitle( RunnerApp.Instance.PlayerProfile ) );
 
 			// apply the item
-			item.Item.Apply( RunnerApp.Instance.PlayerProfile );
+			prize.Item.Apply( RunnerApp.Instance.PlayerProfile );
 
 			RunnerApp.Instance.SaveGame();
 			
-			_currentItem = item.Item;
+			_currentItem = prize.Item;
 			// call receive item event
 			if( EventReceiveItem != null ) {
-				EventReceiveItem( item.Item );
+				EventReceiveItem( prize.Item );
 			}
 
 		}
 
 		// Send analytics
 		if( NinjaAnalyticsManager.Instance != null ) {
-			NinjaAnalyticsManager.Instance.MisteryBoxPrize( item.Item.ToString() );
+			NinjaAnalyticsManager.Instance.MisteryBoxPrize( prize.Item.ToString() );
 		}
 	}
 
@@ -242,34 +242,34 @@ public class MisteryBoxUIController : MonoBehaviour {
 		// norm 
 		float factor = 0.0f;
 		for( int i = 0; i < _prizes.Length; ++i ) {
-			float delta = 0.0f;
+			float eggBonus = 0.0f;
 
 			// if a daily event with eggs was selected
 			if( _prizes[ i ].Item is StoreItemEgg && 
 			    DailyEventsManager.Instance.EggChanceInceasedEnabled ) {
-				delta = 0.5f;
+				eggBonus = 0.5f;
 
 			} else {
-				delta = 0.0f;
+				eggBonus = 0.0f;
 			}
 
-			factor += _prizes[ i ].Chance + delta;
+			factor += _prizes[ i ].Chance + eggBonus;
 		}
 
 		// Get radom number
 		float selectedFactor = UnityEngine.Random.Range( 0.0f, factor );
 
 		for( int i = 0; i < _prizes.Length; ++i ) {
-			float delta = 0.0f;
+			float eggBonus = 0.0f;
 			if( _prizes[ i ].Item is StoreItemEgg && 
 			    DailyEventsManager.Instance.EggChanceInceasedEnabled ) {
-				delta = 0.5f;
+				eggBonus = 0.5f;
 
 			} else {
-				delta = 0.0f;
+				eggBonus = 0.0f;
 			}
 
-			if( selectedFactor < _prizes[ i ].Chance + delta ) {
+			if( selectedFactor < _prizes[ i ].Chance + eggBonus ) {
 				// Special case for the egg when there is no pet
 				if( _prizes[ i ].Item is StoreItemEgg && 
 				    RunnerApp.Instance.PlayerProfile.GetEquippedPet() == null ) {
@@ -279,7 +279,7 @@ public class MisteryBoxUIController : MonoBehaviour {
 				return _prizes[ i ];
 			}
 
-			selectedFactor -= _prizes[ i ].Chance + delta;
+			selectedFactor -= _prizes[ i ].Chance + eggBonus;
 		}
 		
 		// Reached only if the subtraction leaves a value not below any weight, for example from
