@@ -142,18 +142,18 @@ public class SoundManager : Manager<SoundManager>
 	/// </summary>
 	private void ChangeBGMSource(AudioClip clip)
 	{
-		 bool enc = false;
+		 bool found = false;
 		
 		for(int i = 0; i < _bgmChannelsNumber; i++)
 		{
 			if(_bgmSources[i].clip == clip)
 			{
 				bgmSourceIndex = i;
-				enc = true;
+				found = true;
 				break;
 			}
 		}
-		if(!enc)
+		if(!found)
 		{
 			bgmSourceIndex = (bgmSourceIndex + 1) % _bgmChannelsNumber;
 		}
