@@ -113,8 +113,6 @@ public class DefaultNotifications : Manager<DefaultNotifications>
         {
             // Entries that do not parse as integers are skipped. For example, "1,x,7" schedules
             // two reminders, at 1 and 7 days.
-            const int daySeconds = 86400;
-
             // create temp value
             int value = 0;
 
@@ -122,7 +120,7 @@ public class DefaultNotifications : Manager<DefaultNotifications>
             if (Int32.TryParse(data, out value))
             {
                 // Get time to show message.
-                int timeToShow = value * daySeconds;
+                int timeToShow = value * Days2seg;
 
                 // Get a random message
                 string message = Localization.Localize(_messageTextIds[UnityEngine.Random.Range(0, _messageTextIds.Length)]);
