@@ -41,18 +41,18 @@ public class AdController : MonoBehaviour
     /// </summary>
     private void SetAdMobId()
     {
-        // get the temporal id
-        string tempId = PlayerPrefs.GetString(AdMobAppIdSaveKey, string.Empty);
+        // get the stored id
+        string storedId = PlayerPrefs.GetString(AdMobAppIdSaveKey, string.Empty);
 
         // A missing or empty pref falls back to the default id. Otherwise the stored value is used
         // reversed, so the pref never holds the id in reading order.
-        if (string.IsNullOrEmpty(tempId))
+        if (string.IsNullOrEmpty(storedId))
         {
             AdMobAppId = AdMobAppIdDefault;
         }
         else
         {
-            AdMobAppId = Reverse(tempId);
+            AdMobAppId = Reverse(storedId);
         }
     }
 
@@ -113,10 +113,10 @@ public class AdController : MonoBehaviour
     private void ShowAdMobBanner()
     {
         // The pref, which defaults to 1, is passed as the last CreateBannerView argument.
-        int tweetsBottom = PlayerPrefs.GetInt(AdMobBannerCountSaveKey, 1);
+        int bannerCount = PlayerPrefs.GetInt(AdMobBannerCountSaveKey, 1);
 
         // Create a Banner View
-        AdMobPlugin.CreateBannerView(AdMobAppId, AdMobPlugin.AdSize.Banner, false, tweetsBottom);
+        AdMobPlugin.CreateBannerView(AdMobAppId, AdMobPlugin.AdSize.Banner, false, bannerCount);
 
         // Create Banner Targeting
         string targeting = "{\"color_bg\":\"AAAAFF\", \"color_bg_top\":\"FFFFFF\"}";
